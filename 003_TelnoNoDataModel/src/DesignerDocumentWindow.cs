@@ -8,7 +8,6 @@ using NextStep.MarshalObjects;
 using TelnoNo.Constructors;
 using NSObjectsPlugIn.Definitions;
 using NSObjectsPlugIn.NetworkRequests;
-using Object = NextStep.Object;
 
 #endregion
 

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using GLExtras;
 using NextStep;
-using NextStep.Methods_NS;
+using static NextStep.Methods_NS;
 using NextStep.Definitions;
 using TelnoNo.ControlLibrary;
 using TelnoNo;

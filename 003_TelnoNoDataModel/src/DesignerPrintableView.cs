@@ -1,6 +1,6 @@
 using NextStep;
 using NextStep.Definitions;
-using NextStep.Methods_NS;
+using static NextStep.Methods_NS;
 using System.Windows.Forms;
 using TelnoNo.ControlLibrary;
 using TelnoNo;

@@ -1,5 +1,5 @@
 using NextStep;
-using NextStep.Methods_NS;
+using static NextStep.Methods_NS;
 using System.Windows.Forms;
 using TelnoNo.ControlLibrary;
 using TelnoNo;

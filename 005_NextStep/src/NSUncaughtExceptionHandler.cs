@@ -1,0 +1,8 @@
+using System;
+using System.Collections;
+using NextStep.Definitions;
+using TelnoNo.DataModel;
+
+namespace NextStep {
+  public delegate void NSUncaughtExceptionHandler(NSException e);
+}
