@@ -3,7 +3,6 @@ using TelnoNo;
 using TelnoNo.DataModel;
 using TelnoNo.LicensingDistribution;
 using TelnoNoUnmanagedLicenses3;
-using GLExtras.GL;
 using NextStep.Definitions;
 using NextStep.eMethods;
 using NextStep.eNSGraphics;
@@ -45,7 +44,7 @@ namespace TelnoNo.DataModel
         public override NSMutableDictionary propertyListRepresentation()
         {
             NSMutableDictionary dict = base.propertyListRepresentation();
-            dict.setObject(propertyListRepresentationOfDPRect(bounds2D()), Constants_DI.Designer2DBoundsKey);
+            dict.setObject(this.propertyListRepresentationOfDPRect(bounds2D()), Constants_DI.Designer2DBoundsKey);
             return dict;
         }
 
@@ -54,7 +53,7 @@ namespace TelnoNo.DataModel
             NSObject drDict;
             base.initFromPropertyListRepresentation(dict, document);
             if ((drDict = dict.objectForKey(Constants_DI.Designer2DBoundsKey)) != null)
-                set2DBounds(DPRectFromPropertyListRepresentation((NSDictionary)drDict));
+                set2DBounds(this.DPRectFromPropertyListRepresentation((NSDictionary)drDict));
             return this;
         }
         #endregion

@@ -3,7 +3,6 @@ using TelnoNo;
 using TelnoNo.DataModel;
 using TelnoNo.LicensingDistribution;
 using TelnoNoUnmanagedLicenses3;
-using GLExtras.GL;
 using NextStep.Definitions;
 using NextStep.eMethods;
 using NextStep.eNSGraphics;

@@ -5,7 +5,6 @@ using TelnoNo.DataModel;
 using TelnoNo.LicensingDistribution;
 using TelnoNoUnmanagedLicenses3;
 using GLExtras;
-using GLExtras.GL;
 using NextStep.Definitions;
 using NextStep.eMethods;
 using NextStep.eNSGraphics;

@@ -257,7 +257,7 @@ namespace TelnoNo.DataModel {
             
             
             GLMonitor.Glu.gluUnProject(Methods_NS.NSMidX(__viewportHit), Methods_NS.NSMidY(__viewportHit), zNear, wack, __hitTestProjMatrix,
-                                  __cachedViewport, ref hitPoint[0], ref hitPoint[1], ref hitPoint[2]);
+                                  __cachedViewport, out hitPoint[0], out hitPoint[1], out hitPoint[2]);
         }
         public virtual NSObject objectsFromHitTestAsTree(bool returnTree, double[] hitPoint) {
             NSObject hits = null;
@@ -542,8 +542,8 @@ namespace TelnoNo.DataModel {
             x = (float)Math.Max(0, Math.Min(bounds.size.width, mirror[0]));
             y = (float)Math.Max(0, Math.Min(bounds.size.height, mirror[1]));
             GLMonitor.Gl.glReadPixels((int)x, (int)y, 1, 1,
-                (uint)GLMonitor.GL_DEPTH_COMPONENT,
-                                (uint)GLMonitor.GL_FLOAT, z);
+                GLMonitor.GL_DEPTH_COMPONENT,
+                                GLMonitor.GL_FLOAT, z);
             return z[0];
         }
         public virtual void describeText(Designer3DTextDescription text) {
@@ -605,7 +605,7 @@ namespace TelnoNo.DataModel {
                         double[] depths = new double[2];
                         GLMonitor.Gl.glGetDoublev(GLMonitor.GL_MODELVIEW_MATRIX, modelview);
                         GLMonitor.Gl.glGetDoublev(GLMonitor.GL_PROJECTION_MATRIX, projection);
-                        GLMonitor.Glu.gluProject(ac[0], ac[1], ac[2], modelview, projection, __cachedViewport, ref tx, ref ty, ref tz);
+                        GLMonitor.Glu.gluProject(ac[0], ac[1], ac[2], modelview, projection, __cachedViewport, out tx, out ty, out tz);
                         // Flooring snaps the label to whole pixels so the texture maps
                         // texel-for-texel.
                         tx = Math.Floor(tx);
@@ -831,7 +831,7 @@ namespace TelnoNo.DataModel {
             NSBitmapImageRep imageRep = (NSBitmapImageRep)new NSBitmapImageRep().initWithFocusedViewRect(Methods_NS.NSMakeRect(0, 0, tmpRect.size.width, tmpRect.size.height));
             this.__textureScratch.unlockFocus();
             result = (DesignerOpenGLTextureObject)new DesignerOpenGLTextureObject();
-            GLMonitor.Gl.glGenTextures(1, ref result.textureName);
+            GLMonitor.Gl.glGenTextures(1, out result.textureName);
             GLMonitor.Gl.glBindTexture(textureTarget, result.textureName);
             GLMonitor.Gl.glTexParameteri(textureTarget, GLMonitor.GL_TEXTURE_MIN_FILTER, GLMonitor.GL_LINEAR);
             GLMonitor.Gl.glTexParameteri(textureTarget, GLMonitor.GL_TEXTURE_MAG_FILTER, GLMonitor.GL_LINEAR);

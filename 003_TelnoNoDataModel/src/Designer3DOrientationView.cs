@@ -42,15 +42,19 @@ namespace TelnoNo.DataModel
         protected Designer3DTransform _eyeTransform;
         protected NSMutableArray _renderSettingsStack;
         protected RenderSettings _renderSettings;
-        protected float[] _quaternion;
-        protected float[] _eulerOffset;
-        protected float[] _eulerAngles;
-        protected __openGLData _openGLData;
+        protected float[] _quaternion = new float[ 4 ];
+        protected float[] _eulerOffset = new float[ 3 ];
+        protected float[] _eulerAngles = new float[ 3 ];
+        protected __openGLData _openGLData = new __openGLData( true );
         public __extensionSupport _extensionSupport;
         protected bool __usingCustomPixelFormat;
 
         protected bool _optimizedGimbal;
         protected bool _optimizedGimbalReady;
+
+        public Designer3DOrientationView() { }
+
+        public Designer3DOrientationView( System.Windows.Forms.Control control, NSWindow parentWindow ) : base( control, parentWindow ) { }
 
         public virtual float[] eyeDirection()
         {

@@ -60,6 +60,7 @@ namespace TelnoNo.DataModel
         }
 
         private static object callInitialize = initialize();
+        static DesignerActivation() { } // an explicit class constructor runs initialize() at the class's first use
 
         protected NSData _activationSignature = null;
 

@@ -52,6 +52,7 @@ namespace TelnoNo.DataModel
         /// Declared after DesignerPrimaryFaceKey, so that key is set when initialize runs.
         /// </summary>
         private static object callInitialize = initialize();
+        static DesignerCylinder() { } // an explicit class constructor runs initialize() at the class's first use
 
         Designer3DCylinderDescription _description;
         protected char _primaryFace;

@@ -565,6 +565,61 @@ namespace TelnoNo.DataModel
 					return 0d;
 			}
 		}
+		/// <summary>
+		/// Describes the dimension to a 3D view, inside the unit box of the graphic being described.
+		/// The line measures xyAxis on the face whose normal is zAxis (faceSign -1 is the low side of
+		/// that axis, +1 the high side). Across the face it stands off by the distance from the object,
+		/// below the low side for witness position 'B' and beyond the high side for 'A'; 'M' puts it
+		/// on the face at that fraction, without witness lines. The label goes where the 2D layout
+		/// puts it: before the start, after the end, or at the fraction along the line.
+		/// </summary>
+		public virtual void describeDimensionInDirection(float faceSign, char face, int zAxis, int xyAxis, IDesigner3DRenderingProtocol view)
+		{
+			if (!isVisibleForView(view))
+				return;
+			int acrossAxis = 3 - zAxis - xyAxis;
+			float[] a = new float[3], b = new float[3], extension = new float[3], position = new float[2];
+			float length = (float)sizeForAxis_forView(xyAxis, view);
+			a[zAxis] = b[zAxis] = faceSign > 0 ? 1f : 0f;
+			b[xyAxis] = 1f;
+			switch (_witnessPosition)
+			{
+				case 'B':
+					extension[acrossAxis] = -1f;
+					position[1] = (float)_distanceFromObject;
+					break;
+				case 'A':
+					a[acrossAxis] = b[acrossAxis] = extension[acrossAxis] = 1f;
+					position[1] = (float)_distanceFromObject;
+					break;
+				default:
+					a[acrossAxis] = b[acrossAxis] = (float)_distanceFromObject;
+					extension[acrossAxis] = 1f;
+					break;
+			}
+			switch (_dimensionPosition)
+			{
+				case 'B':
+					position[0] = (float)-_distanceAlongDimensionLine;
+					break;
+				case 'A':
+					position[0] = length + (float)_distanceAlongDimensionLine;
+					break;
+				default:
+					position[0] = length * (float)_distanceAlongDimensionLine;
+					break;
+			}
+			_description.setVertexA(a, b, extension, position, labelTextForAttribute(correspondingAttribute()), view.selectedItems().isSelected(this));
+			_description.setNameTag(this);
+			_description.transformed(view.currentTransform());
+			_description.transformed(view.eyeTransform());
+			view.saveRenderSettings();
+			view.setFeatureColor(strokeColorInView(view));
+			view.pushObject(this);
+			((IDesignerDescriptionProtocol)view).describe(_description, true);
+			view.popObject();
+			view.restoreRenderSettings();
+		}
 		public void attachToGraphic(DesignerGraphic graphic)
 		{
 		}

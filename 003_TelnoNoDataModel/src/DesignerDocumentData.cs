@@ -610,7 +610,7 @@ public class DesignerDocumentData : DesignerNode
 	//----------------------------------------------------------------------------------
 	public NSData TIFFRepresentation()
 	{
-		Vector						graphics = graphics();
+		Vector						graphics = this.graphics();
 		NSRect						bounds = Methods_di.DPConvertDPToNSRect(drawing2DBoundsForGraphics(graphics, null));
 		uint						count = (uint)graphics.count();
 		
@@ -2236,7 +2236,7 @@ public class DesignerDocumentData : DesignerNode
 	{
 		NSArray						rectangles;
 		
-		rectangles = rectangles();
+		rectangles = this.rectangles();
 		// An index equal to the filtered count appends. addInGraphics puts the new graphic at
 		// graphics index 0, not after the last rectangle.
 		if (index == rectangles.count())
@@ -2246,7 +2246,7 @@ public class DesignerDocumentData : DesignerNode
 			Vector	graphics;
 			int		i;
 			
-			graphics = graphics();
+			graphics = this.graphics();
 			// The filtered index is mapped to the graphic's position in the full list.
 			// int.MaxValue means it was not found and raises a range error.
 			i = graphics.indexOfObjectIdenticalTo(rectangles.objectAtIndex(index));
@@ -2266,8 +2266,8 @@ public class DesignerDocumentData : DesignerNode
 		Vector						graphics;
 		int							i;
 		
-		rectangles = rectangles();
-		graphics = graphics();
+		rectangles = this.rectangles();
+		graphics = this.graphics();
 		i = graphics.indexOfObjectIdenticalTo(rectangles.objectAtIndex(index));
 		if (i != int.MaxValue)
 			removeGraphicAtIndex((int)i, _currentController.relevant2DView(), true);
@@ -2285,8 +2285,8 @@ public class DesignerDocumentData : DesignerNode
 		Vector						graphics;
 		int							i;
 		
-		rectangles = rectangles();
-		graphics = graphics();
+		rectangles = this.rectangles();
+		graphics = this.graphics();
 		i = graphics.indexOfObjectIdenticalTo(rectangles.objectAtIndex(index));
 		if (i == int.MaxValue)
 			NSException.raise(Constants_NS.NSRangeException, "Could not find the given rectangle in the graphics.");
@@ -2322,7 +2322,7 @@ public class DesignerDocumentData : DesignerNode
 	{
 		NSArray						circles;
 		
-		circles = circles();
+		circles = this.circles();
 		if (index == circles.count())
 			addInGraphics(graphic);
 		else
@@ -2330,7 +2330,7 @@ public class DesignerDocumentData : DesignerNode
 			Vector	graphics;
 			int		i;
 			
-			graphics = graphics();
+			graphics = this.graphics();
 			i = graphics.indexOfObjectIdenticalTo(circles.objectAtIndex(index));
 			if (i != int.MaxValue)
 				insertGraphic(graphic, (int)i, _currentController.relevant2DView(), true);
@@ -2348,8 +2348,8 @@ public class DesignerDocumentData : DesignerNode
 		Vector						graphics;
 		int							i;
 		
-		circles = circles();
-		graphics = graphics();
+		circles = this.circles();
+		graphics = this.graphics();
 		i = graphics.indexOfObjectIdenticalTo(circles.objectAtIndex(index));
 		if (i != int.MaxValue)
 			removeGraphicAtIndex((int)i, _currentController.relevant2DView(), true);
@@ -2367,8 +2367,8 @@ public class DesignerDocumentData : DesignerNode
 		Vector						graphics;
 		int							i;
 		
-		circles = circles();
-		graphics = graphics();
+		circles = this.circles();
+		graphics = this.graphics();
 		i = graphics.indexOfObjectIdenticalTo(circles.objectAtIndex(index));
 		if (i != int.MaxValue)
 		{
@@ -2402,7 +2402,7 @@ public class DesignerDocumentData : DesignerNode
 	{
 		NSArray						lines;
 		
-		lines = lines();
+		lines = this.lines();
 		if (index == lines.count())
 			addInGraphics(graphic);
 		else
@@ -2410,7 +2410,7 @@ public class DesignerDocumentData : DesignerNode
 			Vector	graphics;
 			int		i;
 			
-			graphics = graphics();
+			graphics = this.graphics();
 			i = graphics.indexOfObjectIdenticalTo(lines.objectAtIndex(index));
 			if (i != int.MaxValue)
 				insertGraphic(graphic, (int)i, _currentController.relevant2DView(), true);
@@ -2428,8 +2428,8 @@ public class DesignerDocumentData : DesignerNode
 		Vector						graphics;
 		int							i;
 		
-		lines = lines();
-		graphics = graphics();
+		lines = this.lines();
+		graphics = this.graphics();
 		i = graphics.indexOfObjectIdenticalTo(lines.objectAtIndex(index));
 		// This removal is made without undo, unlike the other remove helpers.
 		if (i != int.MaxValue)
@@ -2449,8 +2449,8 @@ public class DesignerDocumentData : DesignerNode
 		Vector						graphics;
 		int							i;
 		
-		lines = lines();
-		graphics = graphics();
+		lines = this.lines();
+		graphics = this.graphics();
 		i = graphics.indexOfObjectIdenticalTo(lines.objectAtIndex(index));
 		if (i != int.MaxValue)
 		{
@@ -2484,7 +2484,7 @@ public class DesignerDocumentData : DesignerNode
 	{
 		NSArray						textAreas;
 		
-		textAreas = textAreas();
+		textAreas = this.textAreas();
 		if (index == textAreas.count())
 			addInGraphics(graphic);
 		else
@@ -2492,7 +2492,7 @@ public class DesignerDocumentData : DesignerNode
 			Vector	graphics;
 			int		i;
 			
-			graphics = graphics();
+			graphics = this.graphics();
 			i = graphics.indexOfObjectIdenticalTo(textAreas.objectAtIndex(index));
 			if (i != int.MaxValue)
 				insertGraphic(graphic, (int)i, _currentController.relevant2DView(), true);
@@ -2510,8 +2510,8 @@ public class DesignerDocumentData : DesignerNode
 		Vector						graphics;
 		int							i;
 		
-		textAreas = textAreas();
-		graphics = graphics();
+		textAreas = this.textAreas();
+		graphics = this.graphics();
 		i = graphics.indexOfObjectIdenticalTo(textAreas.objectAtIndex(index));
 		if (i != int.MaxValue)
 			removeGraphicAtIndex((int)i, _currentController.relevant2DView(), true);
@@ -2529,8 +2529,8 @@ public class DesignerDocumentData : DesignerNode
 		Vector						graphics;
 		int							i;
 		
-		textAreas = textAreas();
-		graphics = graphics();
+		textAreas = this.textAreas();
+		graphics = this.graphics();
 		i = graphics.indexOfObjectIdenticalTo(textAreas.objectAtIndex(index));
 		if (i != int.MaxValue)
 		{
@@ -2564,7 +2564,7 @@ public class DesignerDocumentData : DesignerNode
 	{
 		NSArray						images;
 		
-		images = images();
+		images = this.images();
 		if (index == images.count())
 			addInGraphics(graphic);
 		else
@@ -2572,7 +2572,7 @@ public class DesignerDocumentData : DesignerNode
 			Vector	graphics;
 			int		i;
 			
-			graphics = graphics();
+			graphics = this.graphics();
 			i = graphics.indexOfObjectIdenticalTo(images.objectAtIndex(index));
 			if (i != int.MaxValue)
 				insertGraphic(graphic, (int)i, _currentController.relevant2DView(), true);
@@ -2590,8 +2590,8 @@ public class DesignerDocumentData : DesignerNode
 		Vector						graphics;
 		int							i;
 		
-		images = images();
-		graphics = graphics();
+		images = this.images();
+		graphics = this.graphics();
 		i = graphics.indexOfObjectIdenticalTo(images.objectAtIndex(index));
 		if (i != int.MaxValue)
 			removeGraphicAtIndex((int)i, _currentController.relevant2DView(), true);
@@ -2609,8 +2609,8 @@ public class DesignerDocumentData : DesignerNode
 		Vector						graphics;
 		int							i;
 		
-		images = images();
-		graphics = graphics();
+		images = this.images();
+		graphics = this.graphics();
 		i = graphics.indexOfObjectIdenticalTo(images.objectAtIndex(index));
 		if (i != int.MaxValue)
 		{

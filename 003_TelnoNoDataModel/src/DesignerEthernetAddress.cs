@@ -37,15 +37,13 @@ namespace TelnoNo.DataModel
         public static NSString GetFormattedEthernetMACAddress()
         {
             string macAddress = null;
-            var macAddressClass = new ManagementClass("win32_networkadapter");
-            var macAddresses = macAddressClass.GetInstances();
-            // Takes the first adapter whose AdapterType is "Ethernet 802.3", so with several cards
-            // the result depends on WMI enumeration order.
-            foreach (var ManObj in macAddresses)
+            // WMI (win32_networkadapter) does not exist on Mono. Takes the first Ethernet adapter
+            // and writes its address as WMI's MACAddress does, "00:1A:2B:3C:4D:5E", so with several
+            // cards the result depends on enumeration order.
+            foreach (var adapter in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
             {
-                var AdapterType = ManObj.Properties["AdapterType"];
-                if (AdapterType.Value == null || AdapterType.Value.ToString() != "Ethernet 802.3") continue;
-                macAddress = ManObj.Properties["MACAddress"].Value.ToString();
+                if (adapter.NetworkInterfaceType != System.Net.NetworkInformation.NetworkInterfaceType.Ethernet) continue;
+                macAddress = string.Join(":", Array.ConvertAll(adapter.GetPhysicalAddress().GetAddressBytes(), b => b.ToString("X2")));
                 break;
             }
             return (NSString)macAddress;

@@ -29,6 +29,7 @@ namespace TelnoNo.DataModel
 		public static NSString ResourceRelativePath = (NSString) @"\\Contents\\Resources";
 
 		private static object callInitialize = initialize();
+		static DesignerFileManager() { } // an explicit class constructor runs initialize() at the class's first use
 
 		static object initialize() {
 			DefaultInstallationPath = (NSString) (NextStep.Definitions.ExtraMethods.GetAppFolder() + (string) DefaultInstallationPath);

@@ -1,7 +1,6 @@
 using System;
 using NextStep;
 using NextStep.Definitions;
-using OpenGL_Presentation;
 
 namespace TelnoNo.DataModel
 {

@@ -2526,6 +2526,7 @@ namespace TelnoNo.DataModel
 
 		// Static methods...
 		private static object callInitialize = initialize();
+		static DesignerGraphic() { } // an explicit class constructor runs initialize() at the class's first use
 
 
 	}

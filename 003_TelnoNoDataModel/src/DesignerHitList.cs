@@ -133,7 +133,7 @@ namespace TelnoNo.DataModel {
 			// Depth-first in zNear order, so the nearest dimension along the first matching branch
 			// wins, not the globally nearest one.
 			if (!(myObjectValue is DesignerDimension)) {
-				NSArray myChildren = children();
+				NSArray myChildren = this.children();
 				int children;  // count and iterator
 				int childrenCount = myChildren.count();
 
@@ -162,7 +162,7 @@ namespace TelnoNo.DataModel {
 		public virtual int populateLinearList(NSMutableArray linearList, DesignerGraphic graphic) {
 			// Children are walked from the last index down, so the farthest zNear is added to the
 			// list first.
-			NSArray myChildren = children();
+			NSArray myChildren = this.children();
 			int children = myChildren.count();  // count and iterator
 			// int.MaxValue means the graphic was not found; callers must check for it before using
 			// the result as an index.
@@ -228,7 +228,7 @@ namespace TelnoNo.DataModel {
 			// its children.
 			if (!(objectValue() is DesignerGraphic)) return;
 			DesignerGraphic graphic = (DesignerGraphic) objectValue();
-			NSArray myChildren = children();
+			NSArray myChildren = this.children();
 			int children, childrenCount = myChildren.count();  // count and iterrator
 
 			// A selectable 3D graphic stops the descent; groups are entered only when their
@@ -265,7 +265,7 @@ namespace TelnoNo.DataModel {
 			DesignerGraphic firstNode = (DesignerGraphic) myObjectValue.firstObjectCommonWithArray(array);
 
 			if (firstNode == null) {
-				NSArray myChildren = children();
+				NSArray myChildren = this.children();
 				int children, childrenCount = myChildren.count();  // count and iterrator
 
 				for (children = 0; children < childrenCount; ++children) {

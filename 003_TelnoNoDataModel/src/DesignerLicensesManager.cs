@@ -22,6 +22,7 @@ namespace TelnoNo.DataModel
         // is loaded first time.
         //
         static private Object callInitialize = initialize();
+        static DesignerLicensesManager() { } // an explicit class constructor runs initialize() at the class's first use
 
         private static object initialize()
         {

@@ -242,5 +242,6 @@ namespace TelnoNo.DataModel
         /// Declared last, so it runs after the other static fields are set.
         /// </summary>
         private static object callInitialize = initialize();
+        static DesignerLockButton() { } // an explicit class constructor runs initialize() at the class's first use
     }
 }

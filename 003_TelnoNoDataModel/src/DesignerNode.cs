@@ -138,6 +138,23 @@ namespace TelnoNo.DataModel
             return this;
         }
 
+        /// <summary>
+        /// Writes a debugging line to the log. Subclasses put what identifies them in front of the
+        /// reason and pass it on.
+        /// </summary>
+        public void logWithReason(NSString reason)
+        {
+            Methods_NS.NSLog("{0}", reason);
+        }
+
+        /// <summary>
+        /// Writes a debugging line with a 2D rectangle, e.g. "move x 10.00 y 20.00 w 30.00 h 40.00".
+        /// </summary>
+        public void logWithReason(string reason, NextStep.Definitions.DPRect bounds)
+        {
+            Methods_NS.NSLog("{0} x {1:f2} y {2:f2} w {3:f2} h {4:f2}", reason, bounds.origin.x, bounds.origin.y, bounds.size.width, bounds.size.height);
+        }
+
 		/// <summary>
 		/// Sets reference to document for use during parsing: this is the only place it's set
 		/// </summary>

@@ -522,6 +522,7 @@ namespace TelnoNo.DataModel {
         /// them.
         /// </summary>
         private static object callInitialize = initialize();
+        static DesignerParser() { } // an explicit class constructor runs initialize() at the class's first use
         public DesignerParser() {
         }
 #endregion

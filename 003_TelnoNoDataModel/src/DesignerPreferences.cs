@@ -57,6 +57,7 @@ namespace TelnoNo.DataModel
 		/// anything; the returned null is only a vehicle for that call.
 		/// </summary>
 		private static object callInitialize = initialize();
+		static DesignerPreferences() { } // an explicit class constructor runs initialize() at the class's first use
 		private static DesignerPreferences _sharedPreferences;
 
 		protected static DesignerPreferences _designerPreferences;

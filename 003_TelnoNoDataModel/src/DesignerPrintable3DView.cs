@@ -2,6 +2,8 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using GLExtras;
+using Gl = GLExtras.GLMonitor.Gl;
+using gl = GLExtras.GLMonitor.Gl;
 using NextStep;
 using static NextStep.Methods_NS;
 using NextStep.Definitions;
@@ -146,8 +148,6 @@ namespace TelnoNo.DataModel
 			_threeDView.setFrame(rect);
 			_threeDView.drawRect(rect);
 
-			Gl gl = GLMonitor.Gl;
-
 			// Pixel store state is pushed and popped so the pack alignment change does not leak
 			// into later OpenGL work.
 			gl.glPushClientAttrib(Gl.GL_CLIENT_PIXEL_STORE_BIT);
@@ -172,12 +172,12 @@ namespace TelnoNo.DataModel
 					widthInPixels, 
 					heightInPixels, 
 					8, 
-					3, 
-					false, 
+					4, 
+					true, 
 					false, 
 					null, 
-					widthInPixels*3, 
-					24) as NSBitmapImageRep;
+					widthInPixels*4, 
+					32) as NSBitmapImageRep;
 
 			_threeDView.openGLContext().makeCurrentContext();
 			drawRect_intoPixelBuffer_samplesPerPixel_(NSMakeRect(0,0, widthInPixels, heightInPixels), layoutImage.bitmapData(), 4);

@@ -1,6 +1,9 @@
 using NextStep;
 using NextStep.Definitions;
 using static NextStep.Methods_NS;
+using static NextStep.Methods_di;
+using static NextStep.Constants_DI;
+using static NextStep.Constants_NS;
 using System.Windows.Forms;
 using TelnoNo.ControlLibrary;
 using TelnoNo;
@@ -28,6 +31,15 @@ namespace TelnoNo.DataModel
 		protected DesignerViewingData _viewingData;
 		protected bool _allowsRedraw;
 		protected int _identifier;
+		protected bool treatAsOpenGLView;
+
+		/// <summary>
+		/// The rendering flags for a pass over the design, with the alpha and options given.
+		/// </summary>
+		protected static RenderingFlags renderWithAlpha(float alpha, bool onlyRotationInvariant, bool visible, bool names, bool dimensions, bool selected, bool onlyOpaque, bool onlyResizeHandles, bool hitTest)
+		{
+			return new RenderingFlags(alpha, onlyRotationInvariant, onlyResizeHandles, onlyOpaque, dimensions, selected, visible, hitTest, names);
+		}
 
 		public DesignerPrintableView(System.Windows.Forms.Control control, NSWindow parentWindow) : base(control, parentWindow) { }
 		public DesignerPrintableView() {}

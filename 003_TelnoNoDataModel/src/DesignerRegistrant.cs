@@ -42,6 +42,7 @@ namespace TelnoNo.DataModel
 		/// secret-question and country keys a default of 1.
 		/// </summary>
 		private static object callInitialize = initialize();
+		static DesignerRegistrant() { } // an explicit class constructor runs initialize() at the class's first use
 		private static object initialize()
 		{
 			if (!registrantClassIsInitialized)

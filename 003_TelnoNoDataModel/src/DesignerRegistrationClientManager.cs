@@ -24,7 +24,8 @@ namespace TelnoNo.DataModel
 		public override NSObject init ()
 		{
 			if (base.init () != null) {
-				NSURL url = (NSURL)NSURL.URLWithString (Constants_DI.RegistrationURL);
+				// DESIGNER_REGISTRATION_URL, when set, points registration at another server (a local stand-in).
+				NSURL url = (NSURL)NSURL.URLWithString ((NSString)(System.Environment.GetEnvironmentVariable ("DESIGNER_REGISTRATION_URL") ?? Constants_DI.RegistrationURL.winString));
 				NSData key = (NSData)NSData.dataWithBytesNoCopy (Constants_DI.pubkey, Constants_DI.pubkey.Length, false);
 
 				_transaction = (SecureTransaction)new SecureTransaction ().initWithURL (url, key);

@@ -94,6 +94,7 @@ namespace TelnoNo.DataModel
         /// registered before any instance reads it.
         /// </summary>
         static private object callInitialize = initialize();
+        static DesignerRegistrationController() { } // an explicit class constructor runs initialize() at the class's first use
 
 
 

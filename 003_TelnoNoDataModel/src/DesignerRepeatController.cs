@@ -1,4 +1,3 @@
-using TelnoNo.GLExtras;
 using NETSTEP;
 using NextStep;
 using System;

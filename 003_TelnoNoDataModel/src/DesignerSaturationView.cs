@@ -23,6 +23,7 @@ namespace TelnoNo.DataModel
         /// Filling this static field runs initialize once, before any instance is used.
         /// </summary>
         private static object callInitialize = initialize();
+        static DesignerSaturationView() { } // an explicit class constructor runs initialize() at the class's first use
         
         public DesignerSaturationView(Panel control, NSWindow parentWindow)
             : base(control, parentWindow)

@@ -20,6 +20,7 @@ namespace TelnoNo.DataModel
         /// flag stops a second install.
         /// </summary>
         private static object callInitialize = initialize();
+        static DesignerSmartObjectsManager() { } // an explicit class constructor runs initialize() at the class's first use
 
         public static void uninstall() { uninstallResourcesForKey(Constants_DI.SmartObjectsResourceKey); }
         public static void install() { installResourcesForKey(Constants_DI.SmartObjectsResourceKey); }

@@ -133,6 +133,7 @@ public class DesignerStationeryManager : DesignerFileManager
 	/// first touched; the flag keeps a second call from repeating them.
 	/// </summary>
 	static Object callInitialize = initialize();
+	static DesignerStationeryManager() { } // an explicit class constructor runs initialize() at the class's first use
 	static Object initialize()
 	{
 		if (StationeryManagerInitialized == false)

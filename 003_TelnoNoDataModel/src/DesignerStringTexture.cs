@@ -21,6 +21,7 @@ namespace TelnoNo.DataModel
 			return null;
 		}
 		private static object callInitialize = initialize();
+		static DesignerStringTexture() { } // an explicit class constructor runs initialize() at the class's first use
 	
 		protected CGLContextObj _cglContext;
 		protected uint /*GLuint*/ _texName;
@@ -211,7 +212,7 @@ namespace TelnoNo.DataModel
 			if (_usingTextureRectangle) {
 				// Texture upload needs a current GL context. Sizes come from the freshly generated
 				// bitmap.
-				GLMonitor.Gl.glGenTextures(1, ref _texName);
+				GLMonitor.Gl.glGenTextures(1, out _texName);
 				GLMonitor.Gl.glBindTexture(Constants_GL.GL_TEXTURE_RECTANGLE_EXT, _texName);
 				NSBitmapImageRep bitmap = getBitmap();
 				GLMonitor.Gl.glTexImage2D(Constants_GL.GL_TEXTURE_RECTANGLE_EXT, 0, 
@@ -222,7 +223,7 @@ namespace TelnoNo.DataModel
 				_textureRect = Methods_NS.NSMakeRect(0, 0, _texSize.width, _texSize.height);
 			} else {
 				int powerSize = 0;
-				GLMonitor.Gl.glGenTextures(1, ref _texName);
+				GLMonitor.Gl.glGenTextures(1, out _texName);
 				GLMonitor.Gl.glBindTexture(Constants_GL.GL_TEXTURE_2D, _texName);
 				NSBitmapImageRep bitmap = getBitmap();
 				NSBitmapImageRep powerSquared = makePowerOf2SquareBitmap(bitmap, ref powerSize, ref _textureRect);

@@ -57,6 +57,7 @@ namespace TelnoNo.DataModel {
 		}
 
 		static object callInitialize = initialize();
+		static DesignerUnitsManager() { } // an explicit class constructor runs initialize() at the class's first use
 
 		/// <summary>
 		/// Runs once through the static field initializer. It fills the name table first, then

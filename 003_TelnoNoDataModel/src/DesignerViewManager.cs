@@ -25,6 +25,7 @@ namespace TelnoNo.DataModel
         /// cursor and the font exist before any instance is made.
         /// </summary>
         private static object callInitialize = initialize();
+        static DesignerViewManager() { } // an explicit class constructor runs initialize() at the class's first use
 
         private static object initialize()
         {

@@ -13,6 +13,7 @@ namespace TelnoNo.DataModel
 		/// calls initWithNames.
 		/// </summary>
 		static object callInitialize = initialize();
+		static ThreeDExtent() { } // an explicit class constructor runs initialize() at the class's first use
 		public ThreeDExtent() { }
 		public static void test()
 		{

@@ -13,6 +13,7 @@ namespace TelnoNo.DataModel
 		/// Static setup fills the name tables once, before any instance is initialised.
 		/// </summary>
 		static object callInitialize = initialize();
+		static ThreeDPoint() { } // an explicit class constructor runs initialize() at the class's first use
 		static object initialize()
 		{
 			if (PointMathematicalNames == null)

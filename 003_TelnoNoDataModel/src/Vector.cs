@@ -14,6 +14,7 @@ namespace TelnoNo.DataModel
         /// is used.
         /// </summary>
         static object callInitialize = initialize();
+        static Vector() { } // an explicit class constructor runs initialize() at the class's first use
 
         static object initialize()
         {

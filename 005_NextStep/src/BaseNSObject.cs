@@ -1,11 +1,9 @@
-using System;
-using System.Collections;
-using NextStep.Definitions;
-using TelnoNo.DataModel;
-
 namespace NextStep {
-  public class BaseNSObject {
-    public virtual bool isRepeater() => throw null;
-    public virtual NSMutableDictionary propertyListRepresentation() => throw null;
-  }
+    /// <summary>
+    /// Ancestor of NSObject holding the hooks the data model casts to (property-list form, repeaters).
+    /// </summary>
+    public class BaseNSObject {
+        public virtual bool isRepeater() { return false; }
+        public virtual NSMutableDictionary propertyListRepresentation() { return NSMutableDictionary.dictionary(); }
+    }
 }

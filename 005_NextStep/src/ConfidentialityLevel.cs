@@ -1,8 +1,4 @@
-using System;
-using System.Collections;
-using NextStep.Definitions;
-using TelnoNo.DataModel;
-
 namespace NextStep {
-  public enum ConfidentialityLevel { minimum, high }
+    /// <summary>How confidential a WindowsLog message is: high ones are not written.</summary>
+    public enum ConfidentialityLevel { minimum, high }
 }

@@ -1,8 +1,4 @@
-using System;
-using System.Collections;
-using NextStep.Definitions;
-using TelnoNo.DataModel;
-
 namespace NextStep {
-  public class IBAction {}
+    /// <summary>Return type of action methods (they return null).</summary>
+    public class IBAction { }
 }

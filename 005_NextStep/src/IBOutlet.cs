@@ -1,8 +1,4 @@
-using System;
-using System.Collections;
-using NextStep.Definitions;
-using TelnoNo.DataModel;
-
 namespace NextStep {
-  public class IBOutlet {}
+    /// <summary>Marks outlets; only named by a using alias.</summary>
+    public class IBOutlet { }
 }

@@ -1,10 +1,13 @@
 using System;
-using System.Collections;
-using NextStep.Definitions;
-using TelnoNo.DataModel;
 
 namespace NextStep {
-  public class NSDate : NSObject {
-    public static NSDate distantPast() => throw null;
-  }
+    /// <summary>A point in time, held as a local DateTime.</summary>
+    public class NSDate : NSObject {
+        public DateTime winDate;
+
+        public NSDate() { winDate = DateTime.Now; }
+        public NSDate(DateTime date) { winDate = date; }
+
+        public static NSDate distantPast() { return new NSDate(DateTime.MinValue); }
+    }
 }

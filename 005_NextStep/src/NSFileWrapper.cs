@@ -1,12 +1,16 @@
-using System;
-using System.Collections;
-using NextStep.Definitions;
-using TelnoNo.DataModel;
+using System.IO;
 
 namespace NextStep {
-  public class NSFileWrapper : NSObject {
-    public NSFileWrapper initWithPath(NSString path) => throw null;
-    public NSString fileName() => throw null;
-    public bool isDirectory() => throw null;
-  }
+    /// <summary>A file or folder on disk, named by its path.</summary>
+    public class NSFileWrapper : NSObject {
+        private string _path;
+
+        public NSFileWrapper initWithPath(NSString path) {
+            _path = NSFileManager.nativePath(path);
+            return this;
+        }
+
+        public NSString fileName() { return ns(Path.GetFileName(_path.TrimEnd(Path.DirectorySeparatorChar))); }
+        public bool isDirectory() { return Directory.Exists(_path); }
+    }
 }

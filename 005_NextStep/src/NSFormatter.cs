@@ -1,12 +1,18 @@
-using System;
-using System.Collections;
-using NextStep.Definitions;
-using TelnoNo.DataModel;
-
 namespace NextStep {
-  public class NSFormatter : NSObject {
-    public virtual NSString stringForObjectValue(NSObject obj) => throw null;
-    public virtual bool getObjectValue(ref NSObject obj, NSString string_, NSString error) => throw null;
-    public virtual bool isPartialStringValid(NSString partialStringPtr, ref NSRange proposedSelRangePtr, NSString origString, NSRange origSelRange, NSString error) => throw null;
-  }
+    /// <summary>
+    /// Converts between cell text and object values. The defaults pass the text through
+    /// unchanged and accept every edit; subclasses override.
+    /// </summary>
+    public class NSFormatter : NSObject {
+        public virtual NSString stringForObjectValue(NSObject obj) { return obj == null ? null : obj.description(); }
+
+        public virtual bool getObjectValue(ref NSObject obj, NSString string_, NSString error) {
+            obj = string_;
+            return true;
+        }
+
+        public virtual bool isPartialStringValid(NSString partialStringPtr, ref NSRange proposedSelRangePtr, NSString origString, NSRange origSelRange, NSString error) {
+            return true;
+        }
+    }
 }

@@ -1,12 +1,12 @@
-using System;
-using System.Collections;
-using NextStep.Definitions;
-using TelnoNo.DataModel;
-
 namespace NextStep {
-  public class NSMutableSet : NSSet {
-    public static NSMutableSet set() => throw null;
-    public void addObject(NSObject o) { }
-    public void removeAllObjects() { }
-  }
+    public class NSMutableSet : NSSet {
+        public static NSMutableSet set() => new NSMutableSet();
+
+        /// <summary>An object equal to a member already present is not added.</summary>
+        public void addObject(NSObject o) {
+            if (!_set.ContainsKey(o)) _set[o] = o;
+        }
+
+        public void removeAllObjects() { _set.Clear(); }
+    }
 }

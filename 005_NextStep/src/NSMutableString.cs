@@ -1,14 +1,14 @@
-using System;
-using System.Collections;
-using NextStep.Definitions;
-using TelnoNo.DataModel;
+using System.Globalization;
 
 namespace NextStep {
-  public class NSMutableString : NSString {
-    public NSMutableString() { }
-    public static NSMutableString stringWithCapacity(int n) => throw null;
-    public new static NSMutableString stringWithFormat(string fmt, params object[] args) => throw null;
-    public void setString(NSString s) { }
-    public void appendString(NSString s) { }
-  }
+    /// <summary>An NSString whose text the set/append methods change in place.</summary>
+    public class NSMutableString : NSString {
+        public NSMutableString() { }
+        public NSMutableString(string s) : base(s) { }
+
+        public static NSMutableString stringWithCapacity(int n) => new NSMutableString();
+        public new static NSMutableString stringWithFormat(string fmt, params object[] args) => new NSMutableString(string.Format(CultureInfo.InvariantCulture, fmt, args));
+        public void setString(NSString s) { _string = s.winString; }
+        public void appendString(NSString s) { _string += s.winString; }
+    }
 }

@@ -1,12 +1,17 @@
-using System;
-using System.Collections;
-using NextStep.Definitions;
-using TelnoNo.DataModel;
-
 namespace NextStep {
-  public class NSNotification : NSObject {
-    public NSNotification(NSString name, NSObject obj, NSDictionary userInfo) { }
-    public NSString name() => throw null;
-    public NSObject object_() => throw null;
-  }
+    public class NSNotification : NSObject {
+        private readonly NSString _name;
+        private readonly NSObject _object;
+        private readonly NSDictionary _userInfo;
+
+        public NSNotification(NSString name, NSObject obj, NSDictionary userInfo) {
+            _name = name;
+            _object = obj;
+            _userInfo = userInfo;
+        }
+
+        public NSString name() { return _name; }
+        public NSObject object_() { return _object; }
+        public NSDictionary userInfo() { return _userInfo; }
+    }
 }

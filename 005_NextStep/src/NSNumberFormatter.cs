@@ -1,10 +1,11 @@
-using System;
-using System.Collections;
-using NextStep.Definitions;
-using TelnoNo.DataModel;
-
 namespace NextStep {
-  public class NSNumberFormatter : NSFormatter {
-    public double minimum; public double maximum; public NSString positiveFormat;
-  }
+    /// <summary>
+    /// The bounds and format that NSTextField applies to numeric text: values are clamped to
+    /// minimum..maximum, and positiveFormat's digits after '.' give the decimals shown.
+    /// </summary>
+    public class NSNumberFormatter : NSFormatter {
+        public double minimum = double.MinValue;
+        public double maximum = double.MaxValue;
+        public NSString positiveFormat = ns("#");
+    }
 }

@@ -1,8 +1,7 @@
-using System;
-using System.Collections;
-using NextStep.Definitions;
-using TelnoNo.DataModel;
-
 namespace NextStep.Definitions {
-  public struct NSPoint { public float x, y; }
+    public struct NSPoint {
+        public float x, y;
+
+        public override string ToString() { return "{" + x + ", " + y + "}"; }
+    }
 }

@@ -1,11 +1,10 @@
 using System;
-using System.Collections;
-using NextStep.Definitions;
-using TelnoNo.DataModel;
 
 namespace NextStep {
-  public class NSProcessInfo : NSObject {
-    public static NSProcessInfo processInfo() => throw null;
-    public NSString operatingSystemVersionString() => throw null;
-  }
+    public class NSProcessInfo : NSObject {
+        private static NSProcessInfo processInfo_;
+
+        public static NSProcessInfo processInfo() { return processInfo_ ?? (processInfo_ = new NSProcessInfo()); }
+        public NSString operatingSystemVersionString() { return ns(Environment.OSVersion.VersionString); }
+    }
 }

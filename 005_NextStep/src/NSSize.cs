@@ -1,8 +1,7 @@
-using System;
-using System.Collections;
-using NextStep.Definitions;
-using TelnoNo.DataModel;
-
 namespace NextStep.Definitions {
-  public struct NSSize { public float width, height; }
+    public struct NSSize {
+        public float width, height;
+
+        public override string ToString() { return "{" + width + ", " + height + "}"; }
+    }
 }

@@ -1,10 +1,6 @@
-using System;
-using System.Collections;
-using NextStep.Definitions;
-using TelnoNo.DataModel;
-
 namespace NextStep {
-  public static class NSStringExtensions {
-    public static NSString MakeGSString(this string s) => throw null;
-  }
+    public static class NSStringExtensions {
+        /// <summary>Wraps a .NET string as an NSString.</summary>
+        public static NSString MakeGSString(this string s) => new NSString(s);
+    }
 }

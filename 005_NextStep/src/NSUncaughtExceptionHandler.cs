@@ -1,8 +1,4 @@
-using System;
-using System.Collections;
-using NextStep.Definitions;
-using TelnoNo.DataModel;
-
 namespace NextStep {
-  public delegate void NSUncaughtExceptionHandler(NSException e);
+    /// <summary>Called with exceptions nothing else caught (see Methods_NS.NSSetUncaughtExceptionHandler).</summary>
+    public delegate void NSUncaughtExceptionHandler(NSException e);
 }

@@ -1,8 +1,4 @@
-using System;
-using System.Collections;
-using NextStep.Definitions;
-using TelnoNo.DataModel;
-
 namespace NextStep {
-  public class NSZone {}
+    /// <summary>Memory zone of copyWithZone; always passed as null.</summary>
+    public class NSZone { }
 }

@@ -1,8 +1,4 @@
-using System;
-using System.Collections;
-using NextStep.Definitions;
-using TelnoNo.DataModel;
-
 namespace NextStep.Definitions {
-  public delegate void NotificationEvent(NSNotification n);
+    /// <summary>An observer's handler for a notification (NSNotificationCenter.addObserver).</summary>
+    public delegate void NotificationEvent(NSNotification n);
 }

@@ -1,8 +1,4 @@
-using System;
-using System.Collections;
-using NextStep.Definitions;
-using TelnoNo.DataModel;
-
 namespace NextStep {
-  public delegate int SortFunctionEvent(NSObject a, NSObject b, object context);
+    /// <summary>A sort comparison: negative, zero or positive as a sorts before, with or after b.</summary>
+    public delegate int SortFunctionEvent(NSObject a, NSObject b, object context);
 }

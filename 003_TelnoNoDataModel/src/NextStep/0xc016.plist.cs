@@ -189,7 +189,7 @@ namespace NextStep {
     }
 }
 namespace TelnoNo.DataModel {
-    public class SecureTransaction : NSObject
+    public partial class SecureTransaction : NSObject
     {
         public virtual NextStep.NSObject initWithURL(NSURL _url, NSData key) {
             base.init();

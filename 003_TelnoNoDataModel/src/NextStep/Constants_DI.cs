@@ -1195,5 +1195,57 @@ namespace NextStep
 		public const int kRenderingPass_text = 5;
 		public const int kNumRenderingPasses = 6;
 		public int Invalid = 0;
+
+		/// <summary>
+		/// Flags are stored in documents as these strings; any other text reads as NO.
+		/// </summary>
+		public static NSString YESNSString = ns("YES");
+		public static NSString NONSString = ns("NO");
+
+		/// <summary>
+		/// A repeater's axes U, V and W: indices 0 to 2 into its per-axis counts, in the same order
+		/// as XAxis, YAxis and ZAxis.
+		/// </summary>
+		public const int DI_U = 0;
+		public const int DI_V = 1;
+		public const int DI_W = 2;
+
+		/// <summary>
+		/// Repeater types, as the repeat panel's buttons create them ('R', 'C', 'S', 'T'); files
+		/// before the RepeaterType key stored the character's code under InitiallyWas.
+		/// </summary>
+		public const char DesignerRowRepeater = 'R';
+		public const char DesignerColumnRepeater = 'C';
+		public const char DesignerStairsRepeater = 'S';
+		public const char DesignerTilesRepeater = 'T';
+
+		/// <summary>
+		/// Repeater spacing types. A new repeater starts with 'n' (no gap), stairs with 'r' (a range
+		/// of spacings); the repeat panel enables the gap field for 'g'.
+		/// </summary>
+		public const char DesignerNoSpacing = 'n';
+		public const char DesignerGapSpacing = 'g';
+		public const char DesignerCenterSpacing = 'c';
+		public const char DesignerStairSpacing = 'r';
+
+		/// <summary>
+		/// View orientations as the repeater reads them, the same letters as the face codes above.
+		/// Unrotated is the view from the top, looking down the W axis.
+		/// </summary>
+		public const char DesignerFront = 'F';
+		public const char DesignerBack = 'B';
+		public const char DesignerLeft = 'L';
+		public const char DesignerRight = 'R';
+		public const char DesignerUnrotated = 'T';
+
+		/// <summary>
+		/// Parsing states for attributes whose value is set by the program: the bounds of a repeat
+		/// keep their expression forms; index attributes are plain values and are never morphed.
+		/// </summary>
+		public static class ExpressionDataType
+		{
+			public const char DataTypeLength = ForceExpressionForm;
+			public const char DataTypeLinear = IgnoreExpressionForm;
+		}
 	}
 }

@@ -1,0 +1,21 @@
+namespace GLExtras.GLMonitor {
+    /// <summary>
+    /// The constants half of Gl: the standard OpenGL values of the names the program uses.
+    /// </summary>
+    public partial class Gl {
+        public const int GL_POINTS = 0x0000, GL_LINE_LOOP = 0x0002, GL_QUADS = 0x0007;
+        public const int GL_CURRENT_BIT = 0x0001, GL_CLIENT_PIXEL_STORE_BIT = 0x0001, GL_DEPTH_BUFFER_BIT = 0x0100,
+            GL_ENABLE_BIT = 0x2000, GL_COLOR_BUFFER_BIT = 0x4000, GL_TEXTURE_BIT = 0x40000;
+        public const int GL_ONE = 1, GL_LESS = 0x0201, GL_SRC_ALPHA = 0x0302, GL_ONE_MINUS_SRC_ALPHA = 0x0303, GL_FRONT = 0x0404;
+        public const int GL_LINE_SMOOTH = 0x0B20, GL_POLYGON_SMOOTH = 0x0B41, GL_DEPTH_RANGE = 0x0B70, GL_DEPTH_TEST = 0x0B71,
+            GL_VIEWPORT = 0x0BA2, GL_MODELVIEW_MATRIX = 0x0BA6, GL_PROJECTION_MATRIX = 0x0BA7, GL_BLEND = 0x0BE2,
+            GL_LINE_SMOOTH_HINT = 0x0C52, GL_UNPACK_ALIGNMENT = 0x0CF5, GL_PACK_ALIGNMENT = 0x0D05, GL_TEXTURE_2D = 0x0DE1;
+        public const int GL_DONT_CARE = 0x1100, GL_COMPILE = 0x1300, GL_UNSIGNED_BYTE = 0x1401, GL_FLOAT = 0x1406,
+            GL_MODELVIEW = 0x1700, GL_PROJECTION = 0x1701, GL_DEPTH_COMPONENT = 0x1902, GL_RGB = 0x1907, GL_RGBA = 0x1908,
+            GL_RENDER = 0x1C00, GL_SELECT = 0x1C02, GL_NEAREST = 0x2600, GL_LINEAR = 0x2601,
+            GL_TEXTURE_MAG_FILTER = 0x2800, GL_TEXTURE_MIN_FILTER = 0x2801;
+        public const int GL_POLYGON_OFFSET_FILL = 0x8037, GL_RGBA8 = 0x8058, GL_VERTEX_ARRAY = 0x8074,
+            GL_TEXTURE_COORD_ARRAY = 0x8078, GL_EDGE_FLAG_ARRAY = 0x8079, GL_BGRA = 0x80E1, GL_BGRA_EXT = 0x80E1,
+            GL_TEXTURE_RECTANGLE_EXT = 0x84F5;
+    }
+}

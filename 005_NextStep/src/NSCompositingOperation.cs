@@ -1,0 +1,3 @@
+namespace NextStep {
+    public enum NSCompositingOperation { NSCompositeSourceOver = 2 }
+}

@@ -1,0 +1,3 @@
+namespace NextStep {
+    public enum NSControlSize { NSRegularControlSize = 0, NSSmallControlSize = 1, NSMiniControlSize = 2 }
+}

@@ -1,0 +1,5 @@
+namespace NextStep {
+    public enum NSPrintingOrientation {
+        NSPortraitOrientation = 0, NSLandscapeOrientation = 1
+    }
+}

@@ -1,0 +1,5 @@
+namespace NextStep {
+    public enum NSPrintingPaginationMode {
+        NSPrintingPaginationModeAutomatic = 0, NSPrintingPaginationModeFit = 1, NSPrintingPaginationModeClip = 2
+    }
+}
