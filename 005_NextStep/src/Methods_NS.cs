@@ -9,7 +9,7 @@ namespace NextStep {
             KeyMap.StartTracking();
         }
 
-        /// <summary>The key's entry in the string table Resources/&lt;table&gt;.strings, else the key itself.</summary>
+        /// <summary>The key's entry in the string table Contents/Resources/&lt;table&gt;.strings, else the key itself.</summary>
         public static NSString NSLocalizedStringFromTable(NSString key, NSString table, NSString comment) {
             return NSBundle.mainBundle().localizedStringForKey(key, null, table);
         }

@@ -5,7 +5,7 @@ using NextStep.Definitions;
 namespace NextStep {
     /// <summary>
     /// The application's bundle: the folder of the running assembly. String tables are old-style
-    /// property lists in Resources/&lt;table&gt;.strings there (the braces may be left out, as in
+    /// property lists in Contents/Resources/&lt;table&gt;.strings there (the braces may be left out, as in
     /// Cocoa's .strings files), read once each.
     /// </summary>
     public class NSBundle : NSObject {
@@ -28,7 +28,7 @@ namespace NextStep {
             lock (tables) {
                 NSDictionary table;
                 if (!tables.TryGetValue(name, out table)) {
-                    string path = Path.Combine(Path.Combine(ExtraMethods.GetAppFolder(), "Resources"), name + ".strings");
+                    string path = Path.Combine(Path.Combine(ExtraMethods.GetAppFolder(), "Contents/Resources"), name + ".strings");
                     if (File.Exists(path)) {
                         string text = File.ReadAllText(path).Trim();
                         table = ns(text.StartsWith("{") ? text : "{" + text + "}").propertyList();

@@ -86,8 +86,9 @@ namespace NextStep {
         // ---- reading
 
         /// <summary>Reads the file; null (as Cocoa's nil) when it cannot be read.</summary>
+        /// <summary>As Cocoa's: init first, then read the file.</summary>
         public NSObject initWithContentsOfFile(NSString fileName, NSString docType) {
-            if (!readFromFile(fileName, docType)) return null;
+            if (init() == null || !readFromFile(fileName, docType)) return null;
             setFileType(docType);
             setFileName(fileName);
             updateChangeCount(NSDocumentChangeType.NSChangeCleared);

@@ -22,13 +22,13 @@ namespace NextStep {
         public bool isPlaceholder;
 
         /// <summary>
-        /// Loads Resources/name(.png, .tif, .tiff, .gif, .bmp or .ico) next to the program, once;
+        /// Loads Contents/Resources/name(.png, .tif, .tiff, .gif, .bmp or .ico) next to the program, once;
         /// where the art is missing the image is a blank 16 by 16 placeholder.
         /// </summary>
         public static NSImage imageNamed(NSString name) {
             NSImage image;
             if (_named.TryGetValue(name.winString, out image)) return image;
-            string stem = Path.Combine(Path.Combine(ExtraMethods.GetAppFolder(), "Resources"), name.winString);
+            string stem = Path.Combine(Path.Combine(ExtraMethods.GetAppFolder(), "Contents/Resources"), name.winString);
             foreach (string extension in _extensions) {
                 if (File.Exists(stem + extension) && (image = new NSImage().initWithContentsOfFile(stem + extension)) != null) break;
             }
@@ -40,7 +40,7 @@ namespace NextStep {
         }
 
         public static NSArray imagePasteboardTypes() {
-            return NSArray.arrayWithObjects(Constants_NS.NSTIFFPboardType);
+            return NSArray.arrayWithObjects(Constants_NS.NSTIFFPboardType, Constants_NS.NSFilenamesPboardType);
         }
 
         /// <summary>The file extensions initWithContentsOfFile reads, without the dot.</summary>

@@ -14,6 +14,8 @@ namespace NextStep {
         public NSOpenGLView(Control control, NSWindow parentWindow) : base(control, parentWindow) {
             implementsDrawRect = false;
             control.Paint += (s, e) => {
+                // A view taken out of its window (a removed tab's) is not drawn.
+                if (control.FindForm() == null) return;
                 openGLContext().makeCurrentContext();
                 drawRect(bounds());
                 _needsDisplay = false;

@@ -139,7 +139,8 @@ namespace NextStep {
 
         protected override void UpdateView() {
             if (_rows.Count > 0 && ((TableViewItem)_rows[0]).cells.Count != tableColumns().count()) BuildRows();
-            base.UpdateView();
+            // Mono's DataGrid refuses a current row before it has a window; HandleCreated fills it.
+            if (winControl.IsHandleCreated) base.UpdateView();
         }
 
         protected override void SetUpColumns(bool isForOutlineView) { base.SetUpColumns(true); }
@@ -253,11 +254,14 @@ namespace NextStep {
 
         #region Dragging
         /// <summary>
-        /// Drags the file as a WinForms file drop; returns when the drag ends.
+        /// Puts the file name on the drag pasteboard (NSFilenamesPboardType, a WinForms file drop)
+        /// and drags it; returns when the drag ends.
         /// </summary>
         public bool dragFile(NSString filename, NSRect aRect, bool slideBack, NSEvent theEvent) {
-            DataObject data = new DataObject(DataFormats.FileDrop, new string[] { (string)filename });
-            return winControl.DoDragDrop(data, DragDropEffects.Copy) != DragDropEffects.None;
+            NSPasteboard pboard = NSPasteboard.pasteboardWithName(Constants_NS.NSDragPboard);
+            pboard.declareTypes(NSArray.arrayWithObject(Constants_NS.NSFilenamesPboardType), this);
+            pboard.setPropertyList_forType(NSArray.arrayWithObject(filename), Constants_NS.NSFilenamesPboardType);
+            return winControl.DoDragDrop(pboard.winDataObject(), DragDropEffects.Copy) != DragDropEffects.None;
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace NextStep {
         private List<string> _types = new List<string>();
         private NSObject _owner;
         private int _changeCount;
-        private string _publishedText;
+        private string _publishedText, _seenClipboard;
 
         private NSPasteboard(string name) { _name = name; }
 
@@ -139,6 +139,7 @@ namespace NextStep {
             DataObject d = winDataObject();
             if (!d.ContainsText()) d.SetText("NextStep.NSPasteboard " + _changeCount);
             _publishedText = d.GetText();
+            _seenClipboard = null;
             Clipboard.SetDataObject(d, true);
         }
 
@@ -150,7 +151,11 @@ namespace NextStep {
             } catch (ExternalException) {
                 return;
             }
-            if (d == null || (_publishedText != null && d.GetData(DataFormats.UnicodeText) as string == _publishedText)) return;
+            if (d == null) return;
+            string text = d.GetData(DataFormats.UnicodeText) as string, seen = text + "\n" + string.Join("\n", d.GetFormats());
+            if (seen == _seenClipboard) return;
+            _seenClipboard = seen;
+            if (_publishedText != null && text == _publishedText) return;
             _publishedText = null;
             _changeCount = ++_nextChangeCount;
             readExternal(d);

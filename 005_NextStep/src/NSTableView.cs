@@ -518,7 +518,7 @@ namespace NextStep {
             // The previous current row is restored only if it still exists after the rebuild.
             // _evadeEvents is raised around the change so HandleCellChangedNotifications returns
             // early, and restoring the row does not count as a user selection.
-            if (oldCurRow >= 0 && oldCurRow < _dataTable.Rows.Count) {
+            if (oldCurRow >= 0 && oldCurRow < _dataTable.Rows.Count && winControl.IsHandleCreated) {
                 _evadeEvents = true;
                 winControl.CurrentRowIndex = oldCurRow;
                 _evadeEvents = false;

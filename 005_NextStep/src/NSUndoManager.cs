@@ -82,6 +82,7 @@ namespace NextStep {
             } finally {
                 undoing = false;
             }
+            NSNotificationCenter.defaultCenter().postNotificationName(ns("NSUndoManagerDidUndoChangeNotification"), this);
         }
 
         /// <summary>Redoes the last undone group; what it registers becomes the undo step again.</summary>
@@ -94,6 +95,7 @@ namespace NextStep {
             } finally {
                 redoing = false;
             }
+            NSNotificationCenter.defaultCenter().postNotificationName(ns("NSUndoManagerDidRedoChangeNotification"), this);
         }
 
         private Group undoGroup() {
@@ -149,9 +151,14 @@ namespace NextStep {
             if (groupingLevel == 0) closeGroup();
         }
 
+        /// <summary>Files the open group as an undo step and tells observers (the document counts a change).</summary>
         private void closeGroup() {
-            if (openGroup != null && openGroup.invocations.Count > 0) undoStack.Add(openGroup);
+            Group closed = openGroup;
             openGroup = null;
+            if (closed != null && closed.invocations.Count > 0) {
+                undoStack.Add(closed);
+                NSNotificationCenter.defaultCenter().postNotificationName(ns("NSUndoManagerDidCloseUndoGroupNotification"), this);
+            }
             groupingLevel = 0;
         }
 

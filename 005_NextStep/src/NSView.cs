@@ -30,6 +30,8 @@ namespace NextStep {
         private Graphics _focusGraphics;
         private bool _handlesKeyboardEvents;
         private NSArray _draggedTypes;
+        private bool _dragWanted;
+        private int _dragOperation;
 
         public NSView(Control control, NSWindow parentWindow) {
             _winControl = control;
@@ -44,6 +46,9 @@ namespace NextStep {
             control.MouseUp += new MouseEventHandler(_winControl_MouseUp);
             control.KeyDown += new KeyEventHandler(_winControl_KeyDown);
             control.KeyUp += new KeyEventHandler(_winControl_KeyUp);
+            control.DragEnter += new DragEventHandler(_winControl_DragEnter);
+            control.DragOver += new DragEventHandler(_winControl_DragOver);
+            control.DragDrop += new DragEventHandler(_winControl_DragDrop);
         }
 
         public NSView() : this(CreatePanel(), null) {
@@ -340,6 +345,62 @@ namespace NextStep {
         }
 
         public NSArray registeredDraggedTypes() { return _draggedTypes; }
+
+        /// <summary>
+        /// The drag as Cocoa's destination sees it: the dropped data and the mouse in window
+        /// coordinates (the dragged image is taken to be at the mouse).
+        /// </summary>
+        private NSDraggingInfo DraggingInfo(DragEventArgs e) {
+            Point c = _winControl.PointToClient(new Point(e.X, e.Y));
+            NSPoint p = toWindow(Methods_NS.NSMakePoint(c.X, isFlipped() ? c.Y : _winControl.ClientSize.Height - c.Y));
+            return new NSDraggingInfo(NSPasteboard.pasteboardWithDataObject(e.Data), p, p);
+        }
+
+        /// <summary>
+        /// Sends a drag-destination selector when the view implements it; otherwise returns otherwise.
+        /// </summary>
+        private object SendDrag(string selector, NSDraggingInfo info, object otherwise) {
+            SEL sel = new SEL(selector);
+            return respondsToSelector(sel) ? NSApplication.NSApp.ProcessWindowsEvent(this, sel, info) : otherwise;
+        }
+
+        /// <summary>
+        /// The WinForms effect for an NSDragOperation (copy 1, link 2, generic 4, move 16); generic
+        /// takes whatever the source allows.
+        /// </summary>
+        private static DragDropEffects WinEffect(int operation, DragDropEffects allowed) {
+            DragDropEffects e = ((operation & 1) != 0 ? DragDropEffects.Copy : 0) | ((operation & 2) != 0 ? DragDropEffects.Link : 0)
+                | ((operation & 16) != 0 ? DragDropEffects.Move : 0) | ((operation & 4) != 0 ? allowed : 0);
+            e &= allowed;
+            return (e & DragDropEffects.Copy) != 0 ? DragDropEffects.Copy : (e & DragDropEffects.Move) != 0 ? DragDropEffects.Move : e & DragDropEffects.Link;
+        }
+
+        /// <summary>
+        /// draggingEntered: is sent only when the data has one of the registered types.
+        /// </summary>
+        private void _winControl_DragEnter(object sender, DragEventArgs e) {
+            NSDraggingInfo info = DraggingInfo(e);
+            _dragWanted = _draggedTypes != null && info.draggingPasteboard().availableTypeFromArray(_draggedTypes) != null;
+            _dragOperation = _dragWanted ? (int)SendDrag("draggingEntered:", info, Constants_NS.NSDragOperationNone) : Constants_NS.NSDragOperationNone;
+            e.Effect = WinEffect(_dragOperation, e.AllowedEffect);
+        }
+
+        /// <summary>
+        /// draggingUpdated: when implemented, else the answer of draggingEntered: stands.
+        /// </summary>
+        private void _winControl_DragOver(object sender, DragEventArgs e) {
+            if (_dragWanted)
+                _dragOperation = (int)SendDrag("draggingUpdated:", DraggingInfo(e), _dragOperation);
+            e.Effect = WinEffect(_dragOperation, e.AllowedEffect);
+        }
+
+        private void _winControl_DragDrop(object sender, DragEventArgs e) {
+            NSDraggingInfo info = DraggingInfo(e);
+            if ((bool)SendDrag("prepareForDragOperation:", info, true) && (bool)SendDrag("performDragOperation:", info, true))
+                SendDrag("concludeDragOperation:", info, null);
+            else
+                e.Effect = DragDropEffects.None;
+        }
 
         #region Event processing
         private void _winControl_MouseDown(object sender, MouseEventArgs e) {

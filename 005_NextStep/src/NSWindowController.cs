@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Windows.Forms;
 using NextStep.Definitions;
 
@@ -17,7 +16,15 @@ namespace NextStep {
         private bool _didLoadPending, _shouldCascadeWindows = true, _shouldCloseDocument, _shownOnce;
 
         public override NSObject initWithWindowNibName(NSString nibName) {
-            Type t = typeof(NSWindowController).Assembly.GetType("TelnoNo.DataModel." + (string)nibName + "Nib");
+            return loadNib(nibName.winString);
+        }
+
+        public NSObject initWithWindowNibName(string nibName) {
+            return loadNib(nibName);
+        }
+
+        private NSObject loadNib(string nibName) {
+            Type t = typeof(NSWindowController).Assembly.GetType("TelnoNo.DataModel." + nibName + "Nib");
             if (t == null) return null;
             _nib = (INibCodeSheet)Activator.CreateInstance(t);
             _nib.initialize(this);
@@ -29,17 +36,13 @@ namespace NextStep {
             return this;
         }
 
-        public NSObject initWithWindowNibName(string nibName) {
-            return initWithWindowNibName((NSString)nibName);
-        }
-
         /// <summary>The window; its first call sends awakeFromNib and windowDidLoad.</summary>
         public virtual NSWindow window() {
             if (_didLoadPending) {
                 _didLoadPending = false;
                 if (_nib is INibCode nib)
-                    foreach (object o in nib.GetAllFreezeDriedObjects() ?? new ArrayList())
-                        if (o is NSObject obj && obj != this) obj.awakeFromNib();
+                    foreach (object o in nib.GetAllFreezeDriedObjects())
+                        if (o is NSObject obj && !ReferenceEquals(obj, this)) obj.awakeFromNib();
                 awakeFromNib();
                 windowDidLoad();
                 synchronizeWindowTitleWithDocumentName();

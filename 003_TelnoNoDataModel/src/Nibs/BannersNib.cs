@@ -1,4 +1,3 @@
-using System;
 using System.Drawing;
 using System.Windows.Forms;
 using NextStep;
@@ -56,16 +55,21 @@ namespace TelnoNo.DataModel
             end(owner.gridPalette, l);
 
             l = palette("Views", out owner.viewsPalette);
-            owner.showsNamesCheckbox = l.checkbox("Show names", owner, owner.showsNamesCheckboxAction);
-            owner.showsAllDimensionsCheckbox = l.checkbox("Show all dimensions", owner, owner.showsAllDimensionsCheckboxAction);
-            owner.showsHiddenCheckbox = l.checkbox("Show hidden", owner, owner.showsHiddenCheckboxAction);
-            owner.showsPrintAreaCheckbox = l.checkbox("Show print area", owner, owner.showsPrintAreaCheckboxAction);
-            owner.showsOriginCheckbox = l.checkbox("Show origin", owner, owner.showsOriginMenuAction);
-            owner.showsFineGridCheckbox = l.checkbox("Show fine grid", owner, owner.showsFineGridMenuAction);
-            owner.showsCoarseGridCheckbox = l.checkbox("Show coarse grid", owner, owner.showsCoarseGridMenuAction);
-            owner.snapsToGridCheckbox = l.checkbox("Snap to grid", owner, owner.snapsToGridMenuAction);
-            owner.snapsToObjectsCheckbox = l.checkbox("Snap to objects", owner, owner.snapsToObjectsCheckboxAction);
-            l.checkbox("Show document object", owner, owner.showsDocumentObjectCheckboxAction).setState(true);
+            Panel row = l.place(new Panel(), null, 20);
+            owner.showsNamesCheckbox = check(row, 0, "Show names", owner.showsNamesCheckboxAction);
+            owner.showsAllDimensionsCheckbox = check(row, 1, "Show all dimensions", owner.showsAllDimensionsCheckboxAction);
+            row = l.place(new Panel(), null, 20);
+            owner.showsHiddenCheckbox = check(row, 0, "Show hidden", owner.showsHiddenCheckboxAction);
+            owner.showsPrintAreaCheckbox = check(row, 1, "Show print area", owner.showsPrintAreaCheckboxAction);
+            row = l.place(new Panel(), null, 20);
+            owner.showsOriginCheckbox = check(row, 0, "Show origin", owner.showsOriginMenuAction);
+            check(row, 1, "Show document object", owner.showsDocumentObjectCheckboxAction).setState(true);
+            row = l.place(new Panel(), null, 20);
+            owner.showsFineGridCheckbox = check(row, 0, "Show fine grid", owner.showsFineGridMenuAction);
+            owner.showsCoarseGridCheckbox = check(row, 1, "Show coarse grid", owner.showsCoarseGridMenuAction);
+            row = l.place(new Panel(), null, 20);
+            owner.snapsToGridCheckbox = check(row, 0, "Snap to grid", owner.snapsToGridMenuAction);
+            owner.snapsToObjectsCheckbox = check(row, 1, "Snap to objects", owner.snapsToObjectsCheckboxAction);
             owner.transparencySlider = l.slider("Transparency", 0, 1, owner, owner.transparencySliderAction);
             owner.fisheyeSlider = l.slider("Perspective", 0, 1, owner, owner.fisheyeSliderAction);
             owner.performanceMatrix = matrix(l, "Drawing", owner.performanceButtonsAction, 1, false, new[] { "Inform", "Go Fast" }, null);
@@ -79,7 +83,7 @@ namespace TelnoNo.DataModel
             Panel orientations = new Panel { Size = programmable.Size };
             programmable.Controls.Add(orientations);
             NibLayout o = new NibLayout(orientations, orientations.Width) { y = 0 };
-            owner.orientation2DMatrix = matrix(o, "Orientation", owner.changeView, 3, false,
+            owner.orientation2DMatrix = matrix(o, null, owner.changeView, 3, false,
                 new[] { "Top", "Front", "Right", "Bottom", "Back", "Left" }, new object[] { 'T', 'F', 'R', 'U', 'B', 'L' });
             owner.orientationsView = new DesignerInformationView(orientations, null);
 
@@ -115,6 +119,17 @@ namespace TelnoNo.DataModel
             return new NibLayout(box, PaletteWidth) { y = 20 };
         }
 
+        /// <summary>A check box in the left (0) or right (1) half of a row.</summary>
+        private NSButton check(Panel row, int half, string title, IBActionEvent action)
+        {
+            CheckBox box = new CheckBox { Text = title, Bounds = new Rectangle(half * row.Width / 2, 0, row.Width / 2, 20) };
+            row.Controls.Add(box);
+            NSButton button = new NSButton(box, null);
+            button.setTarget(_owner);
+            button.setAction(action);
+            return button;
+        }
+
         private static void end(DesignerInformationView palette, NibLayout layout)
         {
             palette.winControl.Height = layout.y + NibLayout.Margin;
@@ -136,15 +151,14 @@ namespace TelnoNo.DataModel
                 b.Bounds = new Rectangle(i % columns * width, i / columns * 22, width, 22);
                 panel.Controls.Add(b);
             }
-            NSMatrix matrix = new NSMatrix(panel, null);
-            matrix.setTarget(_owner);
-            matrix.setAction(action);
-            return matrix;
+            NSMatrix m = new NSMatrix(panel, null);
+            m.setTarget(_owner);
+            m.setAction(action);
+            return m;
         }
 
         /// <summary>
-        /// Stacks the visible palettes and fits the stack, and the panel around it once the stack
-        /// is its content view, to their height.
+        /// Stacks the visible palettes and fits the stack, and the panel around it, to their height.
         /// </summary>
         private void relayout()
         {
@@ -157,7 +171,7 @@ namespace TelnoNo.DataModel
                 y += p.winControl.Height;
             }
             _stack.Height = y;
-            if (_stack.Parent == this && _owner.window().contentView() == _owner.controlView)
+            if (_stack.Parent == this)
                 ClientSize = new Size(PaletteWidth, _stack.Bottom);
             _layingOut = false;
         }

@@ -79,9 +79,12 @@ namespace TelnoNo.DataModel
 
         public NSSlider slider(string label, double min, double max, NSObject target, IBActionEvent action)
         {
-            NSSlider slider = wire(new NSSlider(place(new TrackBar { TickStyle = TickStyle.None }, label, 24), null), target, action);
+            NSSlider slider = wire(new NSSlider(place(new TrackBar { AutoSize = false, TickStyle = TickStyle.None }, label, 24), null), target, action);
             slider.setMinValue(min);
             slider.setMaxValue(max);
+            // Mono's TrackBar keeps its value below a raised minimum and moves it there, sending
+            // Scroll (so the action), when its handle is made; starting at the minimum avoids that.
+            slider.setDoubleValue(min);
             return slider;
         }
 
