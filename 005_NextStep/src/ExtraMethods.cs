@@ -26,7 +26,8 @@ namespace NextStep.Definitions {
         /// <summary>C fmod: the remainder has the sign of a.</summary>
         public static double fmod(double a, double b) { return a % b; }
 
-        public static string GetAppFolder() { return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location); }
+        /// <summary>The program's folder (for tests, the test run's), which holds Contents/Resources.</summary>
+        public static string GetAppFolder() { return AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar); }
 
         /// <summary>
         /// A message box in place of the Cocoa alert panel. Returns 1 (NSAlertDefaultReturn) for

@@ -44,7 +44,10 @@ namespace NextStep {
             Application.Idle += (s, e) => drainAfterRunloop();
         }
 
-        public NSEvent currentEvent() { return _currentEvent; }
+        /// <summary>The event being handled; between events (a menu click, the launch) one made from the keyboard's modifier state.</summary>
+        public NSEvent currentEvent() {
+            return _currentEvent ?? new NSEvent(NSEventType.NSFlagsChanged, Constants_NS.NSZeroPoint, NSEvent.CurrentModifierFlags(), 0, Constants_NS.EmptyString, _keyWindow);
+        }
         internal void noteCurrentEvent(NSEvent ev) { _currentEvent = ev; }
 
         /// <summary>
@@ -60,6 +63,8 @@ namespace NextStep {
             currentKeyState.shiftIsDown = (keys & Keys.Shift) != 0;
             currentKeyState.leftMouseIsDown = (buttons & MouseButtons.Left) != 0;
             currentKeyState.rightMouseIsDown = (buttons & MouseButtons.Right) != 0;
+            NSEvent previous = _currentEvent;
+            _currentEvent = null;
             foreach (object a in args) {
                 if (a is NSEvent ev) {
                     _currentEvent = ev;
@@ -76,6 +81,7 @@ namespace NextStep {
             try {
                 return InvokeSelector(target, sel, args);
             } finally {
+                _currentEvent = previous;
                 drainAfterRunloop();
             }
         }

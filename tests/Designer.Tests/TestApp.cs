@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using NextStep;
+using TelnoNo.DataModel;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Designer.Tests {
+    /// <summary>
+    /// Starts the program once per test run as DesignerMain does, but sends the launch callbacks
+    /// itself instead of running the message loop. The user defaults live in a folder of the run's
+    /// own, and the New Document dialog is turned off so the launch opens the default stationery.
+    /// </summary>
+    public static class TestApp {
+        public static DesignerApplicationController controller;
+        public static MainMenuNib mainMenu;
+
+        public static DesignerApplicationController Launch() {
+            if (controller != null) return controller;
+            string config = Path.Combine(Path.GetTempPath(), "designer-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(config);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            NSUserDefaults.resetStandardUserDefaults();
+            NSUserDefaults.standardUserDefaults().setBool(false, Constants_DI.ShowNewDocumentDialogKey);
+            NSApplication.NSApp = new DesignerApplication();
+            mainMenu = new MainMenuNib();
+            controller = new DesignerApplicationController(mainMenu);
+            controller.init();
+            mainMenu.initialize(controller);
+            NSApplication.NSApp.setDelegate(controller);
+            mainMenu.Show();
+            controller.applicationWillFinishLaunching(null);
+            controller.applicationOpenUntitledFile(NSApplication.NSApp);
+            controller.applicationDidFinishLaunching(null);
+            Application.DoEvents();
+            return controller;
+        }
+
+        /// <summary>A new untitled document from the default stationery, with its window.</summary>
+        public static DesignerDocument NewDocument() {
+            Launch();
+            DesignerDocument document = DesignerNewDocumentManager.openNewFile();
+            document.setFileName(DesignerOpenFilesList.untitiledFileName());
+            document.documentData().finishOpeningAndNeedsDisplay(true);
+            Application.DoEvents();
+            return document;
+        }
+    }
+}
