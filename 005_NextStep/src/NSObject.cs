@@ -108,7 +108,10 @@ namespace NextStep {
         /// </summary>
         public object call(SEL sel, params object[] args) { return Perform(GetType(), this, sel, args); }
 
-        public bool respondsToSelector(SEL sel) { return sel != null && FindMethods(GetType(), sel, false).Count > 0; }
+        /// <summary>True when a method answers the selector with one parameter per colon ("copy:" is not copy()).</summary>
+        public bool respondsToSelector(SEL sel) {
+            return sel != null && FindMethods(GetType(), sel, false).Exists(m => sel.argumentCount() == 0 || m.GetParameters().Length == sel.argumentCount());
+        }
 
         public object performSelector(SEL sel, object arg) { return call(sel, arg); }
 

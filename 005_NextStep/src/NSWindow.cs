@@ -122,6 +122,24 @@ namespace NextStep {
             return _windowController != null ? _windowController.undoManager() : null;
         }
 
+        /// <summary>Edit menu's Undo and Redo: the window's undo manager (its document's) undoes or redoes its last step.</summary>
+        public IBAction undo(NSObject sender) { undoManager().undo(); return null; }
+        public IBAction redo(NSObject sender) { undoManager().redo(); return null; }
+
+        /// <summary>Undo and Redo are enabled when there is a step, and titled with its action name.</summary>
+        public override bool validateMenuItem(NSMenuItem item) {
+            NSUndoManager manager = undoManager();
+            if (item.action() == new SEL("undo:")) {
+                item.setTitle(ns(("Undo " + (manager != null ? manager.undoActionName().winString : "")).Trim()));
+                return manager != null && manager.canUndo();
+            }
+            if (item.action() == new SEL("redo:")) {
+                item.setTitle(ns(("Redo " + (manager != null ? manager.redoActionName().winString : "")).Trim()));
+                return manager != null && manager.canRedo();
+            }
+            return true;
+        }
+
         public override NSResponder nextResponder() {
             return _nextResponder ?? _windowController;
         }
