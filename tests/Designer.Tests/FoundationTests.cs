@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Threading;
 using NextStep;
+using TelnoNo.DataModel;
 using Xunit;
 
 namespace Designer.Tests {
@@ -35,6 +36,40 @@ namespace Designer.Tests {
             } finally {
                 Thread.CurrentThread.CurrentCulture = saved;
             }
+        }
+
+        [Fact]
+        public void UndoThenRedoReplaysTheRecordedChange() {
+            DesignerDocument document = TestApp.NewDocument();
+            DesignerGroup design = document.documentData().documentObject();
+            bool before = design.showsName();
+            design.setShowsName(!before);
+            document.undoManager().undo();
+            Assert.Equal(before, design.showsName());
+            document.undoManager().redo();
+            Assert.Equal(!before, design.showsName());
+        }
+
+        [Fact]
+        public void UserDefaultSetIsReadBackByAFreshLoad() {
+            TestApp.Launch();
+            NSUserDefaults.standardUserDefaults().setObject(new NSString("kept value"), new NSString("Test Key"));
+            NSUserDefaults.standardUserDefaults().synchronize();
+            NSUserDefaults.resetStandardUserDefaults();
+            Assert.Equal("kept value", NSUserDefaults.standardUserDefaults().stringForKey(new NSString("Test Key")).winString);
+        }
+
+        [Fact]
+        public void TransformComposedWithItsInverseMapsAPointBack() {
+            var transform = (Designer3DTransform)new Designer3DTransform().init();
+            transform.translate(new float[] { 10, -4, 2.5f });
+            transform.rotate(new float[] { 0.8660254f, 0, 0.5f, 0 });
+            transform.scale(new float[] { 2, 3, 0.5f });
+            transform.composeWith(transform.inverseTransform());
+            float[] point = transform.applyTo(new float[] { 1, 2, 3 });
+            Assert.Equal(1, point[0], 4);
+            Assert.Equal(2, point[1], 4);
+            Assert.Equal(3, point[2], 4);
         }
     }
 }
