@@ -105,7 +105,7 @@ namespace TelnoNo.DataModel
 
         /// <summary>
         /// The two passes the graphics expect: faces and edges, then lines, names, dimensions and
-        /// handles.
+        /// handles. The root heads every pick record's name stack, as the hit list expects.
         /// </summary>
         protected virtual void describeDesign(bool hitTest, bool onlyResizeHandles)
         {
@@ -114,9 +114,11 @@ namespace TelnoNo.DataModel
                 return;
             RenderingFlags renderWith = new RenderingFlags((float)_viewingData.opacity(), true, onlyResizeHandles, false,
                 _viewingData.showsDimensions(), false, true, hitTest, _viewingData.showsNames());
+            pushObject(root);
             drawGraphic_withRenderingFlags(root, renderWith);
             renderWith.onlyRotationInvariant = false;
             drawGraphic_withRenderingFlags(root, renderWith);
+            popObject();
         }
 
         public override void drawScene()
@@ -125,10 +127,60 @@ namespace TelnoNo.DataModel
             double radius = Math.Min(frame.NSWidth(), frame.NSHeight()) / 16f;
             GLMonitor.Gl.glClearColor(1, 1, 1, 1);
             GLMonitor.Gl.glClear(GLMonitor.GL_COLOR_BUFFER_BIT | GLMonitor.GL_DEPTH_BUFFER_BIT);
+            _renderer.setupOpenGL();
+            if (is2DView())
+                drawGrid();
             describeDesign(false, false);
             _renderer.draw();
             drawCubetteAtPoint(Methods_NS.NSMakePoint(frame.NSWidth() - radius * 1.5, radius * 1.5), radius, radius * 3);
             _renderer.finish();
+        }
+
+        /// <summary>
+        /// The 2D view's fine and coarse grids and the origin's axes, as DesignerGridRect draws
+        /// them for printing, drawn in view points under the design.
+        /// </summary>
+        protected virtual void drawGrid()
+        {
+            NSRect rect = bounds();
+            DPPoint origin = _geometry.origin2D();
+            double zoom = zoomFactor();
+            DesignerUnitsManager units = _geometry.unitsManager();
+            GLMonitor.Gl.glMatrixMode(GLMonitor.GL_PROJECTION);
+            GLMonitor.Gl.glPushMatrix();
+            GLMonitor.Gl.glLoadIdentity();
+            GLMonitor.Gl.glOrtho(0, rect.NSWidth(), 0, rect.NSHeight(), -1, 1);
+            GLMonitor.Gl.glMatrixMode(GLMonitor.GL_MODELVIEW);
+            GLMonitor.Gl.glLineWidth(1);
+            if (_viewingData.showsFineGrid())
+                drawGridLines(rect, origin, units.computeZoomedFineGridSpacing(zoom, 9), _viewingData.fineGridColor());
+            if (_viewingData.showsCoarseGrid())
+                drawGridLines(rect, origin, units.computeZoomedCoarseGridSpacing(zoom, 9), _viewingData.coarseGridColor());
+            if (_viewingData.showsOrigin())
+            {
+                drawLine(_viewingData.colorForAxis(_geometry.horizontalAxisForOrientation()), 0, origin.y, rect.NSWidth(), origin.y);
+                drawLine(_viewingData.colorForAxis(_geometry.verticalAxisForOrientation()), origin.x, 0, origin.x, rect.NSHeight());
+            }
+            GLMonitor.Gl.glMatrixMode(GLMonitor.GL_PROJECTION);
+            GLMonitor.Gl.glPopMatrix();
+            GLMonitor.Gl.glMatrixMode(GLMonitor.GL_MODELVIEW);
+        }
+
+        protected static void drawGridLines(NSRect rect, DPPoint origin, double spacing, NSColor color)
+        {
+            for (double x = origin.x + Math.Ceiling(-origin.x / spacing) * spacing; x <= rect.NSWidth(); x += spacing)
+                drawLine(color, x, 0, x, rect.NSHeight());
+            for (double y = origin.y + Math.Ceiling(-origin.y / spacing) * spacing; y <= rect.NSHeight(); y += spacing)
+                drawLine(color, 0, y, rect.NSWidth(), y);
+        }
+
+        protected static void drawLine(NSColor color, double x0, double y0, double x1, double y1)
+        {
+            GLMonitor.Gl.glColor3f(color.redComponent(), color.greenComponent(), color.blueComponent());
+            GLMonitor.Gl.glBegin(Constants_NS.GL_LINES);
+            GLMonitor.Gl.glVertex2f((float)x0, (float)y0);
+            GLMonitor.Gl.glVertex2f((float)x1, (float)y1);
+            GLMonitor.Gl.glEnd();
         }
 
         public override void rotateCamera()
@@ -292,6 +344,15 @@ namespace TelnoNo.DataModel
         }
 
         /// <summary>
+        /// The point on a face's plane, as dimension dragging reads it: the same 2D design
+        /// coordinates, measured in the view.
+        /// </summary>
+        public override DPPoint objectCoordinatesOfMouseLocation(DPPoint point, char face, float[] origin)
+        {
+            return objectCoordinatesOfMouseLocation(point);
+        }
+
+        /// <summary>
         /// Renders the design in GL selection mode in a few pixels around the point and returns the
         /// hits as a tree rooted at the root object, or null.
         /// </summary>
@@ -361,17 +422,26 @@ namespace TelnoNo.DataModel
         #region Events
 
         /// <summary>
-        /// With a creation tool chosen the press makes an object; in the 3D view a press on empty
-        /// space turns the view; otherwise it selects and drags.
+        /// The magnifier zooms in (out with Option); with a creation tool chosen the press makes
+        /// an object; in the 3D view a press on empty space turns the view; otherwise it selects
+        /// and drags.
         /// </summary>
         public override void mouseDown(NSEvent event_)
         {
-            if (_inspector.currentGraphicClass() != null)
+            if (_inspector.selectedTool() == 1)
+            {
+                DesignerBannersController banners = DesignerBannersController.sharedBannersController();
+                if ((event_.modifierFlags() & Constants_NS.NSAlternateKeyMask) != 0)
+                    banners.zoomOutMenuAction(this);
+                else
+                    banners.zoomInMenuAction(this);
+            }
+            else if (_inspector.currentGraphicClass() != null)
             {
                 _viewManager.createGraphicWithEvent(event_);
                 return;
             }
-            if (is3DView() && _viewManager.graphicUnderPoint(_viewManager.locationOfMouseEvent(event_), false, false) == null)
+            else if (is3DView() && _viewManager.graphicUnderPoint(_viewManager.locationOfMouseEvent(event_), false, false) == null)
                 gimbalViewWithEvent(event_);
             else
                 _viewManager.selectAndTrackMouseWithEvent(event_);
@@ -440,11 +510,19 @@ namespace TelnoNo.DataModel
         public virtual IBAction moveUp(NSObject sender) { nudge(0, 1); return null; }
         public virtual IBAction moveDown(NSObject sender) { nudge(0, -1); return null; }
 
+        /// <summary>
+        /// Deletes the selected graphics, or hides the selected dimensions.
+        /// </summary>
         public override IBAction delete(NSObject sender)
         {
-            if (_viewManager.canDeleteSelectedGraphic())
+            if (canDelete())
                 _viewManager.deleteSelectedGraphic();
             return null;
+        }
+
+        protected virtual bool canDelete()
+        {
+            return _viewManager.canDeleteSelectedGraphic() || _viewManager.selectedDimensions().count() > 0;
         }
 
         public override IBAction copy(NSObject sender)
@@ -489,7 +567,9 @@ namespace TelnoNo.DataModel
         public override bool validateMenuItem(NSMenuItem item)
         {
             SEL action = item.action();
-            if (action == new SEL("delete:") || action == new SEL("cut:"))
+            if (action == new SEL("delete:"))
+                return canDelete();
+            if (action == new SEL("cut:"))
                 return _viewManager.canDeleteSelectedGraphic();
             if (action == new SEL("copy:") || action == new SEL("duplicate:"))
                 return selectedGraphics().count() > 0;

@@ -130,12 +130,12 @@ namespace TelnoNo.DataModel
 		{
 			NSMutableArray windows = (NSMutableArray) NSApplication.NSApp.windows().mutableCopy();
 			Type aClass = typeof(DesignerWindowController);
-			NSRect r = Methods_NS.NSInsetRect(movingWindow.frame(),20,20);
+			NSRect r = movingWindow != null ? Methods_NS.NSInsetRect(movingWindow.frame(),20,20) : new NSRect();
 			int i = windows.count();
 			while (i-- > 0) {
 				NSWindow window = (NSWindow) windows.objectAtIndex(i);
 				NSWindowController controller = window.windowController();
-				bool sameWindow = movingWindow.isEqualTo(window);
+				bool sameWindow = movingWindow != null && movingWindow.isEqualTo(window);
 				bool isNotDesignerWindow = (controller == null || !controller.isKindOfClass(aClass));
 				if (!controller || sameWindow || isNotDesignerWindow || (movingWindow && !Methods_NS.NSIntersectsRect(r,window.frame())))
 					windows.removeObjectAtIndex(i);

@@ -66,6 +66,16 @@ namespace TelnoNo.DataModel
 		public void setNeedsEvaluation( bool needsEvaluation ) { _needs.evaluation = needsEvaluation; }
 
 		public override int numberOfChildrenInView( IDesignerRenderingProtocol view ) { return -1; }
+
+		/// <summary>
+		/// The leaf of every attributesPerformSelector walk: the attribute performs the selector
+		/// itself (parse, evaluate, reverseParse, unparse:, lock levels...), with the argument
+		/// only when the selector takes one.
+		/// </summary>
+		public override bool attributesPerformSelector( SEL sel, NSObject obj, PropagatingFlags propagateTo ) { return performWithArgument( sel, obj ) as bool? ?? false; }
+		public override void attributesPerformSelector( SEL sel, int value, PropagatingFlags propagateTo ) { performWithArgument( sel, value ); }
+		public override void attributesPerformSelector( SEL sel, bool value, PropagatingFlags propagateTo ) { performWithArgument( sel, value ); }
+		private object performWithArgument( SEL sel, object argument ) { return sel.argumentCount() == 0 ? call( sel ) : call( sel, argument ); }
 		
 		public override NSObject childAtIndex( int index, IDesignerRenderingProtocol view ) { return parseTree(); }
 

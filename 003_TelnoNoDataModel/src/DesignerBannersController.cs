@@ -92,6 +92,7 @@ namespace TelnoNo.DataModel
         protected static DesignerBannersController _globalController;
 
         private static bool didInit = false;
+        static DesignerBannersController() { initialize(); } // Cocoa sends +initialize before the class's first use
 
         public override NSObject init()
         {

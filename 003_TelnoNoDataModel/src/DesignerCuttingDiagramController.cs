@@ -33,7 +33,7 @@ namespace TelnoNo.DataModel
             do
             {
                 if (group.isSelectable()) return true;
-                group = (DesignerGroup) (p=(DesignerGroup) group.parent());
+                group = p = group.parent() as DesignerGroup;
             } while (p != null);
             return group != null;
 

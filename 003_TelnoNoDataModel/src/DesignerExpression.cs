@@ -167,11 +167,11 @@ namespace TelnoNo.DataModel
 		    if (_parent.isExpression())
 				doubleValue = ((DesignerExpression) _parent).solveFor(doubleValue, this);
 			double operandDoubleValue = (from == _firstOperand) ? _secondOperand ? _secondOperand.doubleValue() : 0.0 : _firstOperand ? _firstOperand.doubleValue() : 0.0;
-			// For an inverting operator where the unknown is the second operand, the argument
-			// order is swapped, since in 10 - x the unknown is the known value minus the result,
-			// not the result minus it.
+			// For an inverting operator where the unknown is the second operand, the operator
+			// itself gives it: in 10 - x the unknown is the known value minus the result, and in
+			// 10 / x the known value divided by the result.
 			if(from != _firstOperand && a) {
-				doubleValue = _operator.applyInvertedToValue(operandDoubleValue, doubleValue);
+				doubleValue = DesignerOperator.applyOperator(_operator.operator_(), operandDoubleValue, doubleValue);
 			}
 			else {
 				doubleValue = _operator.applyInvertedToValue(doubleValue, operandDoubleValue);

@@ -44,11 +44,16 @@ namespace TelnoNo.DataModel
 		}
 
 		/// <summary>
-		/// Only ever clears the checkbox; nothing here creates one.
+		/// A file of a manager with checkboxes gets one whose action goes to checkboxAction:.
 		/// </summary>
 		public void setupCheckbox(bool setupCheckbox) {
 			if(!setupCheckbox)
 				_checkbox = null;
+			else {
+				_checkbox = new NSButton(new System.Windows.Forms.CheckBox(), null);
+				_checkbox.setTarget(this);
+				_checkbox.setAction(new SEL("checkboxAction:"));
+			}
 		}
 
 		public DesignerFileWrapper initWithPath(NSString path, NSObject delegate_, bool hasCheckbox) {

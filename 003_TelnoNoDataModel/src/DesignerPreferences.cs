@@ -168,7 +168,7 @@ namespace TelnoNo.DataModel
 		{
 			// Only graphics take part in the name; a null or non-graphic parent leaves the
 			// accumulated name unchanged.
-			if (parent != null && (bool)(NSObject)parent.call(new SEL("isGraphic")))
+			if (parent != null && (bool)parent.call(new SEL("isGraphic")))
 			{
 				DesignerGraphic p = (DesignerGraphic)parent;
 				NSString pName = null;

@@ -226,7 +226,7 @@ namespace TelnoNo.DataModel
 					return false;
 				}
 			
-				_queryState = QueryState.qsRegisterRequest;
+				_queryState = QueryState.qsPingRequest;
 			} else {
 				DesignerRegistrant user = (DesignerRegistrant)(licensesManager.registrant ());
 				NSData base64Address = DesignerEthernetAddress.GetBase64EncodedDigestedFormatterEthernetMACAddress ();
@@ -241,7 +241,7 @@ namespace TelnoNo.DataModel
 					return false;
 				}
 			
-				_queryState = QueryState.qsRegisterRequest;
+				_queryState = QueryState.qsDecommissionRequest;
 			}
 			return false;
 		}
@@ -296,6 +296,7 @@ namespace TelnoNo.DataModel
 			registrationController.animateDecommissionSpinner (false);
 			registrationController.decommissionAllowed (successfully);
 			registrationController.setDecommissionNoticeString (successfully ? Constants_NS.EmptyString : Constants_DI.LicenseDecommissionFailureString);
+			_queryState = QueryState.qsNoQuery;
 		}
 
 		public virtual void decommissionCompleted (bool successfully)
@@ -303,6 +304,7 @@ namespace TelnoNo.DataModel
 			registrationController.animateDecommissionSpinner (false);
 			registrationController.decommissionCompleted (successfully);
 			registrationController.setDecommissionNoticeString (successfully ? Constants_NS.EmptyString : Constants_DI.LicenseDecommissionFailureString);
+			_queryState = QueryState.qsNoQuery;
 		}
 
 		public virtual bool decommissionThisComputer (bool actually)
@@ -362,6 +364,44 @@ namespace TelnoNo.DataModel
 				break;
 			case QueryState.qsDecommissionRequest:
 				decommissionCompleted (false);
+				break;
+			}
+		}
+
+		/// <summary>
+		/// Applies the fields of a decrypted reply (tag, 4-byte big-endian length, value; see
+		/// NSMutableData) through processTag up to the end marker, then ends the pending query by its
+		/// kind. A register or password reply shows the server's notice (tag 73) when it sent one.
+		/// </summary>
+		public virtual void queryCompletedWithBody (NSData body)
+		{
+			byte[] reply = body.bytes ();
+			int i = 0;
+			_noticeString = null;
+			while (i + 5 <= reply.Length && reply [i] != 0) {
+				int length = (reply [i + 1] << 24) | (reply [i + 2] << 16) | (reply [i + 3] << 8) | reply [i + 4];
+				if (length < 0 || length > reply.Length - i - 5)
+					break;
+				byte[] value = new byte[length];
+				System.Array.Copy (reply, i + 5, value, 0, length);
+				if (!processTag (reply [i], new NSData (value)))
+					break;
+				i += 5 + length;
+			}
+			if (_haveCountryCodes && _haveSecretQuestions && _haveMeansOfContact)
+				registrationController.updateCountryCodes (_countryCodes, _secretQuestions, _meansOfContact);
+
+			switch (_queryState) {
+			case QueryState.qsRegisterRequest:
+			case QueryState.qsNewPasswordRequest:
+				respondWithReason (_noticeString ?? (licensesManager.registrant ().needsRegistration () ? Constants_DI.EnterRegistrationString : Constants_DI.YouAreRegisteredString));
+				registrationController.completedContactWithServer (true);
+				break;
+			case QueryState.qsPingRequest:
+				decommissionAllowed (true);
+				break;
+			case QueryState.qsDecommissionRequest:
+				decommissionCompleted (true);
 				break;
 			}
 		}

@@ -302,8 +302,8 @@ namespace TelnoNo.DataModel {
 			// If the unit is not available, the index lookup yields the not-found value, and
 			// adding 1 wraps it. In that case, and for the largest unit, the unit itself is
 			// returned.
-			int index = names.indexOfObjectIdenticalTo(unit.name()) + 1;
-			return !(index != int.MaxValue && index < names.count()) ? unit : 
+			int index = names.indexOfObject(unit.name()) + 1;
+			return !(index > 0 && index < names.count()) ? unit : 
 				_availableUnits.objectForKey((NSString)names.objectAtIndex(index)) as DesignerGridUnit;
 		}
 

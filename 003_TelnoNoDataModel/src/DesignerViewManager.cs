@@ -1325,7 +1325,7 @@ namespace TelnoNo.DataModel
                 NSUndoManager undoManager = document.undoManager();
                 String actionNameFormat = (String)Methods_NS.NSLocalizedStringFromTable("Create {0}", Constants_DI.UndoStrings, null);
                 object[] arguments = new object[1];
-                NSString shortClassName = (NSString)NSObject.class_call(classOfDraggedObject, new SEL("shortClassName_:"), new object[] { classOfDraggedObject });
+                NSString shortClassName = DesignerNode.shortClassName(classOfDraggedObject);
                 arguments[0] = NSBundle.mainBundle().localizedStringForKey(shortClassName, Constants_DI.EmptyString, new NSString("GraphicsClassNames"));
                 undoManager.setActionName(NSString.stringWithFormat(actionNameFormat, arguments));
             }

@@ -97,10 +97,12 @@ namespace NextStep {
 
         /// <summary>
         /// Draws the image for the current state centred in the frame and, unless the position is
-        /// image-only, the title (the alternate title when on).
+        /// image-only, the title (the alternate title when on). A cell of a button keeps the
+        /// button as its control view when a table draws it, so a click in the table still sends
+        /// the button's action.
         /// </summary>
         public override void drawWithFrame(NSRect cellFrame, NSView controlView) {
-            _controlView = controlView;
+            if (_controlView == null) _controlView = controlView;
             Graphics g = _currentContextForDrawing ?? NSGraphicsContext.currentContext().winGraphics;
             RectangleF r = ControlRect(cellFrame, controlView);
             NSImage image = imageForState();

@@ -85,7 +85,12 @@ namespace NextStep {
             textObj.setFrame(aRect);
             box.Visible = true;
             box.BringToFront();
-            box.Focus();
+            // In a window not shown yet (an overlay about to be ordered front) the editor takes
+            // the focus once the window appears.
+            System.Windows.Forms.Form form = box.FindForm();
+            EventHandler focus = null;
+            focus = (s, e) => { form.VisibleChanged -= focus; box.Focus(); };
+            if (!box.Focus() && form != null) form.VisibleChanged += focus;
             box.Select(Math.Min(selStart, box.TextLength), Math.Max(0, Math.Min(selLength, box.TextLength - selStart)));
         }
 

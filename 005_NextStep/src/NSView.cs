@@ -66,8 +66,9 @@ namespace NextStep {
             return c != null && _views.TryGetValue(c, out view) ? view : null;
         }
 
+        /// <summary>As Cocoa's, places the view without sending setFrame: (subclasses are not set up yet).</summary>
         public virtual NSView initWithFrame(NSRect frame) {
-            setFrame(frame);
+            placeControl(frame);
             return this;
         }
 
@@ -154,7 +155,9 @@ namespace NextStep {
             return Methods_NS.NSMakeRect(b.Left, y, b.Width, b.Height);
         }
 
-        public virtual void setFrame(NSRect frameRect) {
+        public virtual void setFrame(NSRect frameRect) { placeControl(frameRect); }
+
+        private void placeControl(NSRect frameRect) {
             int h = (int)Math.Round(frameRect.size.height);
             int y = _winControl.Parent == null || superviewIsFlipped() ? (int)Math.Round(frameRect.origin.y) : _winControl.Parent.ClientSize.Height - (int)Math.Round(frameRect.origin.y) - h;
             _winControl.Bounds = new Rectangle((int)Math.Round(frameRect.origin.x), y, (int)Math.Round(frameRect.size.width), h);

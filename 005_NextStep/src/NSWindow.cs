@@ -29,8 +29,25 @@ namespace NextStep {
         private bool _documentEdited, _closing, _movingChildren;
         private Point _lastLocation;
 
+        private static bool _updatePending;
+
+        /// <summary>
+        /// Windows update after each pass of the loop that handled something other than painting
+        /// (or a modal loop's idle note), as Cocoa updates after each event: a delegate that
+        /// redisplays in windowDidUpdate: would otherwise be sent it again after every paint.
+        /// </summary>
+        private class UpdateFilter : IMessageFilter {
+            public bool PreFilterMessage(ref Message m) {
+                if (m.Msg != 0x000F && m.Msg != 0x0014 && m.Msg != 0x0121) _updatePending = true;
+                return false;
+            }
+        }
+
         static NSWindow() {
+            Application.AddMessageFilter(new UpdateFilter());
             Application.Idle += (s, e) => {
+                if (!_updatePending) return;
+                _updatePending = false;
                 SEL update = new SEL("windowDidUpdate:");
                 foreach (NSWindow w in allWindows.ToArray())
                     if (w.isVisible() && w._delegate != null && w._delegate.respondsToSelector(update))

@@ -22,6 +22,7 @@ namespace Designer.Tests {
             string config = Path.Combine(Path.GetTempPath(), "designer-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(config);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            Environment.SetEnvironmentVariable("DESIGNER_REGISTRATION_URL", LicenceServerStandIn.Start());
             NSUserDefaults.resetStandardUserDefaults();
             NSUserDefaults.standardUserDefaults().setBool(false, Constants_DI.ShowNewDocumentDialogKey);
             NSApplication.NSApp = new DesignerApplication();

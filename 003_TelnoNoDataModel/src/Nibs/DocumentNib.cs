@@ -67,7 +67,7 @@ namespace TelnoNo.DataModel
             materials.fullyQualifyNamesCheckbox = l.checkbox("Fully qualify names", materials, materials.fullyQualifyNamesCheckboxAction);
             materials.billOfMaterialsView_ = owner.materialsView = new NSOutlineView(new DataGrid { Dock = DockStyle.Fill }, window);
             foreach (string column in new[] { "Name", "Kind", "Count", "Dimensions" })
-                materials.billOfMaterialsView_.addTableColumn(new NSTableColumn(column, column, column == "Name" || column == "Dimensions" ? 200 : 60));
+                materials.billOfMaterialsView_.addTableColumn(new NSTableColumn(column, column, column == "Name" || column == "Dimensions" ? 200 : 60) { Editable = column == "Name" });
             materials.billOfMaterialsView_.setDataSource(materials);
             materials.billOfMaterialsView_.setDelegate(materials);
             fill(tabs.TabPages[2], materials.billOfMaterialsView_.winControl, strip);
@@ -87,9 +87,9 @@ namespace TelnoNo.DataModel
             hierarchy.moveMatrix.setTarget(hierarchy);
             hierarchy.moveMatrix.setAction(hierarchy.moveMatrixAction);
             DesignerOutlineView outline = hierarchy.objectHierarchyView_ = new DesignerOutlineView(new DataGrid { Dock = DockStyle.Fill }, window);
-            outline.addTableColumn(new NSTableColumn((string)Constants_DI.DesignerNameKey, "Name", 200));
+            outline.addTableColumn(new NSTableColumn((string)Constants_DI.DesignerNameKey, "Name", 200) { Editable = true });
             outline.addTableColumn(new NSTableColumn("Lock", "Lock", 40));
-            outline.addTableColumn(new NSTableColumn((string)Constants_DI.DesignerValuesKey, "Values", 200));
+            outline.addTableColumn(new NSTableColumn((string)Constants_DI.DesignerValuesKey, "Values", 200) { Editable = true });
             outline.objectHierarchyController_ = hierarchy;
             outline.documentWindowController_ = owner;
             fill(tabs.TabPages[3], outline.winControl, strip);

@@ -92,8 +92,9 @@ namespace TelnoNo.DataModel
             owner.lineWidthTextField = page.textField("", owner, owner.lineWidthTextFieldAction);
             NSTableColumn lockColumn = new NSTableColumn("", (string)Constants_DI.DesignerLockKey, 30);
             owner.dimensionsView = page.table(140, new NSTableColumn((string)Constants_DI.DesignerElementKey, (string)Constants_DI.KeyIdentifier, 110), lockColumn,
-                new NSTableColumn((string)Constants_DI.DesignerValueKey, (string)Constants_DI.DesignerValueKey, 150));
+                new NSTableColumn((string)Constants_DI.DesignerValueKey, (string)Constants_DI.DesignerValueKey, 150) { Editable = true });
             owner.dimensionsView.setDataSource(dimensions);
+            owner.dimensionsView.setDelegate(dimensions);
             dimensions.dimensionsView = owner.dimensionsView;
             owner.addAuthoredAttributeButtonInObjectTab = page.button((string)Constants_DI.DesignerAddAttributeToDocument, owner, owner.addAuthoredAttributeButtonAction);
             owner.useAsPrototypeButton = page.checkbox("Use as prototype", owner, owner.useAsPrototypeButtonAction);
@@ -182,8 +183,8 @@ namespace TelnoNo.DataModel
             repeat.orientOnCenterlineCheckbox = page.checkbox("Orient on centreline", repeat, repeat.orientOnCenterlineCheckboxAction);
             repeat.extraSpaceAtStartCheckbox = page.checkbox("Extra space at start", repeat, repeat.extraSpaceAtStartCheckboxAction);
             repeat.extraSpaceAtEndCheckbox = page.checkbox("Extra space at end", repeat, repeat.extraSpaceAtEndCheckboxAction);
-            repeat.requiredTableColumn = new NSTableColumn("", (string)Constants_DI.RequiredIdentifier, 100);
-            repeat.optionalTableColumn = new NSTableColumn("", (string)Constants_DI.OptionalIdentifier, 100);
+            repeat.requiredTableColumn = new NSTableColumn("", (string)Constants_DI.RequiredIdentifier, 100) { Editable = true };
+            repeat.optionalTableColumn = new NSTableColumn("", (string)Constants_DI.OptionalIdentifier, 100) { Editable = true };
             repeat.dimensionsView = page.table(100, new NSTableColumn("", (string)Constants_DI.KeyIdentifier, 90), repeat.requiredTableColumn, repeat.optionalTableColumn);
             repeat.dimensionsView.setDataSource(repeat);
             repeat.dimensionsView.setDelegate(repeat);
@@ -197,6 +198,7 @@ namespace TelnoNo.DataModel
             outline.setDelegate(library);
             outline.fileManager = library;
             library.outlineView = outline;
+            outline.reloadData();
             page.button("Refresh", library, library.refreshButtonAction);
             library.enableSmartObjectsFactoryResetCheckbox = page.checkbox("Enable factory reset", library, library.enableFactoryResetCheckboxAction);
             library.smartObjectsFactoryResetButton = page.button("Factory reset", library, library.factoryResetButtonAction);

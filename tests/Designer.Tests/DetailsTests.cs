@@ -1,0 +1,290 @@
+using System.Linq;
+using System.Windows.Forms;
+using NextStep;
+using NextStep.Definitions;
+using TelnoNo.DataModel;
+using Xunit;
+
+namespace Designer.Tests {
+    /// <summary>
+    /// The Details tab (DesignerHierarchyController over DesignerOutlineView), the Materials tab
+    /// (DesignerBOMController) and the cutting diagram, as the Document nib joins them, on
+    /// designs of blocks and a cylinder made by the program's own creation path.
+    /// </summary>
+    public class DetailsTests {
+        private static DesignerInspectorController Inspector { get { return DesignerInspectorController.sharedInspectorController(); } }
+
+        private static DesignerDocumentWindowController Window(DesignerDocument document) {
+            return (DesignerDocumentWindowController)document.windowControllers().objectAtIndex(0);
+        }
+
+        /// <summary>A new document, its window made main and the tab of the given index chosen.</summary>
+        private static DesignerDocument NewDocument(int tab) {
+            DesignerDocument document = TestApp.NewDocument();
+            Window(document).window().makeKeyAndOrderFront(null);
+            Application.DoEvents();
+            Window(document).tabView_.selectTabViewItemAtIndex(tab);
+            Application.DoEvents();
+            return document;
+        }
+
+        /// <summary>A graphic added as DesignerViewManager.createGraphicWithEvent does, with the 2D bounds of a drag.</summary>
+        private static DesignerGraphic Add(DesignerDocument document, System.Type type, double x, double y, double w, double h) {
+            IDesignerRenderingProtocol view = Inspector.relevantView();
+            DesignerDocumentData data = document.documentData();
+            DesignerGroup root = view.rootObject();
+            DesignerGraphic graphic = (DesignerGraphic)NSObject.class_alloc(type);
+            graphic.initWithinDocument(document);
+            if (graphic.isCylinder()) ((DesignerCylinder)graphic).setPrimaryFace(view.orientation());
+            graphic.setObjectValue(data.nextObjectIdentifier());
+            graphic.setParent(root, true);
+            graphic.set3DBounds(data.prototypeGraphic().bounds3D());
+            graphic.set2DBounds_inView(Methods_di.DPMakeRect(x, y, w, h), view);
+            graphic.addDocumentsFromGroup(root);
+            data.addGraphic(graphic, view, true);
+            graphic.transferIntoFollower3DBounds();
+            data.redrawBOMShowingCuttingDiagram(view.viewingData().showsCuttingDiagram());
+            Application.DoEvents();
+            return graphic;
+        }
+
+        /// <summary>Three equal blocks and a cylinder.</summary>
+        private static DesignerGraphic[] Design(DesignerDocument document) {
+            return new[] {
+                Add(document, typeof(DesignerBlock), 10, 10, 40, 20), Add(document, typeof(DesignerBlock), 60, 10, 40, 20),
+                Add(document, typeof(DesignerBlock), 110, 10, 40, 20), Add(document, typeof(DesignerCylinder), 10, 60, 30, 30)
+            };
+        }
+
+        private static void Select(DesignerGraphic graphic) {
+            DesignerViewManager manager = Inspector.relevantView().viewManager();
+            manager.clearSelection();
+            manager.selectGraphic(graphic);
+            Application.DoEvents();
+        }
+
+        private static double Value(DesignerGraphic graphic, string name) {
+            return graphic.attributeForName(NSObject.ns(name), -1).doubleValue();
+        }
+
+        /// <summary>The text the outline shows in a cell, as the grid asks for it.</summary>
+        private static string Cell(NSOutlineView outline, int row, int column) {
+            return ((DataGridTextStyle)outline.winControl.TableStyles[0].GridColumnStyles[column]).GetDataAndUpdateDelegate(row);
+        }
+
+        /// <summary>A double-click on the cell opens its editor; the text is typed and Enter pressed.</summary>
+        private static void EditCell(NSOutlineView outline, int row, int column, string text) {
+            DataGridTextStyle style = (DataGridTextStyle)outline.winControl.TableStyles[0].GridColumnStyles[column];
+            style.GetDataAndUpdateDelegate(row);
+            style.Edit(row);
+            TextBox editor = outline.winControl.Parent.Controls.OfType<TextBox>().Single(t => t.Visible);
+            editor.Text = text;
+            style.FinishEditingText();
+            Application.DoEvents();
+        }
+
+        /// <summary>The row of the named attribute among the rows under a graphic's row.</summary>
+        private static int AttributeRow(NSOutlineView outline, DesignerGraphic graphic, string key) {
+            int row = outline.rowForItem(graphic) + 1;
+            while (Cell(outline, row, 0) != key) row++;
+            return row;
+        }
+
+        [Fact]
+        public void TheDetailsTabShowsTheDesignAsATreeWithCounts() {
+            DesignerDocument document = NewDocument(3);
+            DesignerGraphic[] graphics = Design(document);
+            DesignerHierarchyController hierarchy = Window(document).objectHierarchyController();
+            NSOutlineView outline = hierarchy.objectHierarchyView();
+
+            Assert.Same(document.documentData(), outline.itemAtRow(0));
+            int row = outline.rowForItem(graphics[3]);
+            Assert.Equal(1, outline.levelForRow(row));
+            Assert.Equal("Cylinder", Cell(outline, row, 0));
+            Assert.Equal(graphics[3].name().ToString(), Cell(outline, row, 2));
+
+            outline.expandItem(graphics[0]);
+            row = AttributeRow(outline, graphics[0], "Width");
+            Assert.Equal(2, outline.levelForRow(row));
+            Assert.EndsWith("\"", Cell(outline, row, 2));
+        }
+
+        [Fact]
+        public void EditingABlocksWidthInTheDetailsTabChangesTheBlockAndItsRow() {
+            DesignerDocument document = NewDocument(3);
+            DesignerGraphic block = Design(document)[0];
+            NSOutlineView outline = Window(document).objectHierarchyController().objectHierarchyView();
+            outline.expandItem(block);
+
+            EditCell(outline, AttributeRow(outline, block, "Width"), 2, "3");
+
+            Assert.Equal(3 * 72, Value(block, "Width"), 3);
+            Assert.Equal("3\"", Cell(outline, AttributeRow(outline, block, "Width"), 2));
+            Assert.Equal("Set Value", document.undoManager().undoActionName().ToString());
+        }
+
+        [Fact]
+        public void AValueThatDoesNotParseLeavesTheBlockAsItWas() {
+            DesignerDocument document = NewDocument(3);
+            DesignerGraphic block = Design(document)[0];
+            NSOutlineView outline = Window(document).objectHierarchyController().objectHierarchyView();
+            outline.expandItem(block);
+            double width = Value(block, "Width");
+
+            EditCell(outline, AttributeRow(outline, block, "Width"), 2, "3 (");
+
+            Assert.Equal(width, Value(block, "Width"), 3);
+        }
+
+        [Fact]
+        public void RenamingABlockInItsRowRenamesIt() {
+            DesignerDocument document = NewDocument(3);
+            DesignerGraphic block = Design(document)[0];
+            NSOutlineView outline = Window(document).objectHierarchyController().objectHierarchyView();
+
+            EditCell(outline, outline.rowForItem(block), 2, "Shelf");
+
+            Assert.Equal("Shelf", block.name().ToString());
+            Assert.Equal("Shelf", Cell(outline, outline.rowForItem(block), 2));
+            Assert.Equal("Set Name", document.undoManager().undoActionName().ToString());
+        }
+
+        [Fact]
+        public void AnExpressionReferringToAnotherBlockFollowsIt() {
+            DesignerDocument document = NewDocument(3);
+            DesignerGraphic[] graphics = Design(document);
+            DesignerHierarchyController hierarchy = Window(document).objectHierarchyController();
+            NSOutlineView outline = hierarchy.objectHierarchyView();
+            outline.expandItem(graphics[0]);
+            outline.expandItem(graphics[1]);
+            hierarchy.showsExpressionsCheckbox.setState(eButtonStates.NSOnState);
+            hierarchy.showsExpressionsCheckboxAction(hierarchy.showsExpressionsCheckbox);
+            Assert.Equal("Expressions", ((NSCell)outline.tableColumns().objectAtIndex(2).call(new SEL("headerCell"))).stringValue().ToString());
+
+            EditCell(outline, AttributeRow(outline, graphics[1], "Width"), 2, graphics[0].name() + ".Width * 2");
+            hierarchy.showsExpressionsCheckbox.setState(eButtonStates.NSOffState);
+            hierarchy.showsExpressionsCheckboxAction(hierarchy.showsExpressionsCheckbox);
+            EditCell(outline, AttributeRow(outline, graphics[0], "Width"), 2, "3");
+
+            Assert.Equal(2 * Value(graphics[0], "Width"), Value(graphics[1], "Width"), 3);
+            Assert.Equal("6\"", Cell(outline, AttributeRow(outline, graphics[1], "Width"), 2));
+        }
+
+        [Fact]
+        public void TheMoveButtonsReorderTheSelectedObject() {
+            DesignerDocument document = NewDocument(3);
+            DesignerGraphic[] graphics = Design(document);
+            DesignerHierarchyController hierarchy = Window(document).objectHierarchyController();
+            Vector siblings = ((DesignerGroup)graphics[0].parent()).graphics();
+            Select(graphics[3]);
+
+            hierarchy.moveMatrix.selectCellAtRow(0, 0);
+            hierarchy.moveMatrixAction(hierarchy.moveMatrix);
+            Assert.Same(graphics[3], siblings.objectAtIndex(0));
+            hierarchy.moveMatrix.selectCellAtRow(0, 2);
+            hierarchy.moveMatrixAction(hierarchy.moveMatrix);
+
+            Assert.Same(graphics[3], siblings.objectAtIndex(1));
+            Assert.Equal("Move After", document.undoManager().undoActionName().ToString());
+            NSOutlineView outline = hierarchy.objectHierarchyView();
+            Assert.True(outline.rowForItem(graphics[3]) > outline.rowForItem(graphics[1]) == outline.rowForItem(graphics[2]) > outline.rowForItem(graphics[1]));
+        }
+
+        [Fact]
+        public void ShowAsElementsPutsTheAttributesUnderElements() {
+            DesignerDocument document = NewDocument(3);
+            DesignerGraphic block = Design(document)[0];
+            DesignerHierarchyController hierarchy = Window(document).objectHierarchyController();
+            NSOutlineView outline = hierarchy.objectHierarchyView();
+            outline.expandItem(block);
+            Assert.True(((DesignerNode)outline.itemAtRow(outline.rowForItem(block) + 1)).isAttribute());
+
+            hierarchy.showAsElementsInHierarchyCheckbox.setState(eButtonStates.NSOnState);
+            hierarchy.showAsElementsInHierarchyCheckboxAction(hierarchy.showAsElementsInHierarchyCheckbox);
+            outline.expandItem(block);
+
+            Assert.False(((DesignerNode)outline.itemAtRow(outline.rowForItem(block) + 1)).isAttribute());
+            hierarchy.showAsElementsInHierarchyCheckbox.setState(eButtonStates.NSOffState);
+            hierarchy.showAsElementsInHierarchyCheckboxAction(hierarchy.showAsElementsInHierarchyCheckbox);
+        }
+
+        [Fact]
+        public void TheDeleteKeyInTheOutlineDeletesTheSelectedObject() {
+            DesignerDocument document = NewDocument(3);
+            DesignerGraphic[] graphics = Design(document);
+            DesignerHierarchyController hierarchy = Window(document).objectHierarchyController();
+            DesignerOutlineView outline = hierarchy.objectHierarchyView();
+            Select(graphics[1]);
+
+            outline.keyDown(NSEvent.FromKey(new KeyEventArgs(Keys.Delete), outline, NSEventType.NSKeyDown));
+            Application.DoEvents();
+
+            Assert.Equal(3, document.documentData().graphics().count());
+            Assert.Equal(-1, outline.rowForItem(graphics[1]));
+            Assert.Equal("3", hierarchy.countOfObjectsTextField.stringValue().ToString());
+        }
+
+        [Fact]
+        public void CopyPasteAndDeleteFromTheOutline() {
+            DesignerDocument document = NewDocument(3);
+            DesignerGraphic[] graphics = Design(document);
+            DesignerOutlineView outline = Window(document).objectHierarchyController().objectHierarchyView();
+            Select(graphics[0]);
+
+            outline.copy(null);
+            outline.paste(null);
+            Application.DoEvents();
+            Assert.Equal(5, document.documentData().graphics().count());
+            Assert.Equal(6, outline.numberOfRows() - 9);
+            outline.delete(null);
+            outline.cut(null);
+            Application.DoEvents();
+
+            Assert.Equal(3, document.documentData().graphics().count());
+        }
+
+        [Fact]
+        public void TheMaterialsTabListsEqualBlocksAsOnePartWithTheirQuantity() {
+            DesignerDocument document = NewDocument(2);
+            Design(document);
+            NSOutlineView materials = Window(document).materialsController().billOfMaterialsView();
+            Assert.Equal(2, materials.numberOfRows());
+            string[][] rows = Enumerable.Range(0, 2).Select(r => Enumerable.Range(0, 4).Select(c => Cell(materials, r, c)).ToArray()).ToArray();
+            string[] blocks = rows.Single(r => r[2] == "3");
+            string[] cylinder = rows.Single(r => r[2] == "1");
+            Assert.Equal("", blocks[1]);
+            Assert.NotEqual("", cylinder[1]);
+            Assert.NotEqual("", blocks[3]);
+        }
+
+        [Fact]
+        public void RenamingAPartInTheMaterialsTabRenamesTheGraphic() {
+            DesignerDocument document = NewDocument(2);
+            DesignerGraphic cylinder = Design(document)[3];
+            NSOutlineView materials = Window(document).materialsController().billOfMaterialsView();
+            int row = Enumerable.Range(0, materials.numberOfRows()).Single(r => Cell(materials, r, 0) == cylinder.name().ToString());
+
+            EditCell(materials, row, 0, "Leg");
+
+            Assert.Equal("Leg", cylinder.name().ToString());
+            Assert.Equal("Leg", Cell(materials, row, 0));
+            Assert.Equal("Set Name", document.undoManager().undoActionName().ToString());
+        }
+
+        [Fact]
+        public void FullyQualifiedNamesInTheMaterialsTab() {
+            DesignerDocument document = NewDocument(2);
+            DesignerGraphic cylinder = Design(document)[3];
+            DesignerBOMController controller = Window(document).materialsController();
+
+            controller.fullyQualifyNamesCheckbox.setState(eButtonStates.NSOnState);
+            controller.fullyQualifyNamesCheckboxAction(controller.fullyQualifyNamesCheckbox);
+            string name = Enumerable.Range(0, controller.billOfMaterialsView().numberOfRows()).Select(r => Cell(controller.billOfMaterialsView(), r, 0)).Single(n => n.EndsWith(cylinder.name().ToString()));
+            controller.fullyQualifyNamesCheckbox.setState(eButtonStates.NSOffState);
+            controller.fullyQualifyNamesCheckboxAction(controller.fullyQualifyNamesCheckbox);
+
+            Assert.Equal(cylinder.fullyQualifiedName().ToString(), name);
+            Assert.NotEqual(cylinder.name().ToString(), name);
+        }
+    }
+}

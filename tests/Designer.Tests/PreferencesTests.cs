@@ -1,0 +1,258 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using NextStep;
+using NextStep.Definitions;
+using TelnoNo.DataModel;
+using Xunit;
+
+namespace Designer.Tests {
+    public class PreferencesTests {
+        private static DesignerPreferencesController Controller() {
+            TestApp.Launch();
+            return DesignerPreferencesController.sharedPreferencesController();
+        }
+
+        /// <summary>The preferences as a restarted program reads them: the user defaults loaded afresh from their file.</summary>
+        private static DesignerPreferences Reloaded() {
+            NSUserDefaults.resetStandardUserDefaults();
+            return (DesignerPreferences)new DesignerPreferences().init();
+        }
+
+        /// <summary>The nib's control placed right after the label or checkbox with this text.</summary>
+        private static T Control<T>(string text, bool after = false) where T : NSView {
+            Form form = Controller().window().winForm;
+            Control c = All(form).First(x => x.Text == text && (x is Label || x is CheckBox));
+            if (after) c = c.Parent.Controls[c.Parent.Controls.GetChildIndex(c) + 1];
+            return (T)NSView.viewForControl(c);
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> All(Control c) {
+            foreach (Control child in c.Controls) {
+                yield return child;
+                foreach (Control d in All(child)) yield return d;
+            }
+        }
+
+        /// <summary>A click on a checkbox: it flips, then its action is sent.</summary>
+        private static void Click(NSButton box) {
+            CheckBox check = box.winControl as CheckBox;
+            if (check != null) check.Checked = !check.Checked;
+            NSApplication.NSApp.ProcessWindowsEvent(box, new SEL("callTargetAndAction"));
+        }
+
+        private static void Attach(DesignerDocument document) {
+            NSWindow window = ((NSWindowController)document.windowControllers().objectAtIndex(0)).window();
+            NSNotificationCenter.defaultCenter().postNotificationName(Constants_NS.NSWindowDidBecomeMainNotification, window);
+        }
+
+        [Fact]
+        public void CheckboxPreferencesAreStillSetAfterTheDefaultsAreReadAgain() {
+            DesignerPreferences p = DesignerPreferences.sharedPreferences();
+            string[] boxes = { "Auto-hide inspector and controls", "Window snap", "New dimensions are visible", "Use Aqua window style",
+                "Elements are named mathematically", "Experimental 3D rendering", "Open the last saved file on relaunch", "Object snap" };
+            Func<DesignerPreferences, bool[]> read = q => new[] { q.autoHideInspectorAndControls(), q.windowSnap(), q.newDimensionsAreVisible(),
+                q.useAquaWindowStyle(), q.elementsAreNamedMathematically(), q.experimental3DRendering(), q.opensLastSavedFileOnRelaunch(), q.objectSnapEnabled() };
+            bool[] before = read(p);
+            foreach (string box in boxes) Click(Control<NSButton>(box));
+            bool[] after = read(Reloaded());
+            Assert.Equal(before.Select(b => !b), after);
+            Assert.Equal(after, read(p));
+            foreach (string box in boxes) Click(Control<NSButton>(box));
+            Assert.Equal(before, read(Reloaded()));
+        }
+
+        [Fact]
+        public void AutoTilingIsKeptAndTilesTheWindowsWhenTurnedOn() {
+            NSButton box = Control<NSButton>("Auto tile windows");
+            bool before = DesignerPreferences.sharedPreferences().autoTileWindows();
+            Click(box);
+            Assert.Equal(!before, Reloaded().autoTileWindows());
+            Click(box);
+            Assert.Equal(before, Reloaded().autoTileWindows());
+        }
+
+        [Fact]
+        public void AuthoringModeStaysOnAndHidesTheOpenDesigns() {
+            DesignerDocument document = TestApp.NewDocument();
+            Click(Control<NSButton>("Authoring mode"));
+            Assert.False(document.documentData().documentObject().isVisible());
+            Assert.True(Reloaded().enabledForAuthoring());
+            document.documentData().documentObject().setIsVisible(true);
+            document.close();
+        }
+
+        [Fact]
+        public void SlidersOwnerNameAndColoursAreKept() {
+            DesignerPreferencesController controller = Controller();
+            DesignerDocument document = TestApp.NewDocument();
+            Attach(document);
+            controller.selectTab(Constants_DI.DesignerPreferencesKey, true);
+            controller.distanceToDimensionLineSlider.setDoubleValue(288);
+            NSApplication.NSApp.ProcessWindowsEvent(controller.distanceToDimensionLineSlider, new SEL("callTargetAndAction"));
+            Assert.Equal("2.00", controller.distanceToDimensionLineTextField.stringValue().winString);
+            controller.listItemColorSaturationSlider.setDoubleValue(4);
+            NSApplication.NSApp.ProcessWindowsEvent(controller.listItemColorSaturationSlider, new SEL("callTargetAndAction"));
+            Assert.Equal(0.4, controller.dimensionalColor().saturationComponent(), 2);
+            controller.ownerNameTextField.setStringValue("Jane Doe");
+            NSApplication.NSApp.ProcessWindowsEvent(controller.ownerNameTextField, new SEL("CheckAndCallTargetAndAction"));
+            NSColorWell ruler = Control<NSColorWell>("Ruler colour", true), ticks = Control<NSColorWell>("Ruler ticks colour", true);
+            ruler.setColor(NSColor.blueColor());
+            NSApplication.NSApp.ProcessWindowsEvent(ruler, new SEL("callTargetAndAction"));
+            ticks.setColor(NSColor.greenColor());
+            NSApplication.NSApp.ProcessWindowsEvent(ticks, new SEL("callTargetAndAction"));
+            DesignerPreferences q = Reloaded();
+            Assert.Equal(288, q.defaultDistanceToDimensionLine());
+            Assert.Equal(0.4, q.listItemColorSaturation(), 5);
+            Assert.Equal("Jane Doe", q.ownerName());
+            Assert.Equal(NSColor.blueColor().winColour.ToArgb(), q.rulerColor().winColour.ToArgb());
+            Assert.Equal(NSColor.greenColor().winColour.ToArgb(), q.rulerTicksColor().winColour.ToArgb());
+            controller.window().close();
+            document.close();
+        }
+
+        [Fact]
+        public void TheDistanceFieldOnlyShowsTheSliderSoATypedLetterChangesNothing() {
+            DesignerPreferencesController controller = Controller();
+            NSTextField field = controller.distanceToDimensionLineTextField;
+            double before = DesignerPreferences.sharedPreferences().defaultDistanceToDimensionLine();
+            Assert.True(field.textBox.ReadOnly);
+            field.textBox.Text = "x";
+            NSApplication.NSApp.ProcessWindowsEvent(field, new SEL("CheckAndCallTargetAndAction"));
+            controller.updatePreferencesTab();
+            Assert.Equal(before, Reloaded().defaultDistanceToDimensionLine());
+            Assert.Equal(string.Format("{0:f2}", before / 144.0), field.stringValue().winString);
+        }
+
+        [Fact]
+        public void ObjectSnapColourAndRadiusAreKeptAndALetterGivesRadiusZero() {
+            DesignerSnapManager snap = Controller().objectSnapManager;
+            snap.objectSnapColorWell.setColor(NSColor.redColor());
+            NSApplication.NSApp.ProcessWindowsEvent(snap.objectSnapColorWell, new SEL("callTargetAndAction"));
+            snap.objectSnapSlider.setDoubleValue(20);
+            NSApplication.NSApp.ProcessWindowsEvent(snap.objectSnapSlider, new SEL("callTargetAndAction"));
+            Assert.Equal(20, Reloaded().objectSnapRadius());
+            Assert.Equal(NSColor.redColor().winColour.ToArgb(), Reloaded().objectSnapColor().winColour.ToArgb());
+            snap.objectSnapTextField.setStringValue("q");
+            NSApplication.NSApp.ProcessWindowsEvent(snap.objectSnapTextField, new SEL("CheckAndCallTargetAndAction"));
+            Assert.Equal(0, Reloaded().objectSnapRadius());
+            snap.objectSnapTextField.setStringValue("13");
+            NSApplication.NSApp.ProcessWindowsEvent(snap.objectSnapTextField, new SEL("CheckAndCallTargetAndAction"));
+        }
+
+        [Fact]
+        public void StationeryTabChoosesTheDefaultAndTheNewDocumentDialogListsASecondStationery() {
+            DesignerStationeryManager stationery = Controller().stationeryManager();
+            DesignerDocument document = TestApp.NewDocument();
+            string folder = (string)stationery.resourcePath();
+            NSData data = document.dataRepresentationOfType(Constants_DI.HOFDocumentType);
+            File.WriteAllBytes(Path.Combine(folder, "Second.hof"), data.bytes());
+            stationery.refreshButtonAction(null);
+            DesignerFileWrapper second = (DesignerFileWrapper)stationery.itemWithTitle("Second");
+            second.checkbox().cell().performClick(stationery.outlineView);
+            Assert.Equal(Path.Combine(folder, "Second.hof"), (string)Reloaded().stationeryPath());
+
+            DesignerNewDocumentManager manager = DesignerNewDocumentManager.sharedNewDocumentController().newDocumentManager;
+            DesignerDocument created = ChooseInDialog(manager, "createButtonAction");
+            Assert.NotNull(created);
+            Assert.NotNull(manager.itemWithTitle("Second"));
+            Assert.Null(ChooseInDialog(manager, "cancelButtonAction"));
+            created.close();
+            document.close();
+            stationery.enableFactoryResetCheckboxAction(Check(stationery.enableStationeryFactoryResetCheckbox, true));
+            stationery.factoryClearButtonAction(stationery.stationeryFactoryClearButton);
+            Assert.False(File.Exists(Path.Combine(folder, "Second.hof")));
+            Assert.Null(stationery.itemWithTitle("Second"));
+        }
+
+        private static NSButton Check(NSButton box, bool on) {
+            box.setState(on);
+            return box;
+        }
+
+        /// <summary>Opens the New Document dialog as the menu's New does and presses one of its buttons.</summary>
+        private static DesignerDocument ChooseInDialog(DesignerNewDocumentManager manager, string button) {
+            DesignerNewDocumentController dialog = manager.newDocumentController;
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => {
+                if (!dialog.window().isVisible()) return;
+                timer.Stop();
+                Assert.NotEqual(-1, manager.outlineView.selectedRow());
+                dialog.call(new SEL(button + ":"), (NSObject)null);
+            };
+            timer.Start();
+            DesignerDocument document = dialog.userSelectedFile(DesignerStationeryManager.defaultFilePath());
+            timer.Dispose();
+            return document;
+        }
+
+        [Fact]
+        public void ApplyingAStationeryReadsItIntoTheOpenDocumentAndKeepsItsName() {
+            DesignerStationeryManager stationery = Controller().stationeryManager();
+            DesignerDocument document = TestApp.NewDocument();
+            DesignerInspectorController.sharedInspectorController().setDocument(document);
+            NSString name = document.fileName();
+            DesignerSmartObject design = document.documentData().documentObject();
+            stationery.reloadOutlineView();
+            stationery.outlineView.selectRow(0, false);
+            stationery.enableApplierCheckboxAction(Check(stationery.enableApplierCheckbox, true));
+            Assert.True(stationery.applyToFileButton.isEnabled());
+            stationery.applyToFileButtonAction(stationery.applyToFileButton);
+            Assert.Equal(name.winString, document.fileName().winString);
+            Assert.Same(design, document.documentData().documentObject());
+            Assert.False(stationery.applyToFileButton.isEnabled());
+            document.close();
+        }
+
+        [Fact]
+        public void AlwaysShowTheNewDocumentDialogIsKept() {
+            DesignerStationeryManager stationery = Controller().stationeryManager();
+            bool before = DesignerPreferences.sharedPreferences().showNewDocumentDialog();
+            stationery.alwaysShowNewDocumentDialogCheckboxAction(Check(stationery.alwaysShowNewDocumentDialogCheckbox, !before));
+            Assert.Equal(!before, Reloaded().showNewDocumentDialog());
+            stationery.alwaysShowNewDocumentDialogCheckboxAction(Check(stationery.alwaysShowNewDocumentDialogCheckbox, before));
+        }
+
+        [Fact]
+        public void NewVersionWindowShowsItsTextAndHandsTheUrlToTheBrowser() {
+            TestApp.Launch();
+            string bin = Path.Combine(Path.GetTempPath(), "designer-browser-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(bin);
+            string opener = Path.Combine(bin, "xdg-open");
+            File.WriteAllText(opener, "#!/bin/sh\necho \"$1\" > \"" + bin + "/opened\"\n");
+            System.Diagnostics.Process.Start("/bin/chmod", "+x " + opener).WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+            try {
+                DesignerNewVersionController window = DesignerNewVersionController.instance();
+                window.setHeader("TelnoNo Version 9.9 Available");
+                window.setContent("A new version");
+                window.setBetaTestURL(NSURL.URLWithString("http://secure.cyvovio.com/download/index.html"));
+                window.showWindow(null);
+                Assert.Equal("TelnoNo Version 9.9 Available", window.headerTextField.stringValue().winString);
+                window.launchBrowserButtonAction(null);
+                Assert.False(window.window().isVisible());
+                for (int i = 0; i < 50 && !File.Exists(Path.Combine(bin, "opened")); i++) System.Threading.Thread.Sleep(100);
+                Assert.Equal("http://secure.cyvovio.com/download/index.html", File.ReadAllText(Path.Combine(bin, "opened")).Trim());
+            } finally {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+        }
+
+        [Fact]
+        public void ApologyOkStopsTheRunningLoop() {
+            DesignerApplicationController controller = TestApp.Launch();
+            DesignerApplicationController.displayApologyWithDelegate(controller, "Too old");
+            NSWindow apology = NSApplication.NSApp.keyWindow();
+            Assert.Equal("Too old", apology.winForm.Text);
+            apology.orderOut(null);
+            Button ok = All(apology.winForm).OfType<Button>().First(b => b.Text == "OK");
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { timer.Stop(); ok.PerformClick(); };
+            timer.Start();
+            Assert.Equal(NSApplication.NSRunStoppedResponse, NSApplication.NSApp.runModalForWindow(apology));
+            timer.Dispose();
+        }
+    }
+}
