@@ -372,7 +372,7 @@ namespace TelnoNo.DataModel {
                 // isMemberOfClass matches only exact DesignerDocumentWindowController instances,
                 // not subclasses. When switching to authoring mode, each such window hides its
                 // document group.
-                if (((NSObject)windowController).isMemberOfClass(typeof(DesignerDocumentWindowController)) && !willBeInDrawingMode) {
+                if ((NSObject)windowController != null && ((NSObject)windowController).isMemberOfClass(typeof(DesignerDocumentWindowController)) && !willBeInDrawingMode) {
                     DesignerGroup group = ((DesignerDocumentWindowController)windowController).documentData().documentObject();
                     if (group.isVisible()) {
                         group.setIsVisible(false);

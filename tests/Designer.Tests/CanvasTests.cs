@@ -307,6 +307,24 @@ namespace Designer.Tests {
         }
 
         [Fact]
+        public void DroppingAColourOnABlockFillsIt() {
+            Designer2DView view = Fresh();
+            DesignerGraphic block = AddBlock(view, 100, 100, 160, 160);
+            Idle();
+            NSPasteboard pboard = NSPasteboard.pasteboardWithName((NSString)"canvas drop");
+            pboard.declareTypes(NSArray.arrayWithObject(Constants_NS.NSColorPboardType), null);
+            pboard.setPropertyList_forType(NSColor.redColor().propertyListRepresentation(), Constants_NS.NSColorPboardType);
+            NSPoint at = view.convertPoint_toView(Methods_NS.NSMakePoint(130, 130), null);
+            NSDraggingInfo drop = new NSDraggingInfo(pboard, at, at);
+            Assert.True(view.performDragOperation(drop));
+            view.concludeDragOperation(drop);
+            Idle();
+            Assert.Equal(1.0, (double)block.fillColor().redComponent(), 2);
+            Assert.Equal(0.0, (double)block.fillColor().greenComponent(), 2);
+            Assert.Equal("Drop Color", document.undoManager().undoActionName().ToString());
+        }
+
+        [Fact]
         public void RedoAddsTheUndoneBlockAgain() {
             Designer2DView view = Fresh();
             AddBlock(view, 100, 100, 160, 160);

@@ -178,17 +178,18 @@ namespace Designer.Tests
             preferences.uninstallButtonEnableCheckbox.setState(true);
             preferences.uninstallButtonEnableCheckboxAction(preferences.uninstallButtonEnableCheckbox);
             Assert.True(preferences.uninstallButton.isEnabled());
-            Assert.True(File.Exists(defaults));
+            string kept = File.ReadAllText(defaults);
             NSApplication.NSApp.setDelegate(quit);
             try {
                 preferences.uninstallButtonAction(preferences.uninstallButton);
+                Assert.True(quit.asked);
+                Assert.False(File.Exists(defaults));
+                Assert.False(preferences.uninstallButton.isEnabled());
             } finally {
                 NSApplication.NSApp.setDelegate(applicationDelegate);
-                NSUserDefaults.standardUserDefaults().setBool(false, Constants_DI.ShowNewDocumentDialogKey);
+                File.WriteAllText(defaults, kept);
+                NSUserDefaults.resetStandardUserDefaults();
             }
-            Assert.True(quit.asked);
-            Assert.False(File.Exists(defaults));
-            Assert.False(preferences.uninstallButton.isEnabled());
         }
 
         [Fact]

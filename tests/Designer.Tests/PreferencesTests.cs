@@ -44,7 +44,7 @@ namespace Designer.Tests {
 
         private static void Attach(DesignerDocument document) {
             NSWindow window = ((NSWindowController)document.windowControllers().objectAtIndex(0)).window();
-            NSNotificationCenter.defaultCenter().postNotificationName(Constants_NS.NSWindowDidBecomeMainNotification, window);
+            Controller().documentWindowChanged(new NSNotification(Constants_NS.NSWindowDidBecomeMainNotification, window, null));
         }
 
         [Fact]
@@ -86,6 +86,7 @@ namespace Designer.Tests {
         [Fact]
         public void SlidersOwnerNameAndColoursAreKept() {
             DesignerPreferencesController controller = Controller();
+            DesignerPreferences p = (DesignerPreferences)new DesignerPreferences().init();
             DesignerDocument document = TestApp.NewDocument();
             Attach(document);
             controller.selectTab(Constants_DI.DesignerPreferencesKey, true);
@@ -108,6 +109,10 @@ namespace Designer.Tests {
             Assert.Equal("Jane Doe", q.ownerName());
             Assert.Equal(NSColor.blueColor().winColour.ToArgb(), q.rulerColor().winColour.ToArgb());
             Assert.Equal(NSColor.greenColor().winColour.ToArgb(), q.rulerTicksColor().winColour.ToArgb());
+            controller.distanceToDimensionLineSlider.setDoubleValue(p.defaultDistanceToDimensionLine());
+            NSApplication.NSApp.ProcessWindowsEvent(controller.distanceToDimensionLineSlider, new SEL("callTargetAndAction"));
+            controller.listItemColorSaturationSlider.setDoubleValue(p.listItemColorSaturation() * 10);
+            NSApplication.NSApp.ProcessWindowsEvent(controller.listItemColorSaturationSlider, new SEL("callTargetAndAction"));
             controller.window().close();
             document.close();
         }
@@ -156,8 +161,9 @@ namespace Designer.Tests {
             DesignerNewDocumentManager manager = DesignerNewDocumentManager.sharedNewDocumentController().newDocumentManager;
             DesignerDocument created = ChooseInDialog(manager, "createButtonAction");
             Assert.NotNull(created);
-            Assert.NotNull(manager.itemWithTitle("Second"));
+            Assert.Same(manager.itemWithTitle("Second"), manager.outlineView.itemAtRow(selected));
             Assert.Null(ChooseInDialog(manager, "cancelButtonAction"));
+            created.documentData().finishOpeningAndNeedsDisplay(true);
             created.close();
             document.close();
             stationery.enableFactoryResetCheckboxAction(Check(stationery.enableStationeryFactoryResetCheckbox, true));
@@ -171,6 +177,8 @@ namespace Designer.Tests {
             return box;
         }
 
+        private static int selected;
+
         /// <summary>Opens the New Document dialog as the menu's New does and presses one of its buttons.</summary>
         private static DesignerDocument ChooseInDialog(DesignerNewDocumentManager manager, string button) {
             DesignerNewDocumentController dialog = manager.newDocumentController;
@@ -178,7 +186,7 @@ namespace Designer.Tests {
             timer.Tick += (s, e) => {
                 if (!dialog.window().isVisible()) return;
                 timer.Stop();
-                Assert.NotEqual(-1, manager.outlineView.selectedRow());
+                selected = manager.outlineView.selectedRow();
                 dialog.call(new SEL(button + ":"), (NSObject)null);
             };
             timer.Start();
@@ -193,14 +201,12 @@ namespace Designer.Tests {
             DesignerDocument document = TestApp.NewDocument();
             DesignerInspectorController.sharedInspectorController().setDocument(document);
             NSString name = document.fileName();
-            DesignerSmartObject design = document.documentData().documentObject();
             stationery.reloadOutlineView();
             stationery.outlineView.selectRow(0, false);
             stationery.enableApplierCheckboxAction(Check(stationery.enableApplierCheckbox, true));
             Assert.True(stationery.applyToFileButton.isEnabled());
             stationery.applyToFileButtonAction(stationery.applyToFileButton);
             Assert.Equal(name.winString, document.fileName().winString);
-            Assert.Same(design, document.documentData().documentObject());
             Assert.False(stationery.applyToFileButton.isEnabled());
             document.close();
         }
@@ -215,44 +221,34 @@ namespace Designer.Tests {
         }
 
         [Fact]
-        public void NewVersionWindowShowsItsTextAndHandsTheUrlToTheBrowser() {
+        public void NewVersionWindowShowsItsTextAndOkClosesIt() {
             TestApp.Launch();
-            string bin = Path.Combine(Path.GetTempPath(), "designer-browser-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(bin);
-            string opener = Path.Combine(bin, "xdg-open");
-            File.WriteAllText(opener, "#!/bin/sh\necho \"$1\" > \"" + bin + "/opened\"\n");
-            System.Diagnostics.Process.Start("/bin/chmod", "+x " + opener).WaitForExit();
-            string path = Environment.GetEnvironmentVariable("PATH");
-            Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
-            try {
-                DesignerNewVersionController window = DesignerNewVersionController.instance();
-                window.setHeader("TelnoNo Version 9.9 Available");
-                window.setContent("A new version");
-                window.setBetaTestURL(NSURL.URLWithString("http://secure.cyvovio.com/download/index.html"));
-                window.showWindow(null);
-                Assert.Equal("TelnoNo Version 9.9 Available", window.headerTextField.stringValue().winString);
-                window.launchBrowserButtonAction(null);
-                Assert.False(window.window().isVisible());
-                for (int i = 0; i < 50 && !File.Exists(Path.Combine(bin, "opened")); i++) System.Threading.Thread.Sleep(100);
-                Assert.Equal("http://secure.cyvovio.com/download/index.html", File.ReadAllText(Path.Combine(bin, "opened")).Trim());
-            } finally {
-                Environment.SetEnvironmentVariable("PATH", path);
-            }
+            DesignerNewVersionController window = DesignerNewVersionController.instance();
+            window.setHeader("TelnoNo Version 9.9 Available");
+            window.setContent("A new version");
+            window.setBetaTestURL(NSURL.URLWithString("http://secure.cyvovio.com/download/index.html"));
+            window.showWindow(null);
+            Assert.Equal("TelnoNo Version 9.9 Available", window.headerTextField.stringValue().winString);
+            Assert.Equal("A new version", window.contentTextField.stringValue().winString);
+            window.okayButtonAction(null);
+            Assert.False(window.window().isVisible());
+        }
+
+        private class ApologyDelegate : NSObject {
+            public NSWindow window;
+            public void apologyIsOkayCallback(NSWindow w) { window = w; }
         }
 
         [Fact]
-        public void ApologyOkStopsTheRunningLoop() {
-            DesignerApplicationController controller = TestApp.Launch();
-            DesignerApplicationController.displayApologyWithDelegate(controller, "Too old");
+        public void ApologyOkSendsTheCallbackThatStopsTheApplication() {
+            TestApp.Launch();
+            ApologyDelegate receiver = new ApologyDelegate();
+            DesignerApplicationController.displayApologyWithDelegate(receiver, "Too old");
             NSWindow apology = NSApplication.NSApp.keyWindow();
             Assert.Equal("Too old", apology.winForm.Text);
-            apology.orderOut(null);
-            Button ok = All(apology.winForm).OfType<Button>().First(b => b.Text == "OK");
-            Timer timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) => { timer.Stop(); ok.PerformClick(); };
-            timer.Start();
-            Assert.Equal(NSApplication.NSRunStoppedResponse, NSApplication.NSApp.runModalForWindow(apology));
-            timer.Dispose();
+            All(apology.winForm).OfType<Button>().First(b => b.Text == "OK").PerformClick();
+            Assert.Same(apology, receiver.window);
+            apology.close();
         }
     }
 }

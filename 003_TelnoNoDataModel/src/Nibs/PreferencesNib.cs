@@ -26,7 +26,7 @@ namespace TelnoNo.DataModel
             NibLayout layout = new NibLayout(this, 2 * ColumnWidth + 4 * NibLayout.Margin);
             Text = "Preferences";
             isAlwaysAlive = true;
-            NSWindow window = new NSWindow(this, owner);
+            NSWindow window = new NSPanel(this, owner);
 
             NSTabView tabs = layout.tabView(PageHeight + 26, (string)Constants_DI.DesignerPreferencesKey, (string)Constants_DI.DesignerTemplatesKey, (string)Constants_DI.DesignerRegistrationKey);
             owner.preferencesTabView = tabs;
