@@ -10,11 +10,12 @@ namespace TelnoNo.DataModel
 		protected int _kind;
 		
 		/// <summary>
-		/// Returns its input unchanged, so all comparisons use full precision.
+		/// Rounds to a thousandth of a point, so sizes that differ only by the rounding of their
+		/// scaled expressions (e.g. 40.00000032 and 40) sort and compare as equal.
 		/// </summary>
 		public static double reducePrecision(double value)
 		{
-			return value;
+			return System.Math.Round(value, 3);
 		}
 		
 		/// <summary>

@@ -91,12 +91,19 @@ namespace NextStep {
             return null;
         }
 
-        /// <summary>An open panel for the document type's extension; each chosen file is opened.</summary>
+        /// <summary>
+        /// An open panel for the document type's extension; each chosen file is opened, and one that
+        /// cannot be read is refused with an alert, as Cocoa does.
+        /// </summary>
         public virtual IBAction openDocument(NSObject sender) {
             string ext = fileExtensionFromType(defaultDocumentType());
             using (OpenFileDialog panel = new OpenFileDialog { Multiselect = true, Filter = "*." + ext + "|*." + ext }) {
                 if (panel.ShowDialog() != DialogResult.OK) return null;
-                foreach (string f in panel.FileNames) openDocumentWithContentsOfFile(ns(f), true);
+                foreach (string f in panel.FileNames) {
+                    NSObject d = null;
+                    try { d = openDocumentWithContentsOfFile(ns(f), true); } catch (Exception) { }
+                    if (d == null) MessageBox.Show("The document \u201c" + Path.GetFileName(f) + "\u201d could not be opened.", Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                }
             }
             return null;
         }

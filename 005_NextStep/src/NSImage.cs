@@ -133,7 +133,11 @@ namespace NextStep {
         public void compositeToPoint(NSPoint point, NSCompositingOperation operation) {
             NSGraphicsContext context = NSGraphicsContext.currentContext();
             NSSize drawn = _scalesWhenResized ? _size : new NSSize { width = winBitmap.Width, height = winBitmap.Height };
+            InterpolationMode mode = context.winGraphics.InterpolationMode;
+            // A scaled-down image is averaged, not sampled, so its thin lines stay.
+            context.winGraphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
             context.winGraphics.DrawImage(winBitmap, context.winRect(new NSRect { origin = point, size = drawn }));
+            context.winGraphics.InterpolationMode = mode;
         }
     }
 }

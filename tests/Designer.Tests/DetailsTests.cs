@@ -28,7 +28,10 @@ namespace Designer.Tests {
             return document;
         }
 
-        /// <summary>A graphic added as DesignerViewManager.createGraphicWithEvent does, with the 2D bounds of a drag.</summary>
+        /// <summary>
+        /// A graphic made as DesignerViewManager.createGraphicWithEvent does at (x, y), then dragged
+        /// out to w by h as its resizeGraphic does.
+        /// </summary>
         private static DesignerGraphic Add(DesignerDocument document, System.Type type, double x, double y, double w, double h) {
             IDesignerRenderingProtocol view = Inspector.relevantView();
             DesignerDocumentData data = document.documentData();
@@ -39,20 +42,29 @@ namespace Designer.Tests {
             graphic.setObjectValue(data.nextObjectIdentifier());
             graphic.setParent(root, true);
             graphic.set3DBounds(data.prototypeGraphic().bounds3D());
-            graphic.set2DBounds_inView(Methods_di.DPMakeRect(x, y, w, h), view);
+            graphic.set2DBounds_inView(Methods_di.DPMakeRect(x, y, 0, 0), view);
             graphic.addDocumentsFromGroup(root);
             data.addGraphic(graphic, view, true);
             graphic.transferIntoFollower3DBounds();
+            graphic.start2DBoundsManipulationInView(view);
+            graphic.set2DBounds_andInvalidateInView(Methods_di.DPMakeRect(x, y, w, h), view);
+            graphic.reverseParse();
+            data.synchronizeAllWith(graphic, root, false);
             data.redrawBOMShowingCuttingDiagram(view.viewingData().showsCuttingDiagram());
+            graphic.stop2DBoundsManipulationInView(view);
             Application.DoEvents();
             return graphic;
         }
 
-        /// <summary>Three equal blocks and a cylinder.</summary>
+        /// <summary>
+        /// Three equal blocks and a cylinder; the cylinder is drawn first over the whole design, so
+        /// the design's bounds do not grow while the blocks are added.
+        /// </summary>
         private static DesignerGraphic[] Design(DesignerDocument document) {
+            DesignerGraphic cylinder = Add(document, typeof(DesignerCylinder), 10, 10, 140, 60);
             return new[] {
                 Add(document, typeof(DesignerBlock), 10, 10, 40, 20), Add(document, typeof(DesignerBlock), 60, 10, 40, 20),
-                Add(document, typeof(DesignerBlock), 110, 10, 40, 20), Add(document, typeof(DesignerCylinder), 10, 60, 30, 30)
+                Add(document, typeof(DesignerBlock), 110, 10, 40, 20), cylinder
             };
         }
 
@@ -131,9 +143,12 @@ namespace Designer.Tests {
             outline.expandItem(block);
             double width = Value(block, "Width");
 
-            EditCell(outline, AttributeRow(outline, block, "Width"), 2, "3 (");
+            string shown = Cell(outline, AttributeRow(outline, block, "Width"), 2);
+
+            EditCell(outline, AttributeRow(outline, block, "Width"), 2, "wide");
 
             Assert.Equal(width, Value(block, "Width"), 3);
+            Assert.Equal(shown, Cell(outline, AttributeRow(outline, block, "Width"), 2));
         }
 
         [Fact]
@@ -150,24 +165,25 @@ namespace Designer.Tests {
         }
 
         [Fact]
-        public void AnExpressionReferringToAnotherBlockFollowsIt() {
+        public void AnExpressionFollowsTheDocumentAttributeItNames() {
             DesignerDocument document = NewDocument(3);
-            DesignerGraphic[] graphics = Design(document);
+            DesignerGraphic block = Design(document)[0];
             DesignerHierarchyController hierarchy = Window(document).objectHierarchyController();
             NSOutlineView outline = hierarchy.objectHierarchyView();
-            outline.expandItem(graphics[0]);
-            outline.expandItem(graphics[1]);
+            outline.expandItem(block);
+            int documentHeight = 1;
+            while (Cell(outline, documentHeight, 0) != "Height") documentHeight++;
             hierarchy.showsExpressionsCheckbox.setState(eButtonStates.NSOnState);
             hierarchy.showsExpressionsCheckboxAction(hierarchy.showsExpressionsCheckbox);
             Assert.Equal("Expressions", ((NSCell)outline.tableColumns().objectAtIndex(2).call(new SEL("headerCell"))).stringValue().ToString());
 
-            EditCell(outline, AttributeRow(outline, graphics[1], "Width"), 2, graphics[0].name() + ".Width * 2");
+            EditCell(outline, AttributeRow(outline, block, "Width"), 2, "Height * 2");
             hierarchy.showsExpressionsCheckbox.setState(eButtonStates.NSOffState);
             hierarchy.showsExpressionsCheckboxAction(hierarchy.showsExpressionsCheckbox);
-            EditCell(outline, AttributeRow(outline, graphics[0], "Width"), 2, "3");
+            EditCell(outline, documentHeight, 2, "3");
 
-            Assert.Equal(2 * Value(graphics[0], "Width"), Value(graphics[1], "Width"), 3);
-            Assert.Equal("6\"", Cell(outline, AttributeRow(outline, graphics[1], "Width"), 2));
+            Assert.Equal(6 * 72, Value(block, "Width"), 3);
+            Assert.Equal("6\"", Cell(outline, AttributeRow(outline, block, "Width"), 2));
         }
 
         [Fact]
@@ -237,10 +253,12 @@ namespace Designer.Tests {
             Assert.Equal(5, document.documentData().graphics().count());
             Assert.Equal(6, outline.numberOfRows() - 9);
             outline.delete(null);
+            Select(graphics[1]);
             outline.cut(null);
             Application.DoEvents();
 
             Assert.Equal(3, document.documentData().graphics().count());
+            Assert.Equal(-1, outline.rowForItem(graphics[1]));
         }
 
         [Fact]
@@ -274,11 +292,19 @@ namespace Designer.Tests {
         [Fact]
         public void FullyQualifiedNamesInTheMaterialsTab() {
             DesignerDocument document = NewDocument(2);
-            DesignerGraphic cylinder = Design(document)[3];
+            DesignerGraphic[] graphics = Design(document);
+            DesignerGraphic cylinder = graphics[3];
+            DesignerViewManager manager = Inspector.relevantView().viewManager();
+            Select(graphics[2]);
+            manager.selectGraphic(cylinder);
+            manager.groupSelectedObjects();
+            Application.DoEvents();
             DesignerBOMController controller = Window(document).materialsController();
 
             controller.fullyQualifyNamesCheckbox.setState(eButtonStates.NSOnState);
             controller.fullyQualifyNamesCheckboxAction(controller.fullyQualifyNamesCheckbox);
+            DesignerGroup group = (DesignerGroup)document.documentData().graphics().objectAtIndex(0);
+            cylinder = Enumerable.Range(0, 2).Select(i => (DesignerGraphic)group.graphics().objectAtIndex(i)).Single(g => g.isCylinder());
             string name = Enumerable.Range(0, controller.billOfMaterialsView().numberOfRows()).Select(r => Cell(controller.billOfMaterialsView(), r, 0)).Single(n => n.EndsWith(cylinder.name().ToString()));
             controller.fullyQualifyNamesCheckbox.setState(eButtonStates.NSOffState);
             controller.fullyQualifyNamesCheckboxAction(controller.fullyQualifyNamesCheckbox);

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -17,35 +18,38 @@ namespace Designer.Tests {
 
         private static DesignerDocument NewDocument() {
             DesignerDocument document = TestApp.NewDocument();
-            ((NSWindowController)document.windowControllers().objectAtIndex(0)).window().makeKeyAndOrderFront(null);
+            DesignerDocumentWindowController controller = (DesignerDocumentWindowController)document.windowControllers().objectAtIndex(0);
+            controller.window().winForm.Location = new Point(440, 100);
+            controller.window().makeKeyAndOrderFront(null);
+            controller.window().winForm.BringToFront();
+            controller.tabView_.selectTabViewItemAtIndex(0);
             Application.DoEvents();
             return document;
         }
 
-        /// <summary>A graphic of the class added as DesignerViewManager.createGraphicWithEvent does, with the 2D bounds of a drag.</summary>
-        private static DesignerGraphic Add(DesignerDocument document, System.Type type, double x, double y, double w, double h) {
-            IDesignerRenderingProtocol view = Inspector.relevantView();
-            DesignerDocumentData data = document.documentData();
-            DesignerGroup root = view.rootObject();
-            DesignerGraphic graphic = (DesignerGraphic)NSObject.class_alloc(type);
-            graphic.initWithinDocument(document);
-            if (graphic.isCylinder()) ((DesignerCylinder)graphic).setPrimaryFace(view.orientation());
-            graphic.setObjectValue(data.nextObjectIdentifier());
-            graphic.setParent(root, true);
-            graphic.set3DBounds(data.prototypeGraphic().bounds3D());
-            graphic.set2DBounds_inView(Methods_di.DPMakeRect(x, y, w, h), view);
-            graphic.addDocumentsFromGroup(root);
-            data.addGraphic(graphic, view, true);
-            graphic.transferIntoFollower3DBounds();
-            Application.DoEvents();
-            return graphic;
+        private static void Xdo(string args) {
+            Process p = Process.Start(new ProcessStartInfo("sh", "-c \"xdotool " + args + "\"") { UseShellExecute = false });
+            while (!p.HasExited) { Application.DoEvents(); System.Threading.Thread.Sleep(5); }
+            for (int i = 0; i < 20; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(5); }
+        }
+
+        /// <summary>A graphic drawn with the creation tool of the column (2 block, 3 cylinder) by dragging the real pointer over the 2D view.</summary>
+        private static DesignerGraphic Add(DesignerDocument document, int tool, double x0, double y0, double x1, double y1) {
+            Designer2DView view = Controller(document).twoDView();
+            Inspector.objectCreationToolsMatrix.selectCellAtRow(0, tool);
+            Inspector.selectObjectCreationToolAction(Inspector.objectCreationToolsMatrix);
+            Point a = view.winControl.PointToScreen(new Point((int)x0, view.winControl.Height - (int)y0));
+            Point b = view.winControl.PointToScreen(new Point((int)x1, view.winControl.Height - (int)y1));
+            Xdo("mousemove " + a.X + " " + a.Y + " sleep 0.1 mousedown 1 sleep 0.1 mousemove " + (a.X + b.X) / 2 + " " + (a.Y + b.Y) / 2 + " sleep 0.05 mousemove " + b.X + " " + b.Y + " sleep 0.1 mouseup 1");
+            Application.RaiseIdle(System.EventArgs.Empty);
+            return (DesignerGraphic)view.graphics().objectAtIndex(0);
         }
 
         /// <summary>A design of a group holding a block and a cylinder, grouped through the menu action.</summary>
         private static DesignerDocument GroupOfBlockAndCylinder() {
             DesignerDocument document = NewDocument();
-            DesignerGraphic block = Add(document, typeof(DesignerBlock), 10, 10, 40, 20);
-            DesignerGraphic cylinder = Add(document, typeof(DesignerCylinder), 60, 10, 30, 30);
+            DesignerGraphic block = Add(document, 2, 100, 100, 220, 170);
+            DesignerGraphic cylinder = Add(document, 3, 260, 100, 330, 170);
             DesignerViewManager manager = Inspector.relevantView().viewManager();
             manager.clearSelection();
             manager.selectGraphic(block);
@@ -55,7 +59,11 @@ namespace Designer.Tests {
             return document;
         }
 
-        /// <summary>The design under the document object (which is named after the file) as text: class, name and 3D size of each graphic.</summary>
+        /// <summary>
+        /// The design under the document object (which is named after the file) as text: class, name and 3D size
+        /// of each graphic. Sizes are rounded to a thousandth of a point: the file keeps scale factors to 8
+        /// decimals and the sizes are evaluated again from them when read.
+        /// </summary>
         private static string Tree(DesignerDocument document) {
             string s = Tree(document.documentData().documentObject());
             return s.Substring(s.IndexOf('('));
@@ -63,7 +71,7 @@ namespace Designer.Tests {
 
         private static string Tree(DesignerGraphic graphic) {
             string s = graphic.GetType().Name + " " + graphic.objectValue();
-            foreach (string name in new[] { "Width", "Depth", "Height" }) s += string.Format(" {0:f2}", graphic.attributeForName(NSObject.ns(name), -1).doubleValue());
+            foreach (string name in new[] { "Width", "Depth", "Height" }) s += " " + System.Math.Round(graphic.attributeForName(NSObject.ns(name), -1).doubleValue() + 1e-6, 3).ToString("f3");
             if (graphic is DesignerGroup) {
                 Vector list = ((DesignerGroup)graphic).graphics();
                 s += "(";
@@ -99,11 +107,11 @@ namespace Designer.Tests {
         [Fact]
         public void RevertRestoresTheSavedDesign() {
             DesignerDocument document = NewDocument();
-            Add(document, typeof(DesignerBlock), 10, 10, 40, 20);
+            Add(document, 2, 100, 100, 220, 170);
             string saved = Tree(document);
             string path = Written(document, "Revert.hof");
             document.setFileName(NSObject.ns(path));
-            Add(document, typeof(DesignerCylinder), 60, 10, 30, 30);
+            Add(document, 3, 260, 100, 330, 170);
             Assert.NotEqual(saved, Tree(document));
             Assert.True(document.revertToSavedFromFile(NSObject.ns(path), Constants_DI.HOFDocumentType));
             Assert.Equal(saved, Tree(document));
@@ -129,12 +137,13 @@ namespace Designer.Tests {
             return operation.pageImages[0];
         }
 
-        private static int DarkPixels(Bitmap page) {
+        /// <summary>Pixels (every second one each way) that differ clearly between two pages.</summary>
+        private static int Changed(Bitmap a, Bitmap b) {
             int count = 0;
-            for (int y = 0; y < page.Height; y += 2)
-                for (int x = 0; x < page.Width; x += 2) {
-                    Color c = page.GetPixel(x, y);
-                    if (c.R + c.G + c.B < 300) count++;
+            for (int y = 0; y < a.Height; y += 2)
+                for (int x = 0; x < a.Width; x += 2) {
+                    Color c = a.GetPixel(x, y), d = b.GetPixel(x, y);
+                    if (System.Math.Abs(c.R - d.R) + System.Math.Abs(c.G - d.G) + System.Math.Abs(c.B - d.B) > 40) count++;
                 }
             return count;
         }
@@ -144,10 +153,11 @@ namespace Designer.Tests {
             DesignerDocument document = NewDocument();
             Controller(document).selectTabForMode(NSObject.ns("2D"));
             Assert.Equal('2', Controller(document).viewingData().viewType());
-            int empty = DarkPixels(PrintedPage(document));
-            Add(document, typeof(DesignerBlock), 10, 10, 40, 20);
-            Add(document, typeof(DesignerBlock), 80, 10, 40, 20);
-            Assert.True(DarkPixels(PrintedPage(document)) > empty + 100);
+            Bitmap empty = PrintedPage(document);
+            Add(document, 2, 100, 100, 220, 170);
+            Add(document, 2, 260, 100, 330, 190);
+            Bitmap page = PrintedPage(document);
+            Assert.True(Changed(empty, page) > 2000);
             document.close();
         }
 
@@ -170,12 +180,22 @@ namespace Designer.Tests {
         }
 
         [Fact]
-        public void OpeningAFileThatIsNotAHofFailsInTheReadAndOpensNothing() {
+        public void OpeningAFileThatIsNotAHofFromTheOpenDialogIsRefusedWithAnAlertAndOpensNothing() {
             TestApp.Launch();
             string path = Path.Combine(Path.GetTempPath(), "designer-tests-" + System.Guid.NewGuid().ToString("N") + ".txt");
             File.WriteAllText(path, "Shopping list: screws, glue, 2 sheets of plywood");
             int open = TestApp.controller.documents().count();
-            Assert.ThrowsAny<System.Exception>(() => TestApp.controller.openDocumentWithContentsOfFile(NSObject.ns(path), true));
+            string alert = null;
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => {
+                foreach (Form f in new System.Collections.ArrayList(Application.OpenForms))
+                    if (f.GetType().Name.Contains("MessageBox")) { alert = f.Text; f.Close(); }
+            };
+            timer.Start();
+            Process.Start(new ProcessStartInfo("sh", "-c \"xdotool sleep 1.5 type --delay 10 '" + path + "' && xdotool key Return\"") { UseShellExecute = false });
+            TestApp.controller.openDocument(null);
+            timer.Stop();
+            Assert.NotNull(alert);
             Assert.Equal(open, TestApp.controller.documents().count());
         }
 }
