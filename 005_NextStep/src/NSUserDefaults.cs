@@ -13,7 +13,9 @@ namespace NextStep {
     public class NSUserDefaults : NSObject {
         private const string Domain = "com.cyvovio.telnono";
         private static NSUserDefaults standard;
-        private NSMutableDictionary _values, _registered = NSMutableDictionary.dictionary();
+        private NSMutableDictionary _values;
+        // The registration domain belongs to the process: the classes register once, when first used.
+        private static NSMutableDictionary _registered = NSMutableDictionary.dictionary();
 
         public static NSUserDefaults standardUserDefaults() {
             if (standard == null) {

@@ -16,14 +16,17 @@ namespace Designer.Tests {
         private static DesignerDocument document;
         private static DesignerDocumentWindowController controller;
 
+        /// <summary>The test document's window, brought in front of whatever other tests left open.</summary>
         private static DesignerDocumentWindowController Window() {
-            if (controller != null) return controller;
-            document = TestApp.NewDocument();
-            controller = (DesignerDocumentWindowController)document.windowControllers().objectAtIndex(0);
+            if (controller == null) {
+                document = TestApp.NewDocument();
+                controller = (DesignerDocumentWindowController)document.windowControllers().objectAtIndex(0);
+                controller.tabView_.selectTabViewItemAtIndex(0);
+            }
             Form form = controller.window().winForm;
             form.Location = new Point(440, 100);
+            controller.window().makeKeyAndOrderFront(null);
             form.BringToFront();
-            controller.tabView_.selectTabViewItemAtIndex(0);
             Application.DoEvents();
             return controller;
         }
