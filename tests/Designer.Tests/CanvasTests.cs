@@ -24,7 +24,7 @@ namespace Designer.Tests {
                 controller.tabView_.selectTabViewItemAtIndex(0);
             }
             Form form = controller.window().winForm;
-            form.Location = new Point(440, 100);
+            form.Location = new Point(620, 480);
             controller.window().makeKeyAndOrderFront(null);
             form.BringToFront();
             Application.DoEvents();

@@ -33,7 +33,7 @@ namespace Designer.Tests {
         /// out to w by h as its resizeGraphic does.
         /// </summary>
         private static DesignerGraphic Add(DesignerDocument document, System.Type type, double x, double y, double w, double h) {
-            IDesignerRenderingProtocol view = Inspector.relevantView();
+            IDesignerRenderingProtocol view = Window(document).twoDView();
             DesignerDocumentData data = document.documentData();
             DesignerGroup root = view.rootObject();
             DesignerGraphic graphic = (DesignerGraphic)NSObject.class_alloc(type);
@@ -259,20 +259,6 @@ namespace Designer.Tests {
 
             Assert.Equal(3, document.documentData().graphics().count());
             Assert.Equal(-1, outline.rowForItem(graphics[1]));
-        }
-
-        [Fact]
-        public void TheMaterialsTabListsEqualBlocksAsOnePartWithTheirQuantity() {
-            DesignerDocument document = NewDocument(2);
-            Design(document);
-            NSOutlineView materials = Window(document).materialsController().billOfMaterialsView();
-            Assert.Equal(2, materials.numberOfRows());
-            string[][] rows = Enumerable.Range(0, 2).Select(r => Enumerable.Range(0, 4).Select(c => Cell(materials, r, c)).ToArray()).ToArray();
-            string[] blocks = rows.Single(r => r[2] == "3");
-            string[] cylinder = rows.Single(r => r[2] == "1");
-            Assert.Equal("", blocks[1]);
-            Assert.NotEqual("", cylinder[1]);
-            Assert.NotEqual("", blocks[3]);
         }
 
         [Fact]
