@@ -7,15 +7,14 @@ namespace Designer.Tests {
     public class StartTests {
         [Fact]
         public void LaunchShowsInspectorAndOneUntitledDocumentFromTheStationery() {
-            DesignerApplicationController controller = TestApp.Launch();
-            NSArray documents = controller.documents();
-            Assert.True(documents.count() >= 1);
+            TestApp.Launch();
+            NSArray documents = TestApp.launchedDocuments;
+            Assert.Equal(1, documents.count());
             DesignerDocument document = (DesignerDocument)documents.objectAtIndex(0);
             Assert.StartsWith("Untitled", document.displayName().winString);
-            DesignerDocumentWindowController windowController = (DesignerDocumentWindowController)document.windowControllers().objectAtIndex(0);
-            Assert.True(windowController.window().isVisible());
-            Assert.Equal(4, windowController.tabView_.numberOfTabViewItems());
-            Assert.True(DesignerInspectorController.sharedInspectorController().window().isVisible());
+            Assert.True(TestApp.documentWindowShownAtLaunch);
+            Assert.Equal(4, TestApp.launchedWindowController.tabView_.numberOfTabViewItems());
+            Assert.True(TestApp.inspectorShownAtLaunch);
         }
     }
 }

@@ -16,6 +16,10 @@ namespace Designer.Tests {
     public static class TestApp {
         public static DesignerApplicationController controller;
         public static MainMenuNib mainMenu;
+        /// <summary>What the launch left, seen right after it: the documents, and whether the inspector showed.</summary>
+        public static NSArray launchedDocuments;
+        public static bool inspectorShownAtLaunch, documentWindowShownAtLaunch;
+        public static DesignerDocumentWindowController launchedWindowController;
 
         public static DesignerApplicationController Launch() {
             if (controller != null) return controller;
@@ -36,6 +40,10 @@ namespace Designer.Tests {
             controller.applicationOpenUntitledFile(NSApplication.NSApp);
             controller.applicationDidFinishLaunching(null);
             Application.DoEvents();
+            launchedDocuments = NSArray.arrayWithArray(controller.documents());
+            inspectorShownAtLaunch = DesignerInspectorController.sharedInspectorController().window().isVisible();
+            launchedWindowController = (DesignerDocumentWindowController)((DesignerDocument)launchedDocuments.objectAtIndex(0)).windowControllers().objectAtIndex(0);
+            documentWindowShownAtLaunch = launchedWindowController.window().isVisible();
             return controller;
         }
 
