@@ -31,13 +31,6 @@ namespace Designer.Tests {
             return controller;
         }
 
-        /// <summary>Runs xdotool with the words given and pumps events until it ends.</summary>
-        private static void Xdo(string args) {
-            Process p = Process.Start(new ProcessStartInfo("sh", "-c \"xdotool " + args + "\"") { UseShellExecute = false });
-            while (!p.HasExited) { Application.DoEvents(); System.Threading.Thread.Sleep(5); }
-            for (int i = 0; i < 20; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(5); }
-        }
-
         /// <summary>Screen point of a point in the view's own (y-up) coordinates.</summary>
         private static Point Screen(NSView view, double x, double y) {
             return view.winControl.PointToScreen(new Point((int)x, view.winControl.Height - (int)y));
@@ -48,7 +41,7 @@ namespace Designer.Tests {
             Point a = Screen(view, x0, y0), b = Screen(view, x1, y1);
             string moves = "";
             for (int i = 1; i <= 6; i++) moves += " mousemove " + (a.X + (b.X - a.X) * i / 6) + " " + (a.Y + (b.Y - a.Y) * i / 6) + " sleep 0.05";
-            Xdo((key != null ? "keydown " + key + " " : "") + "mousemove " + a.X + " " + a.Y + " sleep 0.1 mousedown 1 sleep 0.1" + moves + " sleep 0.1 mouseup 1" + (key != null ? " keyup " + key : ""));
+            TestApp.Xdo((key != null ? "keydown " + key + " " : "") + "mousemove " + a.X + " " + a.Y + " sleep 0.1 mousedown 1 sleep 0.1" + moves + " sleep 0.1 mouseup 1" + (key != null ? " keyup " + key : ""));
         }
 
         private static void ChooseTool(int column) {
@@ -70,7 +63,7 @@ namespace Designer.Tests {
 
         private static void Click(NSView view, double x, double y, string key = null) {
             Point a = Screen(view, x, y);
-            Xdo((key != null ? "keydown " + key + " " : "") + "mousemove " + a.X + " " + a.Y + " sleep 0.1 click 1 sleep 0.1" + (key != null ? " keyup " + key : ""));
+            TestApp.Xdo((key != null ? "keydown " + key + " " : "") + "mousemove " + a.X + " " + a.Y + " sleep 0.1 click 1 sleep 0.1" + (key != null ? " keyup " + key : ""));
         }
 
         private static Designer2DView Fresh() {
@@ -175,7 +168,7 @@ namespace Designer.Tests {
             Idle();
             double x = block.bounds2DInView(view).origin.x;
             view.winControl.Focus();
-            Xdo("key Right");
+            TestApp.Xdo("key Right");
             Idle();
             Assert.True(block.bounds2DInView(view).origin.x > x);
             Assert.Equal("Nudge Object", document.undoManager().undoActionName().ToString());
@@ -228,8 +221,8 @@ namespace Designer.Tests {
             DesignerGraphic block = AddBlock(view, 100, 100, 200, 160);
             Idle();
             Point a = Screen(view, 150, 130);
-            Xdo("mousemove " + a.X + " " + a.Y + " click 1 sleep 0.3 click --repeat 2 --delay 80 1 sleep 0.5 key ctrl+a type Shelf");
-            Xdo("key Return");
+            TestApp.Xdo("mousemove " + a.X + " " + a.Y + " click 1 sleep 0.3 click --repeat 2 --delay 80 1 sleep 0.5 key ctrl+a type Shelf");
+            TestApp.Xdo("key Return");
             Idle();
             Assert.Equal("Shelf", block.name().ToString());
             Assert.Equal("Rename Object", document.undoManager().undoActionName().ToString());
@@ -254,8 +247,8 @@ namespace Designer.Tests {
             Idle();
             double width = block.bounds2DInView(view).size.width;
             Point a = Screen(view, 150, 74);
-            Xdo("mousemove " + a.X + " " + a.Y + " click 1 sleep 0.3 click --repeat 2 --delay 80 1 sleep 0.5 key ctrl+a type '3\\\"'");
-            Xdo("key Return");
+            TestApp.Xdo("mousemove " + a.X + " " + a.Y + " click 1 sleep 0.3 click --repeat 2 --delay 80 1 sleep 0.5 key ctrl+a type '3\\\"'");
+            TestApp.Xdo("key Return");
             Idle();
             Assert.InRange(block.bounds2DInView(view).size.width / width, 1.8, 2.5);
         }

@@ -19,18 +19,12 @@ namespace Designer.Tests {
         private static DesignerDocument NewDocument() {
             DesignerDocument document = TestApp.NewDocument();
             DesignerDocumentWindowController controller = (DesignerDocumentWindowController)document.windowControllers().objectAtIndex(0);
-            controller.window().winForm.Location = new Point(440, 100);
+            controller.window().winForm.Location = new Point(620, 480);
             controller.window().makeKeyAndOrderFront(null);
             controller.window().winForm.BringToFront();
             controller.tabView_.selectTabViewItemAtIndex(0);
             Application.DoEvents();
             return document;
-        }
-
-        private static void Xdo(string args) {
-            Process p = Process.Start(new ProcessStartInfo("sh", "-c \"xdotool " + args + "\"") { UseShellExecute = false });
-            while (!p.HasExited) { Application.DoEvents(); System.Threading.Thread.Sleep(5); }
-            for (int i = 0; i < 20; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(5); }
         }
 
         /// <summary>A graphic drawn with the creation tool of the column (2 block, 3 cylinder) by dragging the real pointer over the 2D view.</summary>
@@ -40,7 +34,7 @@ namespace Designer.Tests {
             Inspector.selectObjectCreationToolAction(Inspector.objectCreationToolsMatrix);
             Point a = view.winControl.PointToScreen(new Point((int)x0, view.winControl.Height - (int)y0));
             Point b = view.winControl.PointToScreen(new Point((int)x1, view.winControl.Height - (int)y1));
-            Xdo("mousemove " + a.X + " " + a.Y + " sleep 0.1 mousedown 1 sleep 0.1 mousemove " + (a.X + b.X) / 2 + " " + (a.Y + b.Y) / 2 + " sleep 0.05 mousemove " + b.X + " " + b.Y + " sleep 0.1 mouseup 1");
+            TestApp.Xdo("mousemove " + a.X + " " + a.Y + " sleep 0.1 mousedown 1 sleep 0.1 mousemove " + (a.X + b.X) / 2 + " " + (a.Y + b.Y) / 2 + " sleep 0.05 mousemove " + b.X + " " + b.Y + " sleep 0.1 mouseup 1");
             Application.RaiseIdle(System.EventArgs.Empty);
             return (DesignerGraphic)view.graphics().objectAtIndex(0);
         }

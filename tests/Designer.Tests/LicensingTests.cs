@@ -187,8 +187,12 @@ namespace Designer.Tests
                 Assert.False(preferences.uninstallButton.isEnabled());
             } finally {
                 NSApplication.NSApp.setDelegate(applicationDelegate);
-                File.WriteAllText(defaults, kept);
-                NSUserDefaults.resetStandardUserDefaults();
+                // The values go back into the same defaults object the program's preferences hold.
+                NSMutableDictionary saved = new NSString(kept).propertyList();
+                NSArray keys = saved.allKeys();
+                for (int i = 0; i < keys.count(); i++)
+                    NSUserDefaults.standardUserDefaults().setObject(saved.objectForKey(keys.objectAtIndex(i)), (NSString)keys.objectAtIndex(i));
+                NSUserDefaults.standardUserDefaults().synchronize();
             }
         }
 

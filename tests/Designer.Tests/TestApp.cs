@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 using NextStep;
@@ -45,6 +46,13 @@ namespace Designer.Tests {
             launchedWindowController = (DesignerDocumentWindowController)((DesignerDocument)launchedDocuments.objectAtIndex(0)).windowControllers().objectAtIndex(0);
             documentWindowShownAtLaunch = launchedWindowController.window().isVisible();
             return controller;
+        }
+
+        /// <summary>Runs xdotool on the test display with the words given, pumping events until it ends.</summary>
+        public static void Xdo(string args) {
+            Process p = Process.Start(new ProcessStartInfo("sh", "-c \"xdotool " + args + "\"") { UseShellExecute = false });
+            while (!p.HasExited) { Application.DoEvents(); System.Threading.Thread.Sleep(5); }
+            for (int i = 0; i < 20; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(5); }
         }
 
         /// <summary>A new untitled document from the default stationery, with its window.</summary>
