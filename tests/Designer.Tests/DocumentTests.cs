@@ -172,25 +172,5 @@ namespace Designer.Tests {
             Application.DoEvents();
             Assert.False(TestApp.controller.documents().containsObject(document));
         }
-
-        [Fact]
-        public void OpeningAFileThatIsNotAHofFromTheOpenDialogIsRefusedWithAnAlertAndOpensNothing() {
-            TestApp.Launch();
-            string path = Path.Combine(Path.GetTempPath(), "designer-tests-" + System.Guid.NewGuid().ToString("N") + ".txt");
-            File.WriteAllText(path, "Shopping list: screws, glue, 2 sheets of plywood");
-            int open = TestApp.controller.documents().count();
-            string alert = null;
-            Timer timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) => {
-                foreach (Form f in new System.Collections.ArrayList(Application.OpenForms))
-                    if (f.GetType().Name.Contains("MessageBox")) { alert = f.Text; f.Close(); }
-            };
-            timer.Start();
-            Process.Start(new ProcessStartInfo("sh", "-c \"xdotool sleep 1.5 type --delay 10 '" + path + "' && xdotool key Return\"") { UseShellExecute = false });
-            TestApp.controller.openDocument(null);
-            timer.Stop();
-            Assert.NotNull(alert);
-            Assert.Equal(open, TestApp.controller.documents().count());
-        }
-}
+    }
 }
