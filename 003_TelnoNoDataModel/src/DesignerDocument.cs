@@ -275,12 +275,13 @@ namespace TelnoNo.DataModel
 		
 		public override void setPrintInfo( NSPrintInfo printInfo ) {
 			NSUndoManager undoManager = this.undoManager(  );
+			NSPrintInfo oldPrintInfo = base.printInfo(  );
 
 			base.setPrintInfo( printInfo );
 			_documentData.setAllowsRedraw( true );
 			undoManager.setActionName( NSLocalizedStringFromTable((NSString)"Change Print Info", UndoStrings, null) );
-			// Registers the old print info with the undo manager after the base call changes it.
-			undoManager.prepareWithInvocationTarget( this, base.printInfo(  ) );
+			// Registers the old print info, taken before the base call changed it, with the undo manager.
+			undoManager.prepareWithInvocationTarget( this, oldPrintInfo );
 		}
 		
 		public bool shouldChangePrintInfo( NSPrintInfo newPrintInfo ) {

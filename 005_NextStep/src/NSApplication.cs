@@ -171,9 +171,11 @@ namespace NextStep {
 
         private void finishLaunching(string path) {
             sendToDelegate("applicationWillFinishLaunching:", new NSNotification("NSApplicationWillFinishLaunchingNotification", this, null));
-            if (path != null)
-                sendToDelegate("application:openFile:", this, (NSString)path);
-            else
+            if (path != null) {
+                object opened = null;
+                try { opened = sendToDelegate("application:openFile:", this, (NSString)path); } catch (Exception) { }
+                if (!(opened is bool ok && ok)) NSDocumentController.alertCouldNotOpen(path);
+            } else
                 sendToDelegate("applicationOpenUntitledFile:", this);
             sendToDelegate("applicationDidFinishLaunching:", new NSNotification("NSApplicationDidFinishLaunchingNotification", this, null));
         }
@@ -185,7 +187,7 @@ namespace NextStep {
 
         /// <summary>
         /// Asks the delegate (applicationShouldTerminate:) and the edited documents, sends
-        /// applicationWillTerminate: and ends the loop.
+        /// applicationWillTerminate:, writes the user defaults and ends the loop.
         /// </summary>
         public void terminate(NSObject sender) {
             if (sendToDelegate("applicationShouldTerminate:", this) is bool ok && !ok)
@@ -194,6 +196,7 @@ namespace NextStep {
             if (documents != null && !documents.reviewUnsavedDocuments())
                 return;
             sendToDelegate("applicationWillTerminate:", new NSNotification("NSApplicationWillTerminateNotification", this, null));
+            NSUserDefaults.standardUserDefaults().synchronize();
             _terminating = true;
             Application.Exit();
         }

@@ -102,10 +102,15 @@ namespace NextStep {
                 foreach (string f in panel.FileNames) {
                     NSObject d = null;
                     try { d = openDocumentWithContentsOfFile(ns(f), true); } catch (Exception) { }
-                    if (d == null) MessageBox.Show("The document \u201c" + Path.GetFileName(f) + "\u201d could not be opened.", Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    if (d == null) alertCouldNotOpen(f);
                 }
             }
             return null;
+        }
+
+        /// <summary>The alert for a file that could not be opened (a failed open from the Open panel or the command line).</summary>
+        public static void alertCouldNotOpen(string path) {
+            MessageBox.Show("The document \u201c" + Path.GetFileName(path) + "\u201d could not be opened.", Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
 
         public virtual IBAction saveAllDocuments(NSObject sender) {

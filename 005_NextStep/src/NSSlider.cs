@@ -51,12 +51,12 @@ namespace NextStep{
 		/// Finds the first tick above the scaled value and picks between it and the tick before it,
 		/// with ties going to the lower tick. With multiplier 1000, Minimum 0 and TickFrequency
 		/// 500, the value 0.7 is 700, which is 300 from 1000 and 200 from 500, so it returns 0.5.
-		/// If no tick lies above the value, Minimum/multiplier is returned.
+		/// If no tick lies above the value, Maximum/multiplier is returned.
 		/// </summary>
 		public double closestTickMarkValueToValue(double value)
 		{
 			int lassoWinValue = (int)(value * Coca_Windows_ValueMultiplier);
-			double closestValue = ((double)winTrackBar.Minimum / Coca_Windows_ValueMultiplier);
+			double closestValue = ((double)winTrackBar.Maximum / Coca_Windows_ValueMultiplier);
 
 			int tickFreq = winTrackBar.TickFrequency;
 			int maxValue = winTrackBar.Maximum; int minValue = winTrackBar.Minimum;

@@ -262,6 +262,56 @@ namespace Designer.Tests {
         }
 
         [Fact]
+        public void TheMaterialsTabListsEqualBlocksAsOnePartWithTheirQuantity() {
+            DesignerDocument document = NewDocument(3);
+            DesignerGraphic[] graphics = Design(document);
+            // Drawn blocks are sized relative to the design, which the later ones grow; the same
+            // width typed into each makes them equal.
+            NSOutlineView outline = Window(document).objectHierarchyController().objectHierarchyView();
+            for (int i = 0; i < 3; i++) {
+                outline.expandItem(graphics[i]);
+                EditCell(outline, AttributeRow(outline, graphics[i], "Width"), 2, "1");
+            }
+            Window(document).tabView_.selectTabViewItemAtIndex(2);
+            Application.DoEvents();
+            NSOutlineView materials = Window(document).materialsController().billOfMaterialsView();
+
+            Assert.Equal(2, materials.numberOfRows());
+            Assert.Equal(new[] { "1", "3" }, Enumerable.Range(0, 2).Select(r => Cell(materials, r, 2)).OrderBy(q => q));
+        }
+
+        [Fact]
+        public void TheCuttingDiagramShowsThePartsAndTheKerfSetsTheirMargin() {
+            DesignerDocument document = NewDocument(0);
+            DesignerGraphic block = Design(document)[0];
+            DesignerBannersController banners = DesignerBannersController.sharedBannersController();
+            DesignerCuttingDiagramController cutting = Window(document).cuttingDiagramController_;
+            Designer2DCuttingDiagram diagram = Window(document).twoDCuttingDiagram;
+            banners.showsCuttingDiagramCheckbox.setState(eButtonStates.NSOnState);
+            banners.showsCuttingDiagramCheckboxAction(banners.showsCuttingDiagramCheckbox);
+            try {
+                Assert.Same(diagram, Window(document).relevantView());
+                Assert.True(Window(document).twoDCuttingDiagramPluginView.isDescendantOf(Window(document).twoDContainingView));
+                Assert.Same(block, ((DesignerGraphic)diagram.rootObject().graphics().objectAtIndex(diagram.rootObject().graphics().indexOfObject(block.follower()))).graphic());
+                banners.sawKerfSlider.setFloatValue(27);
+                banners.sawKerfSliderAction(banners.sawKerfSlider);
+                Assert.Equal(27 / 2.0 / diagram.zoomFactor(), diagram.marginAroundObjects(), 3);
+
+                Select((DesignerGraphic)block.follower());
+                double width = Value(block, "Width"), height = Value(block, "Height");
+                cutting.rotateClockwiseButtonAction(cutting.rotateClockwiseButton);
+                Assert.Equal(height, Value((DesignerGraphic)block.follower(), "Width"), 3);
+                Assert.Equal(width, Value((DesignerGraphic)block.follower(), "Height"), 3);
+            } finally {
+                banners.sawKerfSlider.setFloatValue(18);
+                banners.sawKerfSliderAction(banners.sawKerfSlider);
+                banners.showsCuttingDiagramCheckbox.setState(eButtonStates.NSOffState);
+                banners.showsCuttingDiagramCheckboxAction(banners.showsCuttingDiagramCheckbox);
+                document.close();
+            }
+        }
+
+        [Fact]
         public void RenamingAPartInTheMaterialsTabRenamesTheGraphic() {
             DesignerDocument document = NewDocument(2);
             DesignerGraphic cylinder = Design(document)[3];

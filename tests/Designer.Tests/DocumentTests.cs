@@ -172,5 +172,100 @@ namespace Designer.Tests {
             Application.DoEvents();
             Assert.False(TestApp.controller.documents().containsObject(document));
         }
+    
+        [Fact]
+        public void SaveStaysBehindTheLicenceCheck() {
+            DesignerDocument document = NewDocument();
+            string path = Written(document, "Saved.hof"), saved = File.ReadAllText(path);
+            document.setFileName(NSObject.ns(path));
+            Add(document, 2, 100, 100, 220, 170);
+            TestApp.controller.saveDocument(null);
+            Assert.Equal(saved, File.ReadAllText(path));
+            Assert.True(document.isDocumentEdited());
+            document.updateChangeCount(NSDocumentChangeType.NSChangeCleared);
+            document.close();
+        }
+
+        /// <summary>What a save in the Smart Objects library does once its save panel has written the file.</summary>
+        [Fact]
+        public void ASaveInTheSmartObjectsLibraryShowsTheNewFileInItsOutline() {
+            DesignerDocument document = NewDocument();
+            DesignerSmartObjectsManager library = Inspector.smartObjectsManager();
+            string path = Path.Combine((string)library.resourcePath(), "Cabinet.hof");
+            Assert.True(document.writeToFile(NSObject.ns(path), Constants_DI.HOFDocumentType));
+            try {
+                library.call(new SEL("reloadOutlineView:didSave:contextInfo:"), document, true, null);
+                Assert.NotNull(library.itemWithTitle(NSObject.ns("Cabinet")));
+            } finally {
+                File.Delete(path);
+                library.reloadOutlineView();
+                document.close();
+            }
+        }
+
+        /// <summary>
+        /// What Page Setup does once its dialog is closed with OK: the document takes the new print
+        /// info (Mono's page setup dialog needs an installed printer, so the test starts after it).
+        /// </summary>
+        [Fact]
+        public void PageSetupTurnsThePageToLandscapeAndUndoTurnsItBack() {
+            DesignerDocument document = NewDocument();
+            NSPrintInfo before = document.printInfo(), landscape = new NSPrintInfo();
+            landscape.initWithDictionary(before.dictionary());
+            landscape.setOrientation(NSPrintingOrientation.NSLandscapeOrientation);
+            Assert.True(document.shouldChangePrintInfo(landscape));
+            document.setPrintInfo(landscape);
+            Assert.True(document.printInfo().paperSize().width > document.printInfo().paperSize().height);
+            document.undoManager().undo();
+            Assert.Same(before, document.printInfo());
+            document.close();
+        }
+
+        /// <summary>
+        /// Starts the program itself on a display of its own, with the preferences in a new folder
+        /// (written first when text is given) and the arguments given; waits for a window whose name
+        /// matches, then presses the keys over the menu bar. True when the program then quits by itself.
+        /// </summary>
+        private static bool RunProgram(string arguments, string window, string keys, string preferences, out string config) {
+            config = Path.Combine(Path.GetTempPath(), "designer-tests-" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(config);
+            if (preferences != null) File.WriteAllText(Path.Combine(config, "com.cyvovio.telnono.plist"), preferences);
+            string script = Path.Combine(config, "run.sh");
+            File.WriteAllText(script, "exec > \"$0.log\" 2>&1; mono \"$1\" $2 & p=$!\n" +
+                "timeout 60 xdotool search --sync --onlyvisible --name \"$3\" >/dev/null || { kill $p; exit 2; }\n" +
+                "sleep 1; xdotool mousemove 500 10 key $4\n" +
+                "for i in $(seq 50); do kill -0 $p 2>/dev/null || exit 0; sleep 0.2; done\nkill $p; exit 3\n");
+            ProcessStartInfo start = new ProcessStartInfo("xvfb-run", "-a -s \"-screen 0 1280x1024x24\" sh \"" + script + "\" \"" +
+                Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Designer.exe") + "\" \"" + arguments + "\" \"" + window + "\" \"" + keys + "\"") { UseShellExecute = false };
+            start.Environment["XDG_CONFIG_HOME"] = config;
+            using (Process process = Process.Start(start)) {
+                Assert.True(process.WaitForExit(120000));
+                return process.ExitCode == 0;
+            }
+        }
+
+        [Fact]
+        public void TheCommandLineOpensADesignAndQuitFromTheMenuSavesTheWindowFrames() {
+            DesignerDocument document = NewDocument();
+            string path = Written(document, "CommandLine.hof"), config;
+            document.close();
+            Assert.True(RunProgram(path, "^" + Path.GetFileNameWithoutExtension(path) + " - ", "ctrl+q", null, out config));
+            Assert.Contains("\"NSWindow Frame Inspectors\"", File.ReadAllText(Path.Combine(config, "com.cyvovio.telnono.plist")));
+        }
+
+        [Fact]
+        public void TheLastSavedFileIsOpenedAgainAtLaunch() {
+            DesignerDocument document = NewDocument();
+            string path = Written(document, "LastSaved.hof"), config;
+            document.close();
+            Assert.True(RunProgram("", "^" + Path.GetFileNameWithoutExtension(path) + " - ", "ctrl+q", "{ \"Last Saved File\" = \"" + path + "\"; }", out config));
+        }
+
+        [Fact]
+        public void AFileThatIsNotADesignOnTheCommandLineGetsAnAlertAndTheProgramRunsOn() {
+            string path = Path.Combine(Path.GetTempPath(), "designer-tests-" + System.Guid.NewGuid().ToString("N") + ".txt"), config;
+            File.WriteAllText(path, "not a design");
+            Assert.True(RunProgram(path, "^OK$", "Return ctrl+q", null, out config));
+        }
     }
 }

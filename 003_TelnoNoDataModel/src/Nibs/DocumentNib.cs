@@ -49,6 +49,7 @@ namespace TelnoNo.DataModel
             owner.twoDCuttingDiagramPluginView.winControl.Controls.Add(buttons);
             cutting.cuttingDiagramView_ = owner.twoDCuttingDiagram;
             cutting.rotateClockwiseButton = button(buttons, "Rotate Clockwise", cutting, cutting.rotateClockwiseButtonAction);
+            cutting.rotateClockwiseButton.setTag(1); // about the front axis: a part turns in the diagram's plane
             button(buttons, "Show Stock Materials", cutting, cutting.showStockMaterialsButtonAction);
             cutting.switchGroupEditingStatesButton = button(buttons, (string)Constants_DI.enableGroupEditing, cutting, cutting.switchGroupEditingStatesButtonAction);
 
