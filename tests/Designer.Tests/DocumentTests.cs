@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using NextStep;
 using NextStep.Definitions;
@@ -153,6 +154,60 @@ namespace Designer.Tests {
             Bitmap page = PrintedPage(document);
             Assert.True(Changed(empty, page) > 2000);
             document.close();
+        }
+
+        [Fact]
+        public void PrintOfTheMaterialsTabRendersThePartsList() {
+            DesignerDocument document = NewDocument();
+            Controller(document).tabView_.selectTabViewItemAtIndex(2);
+            Application.DoEvents();
+            NSOutlineView materials = Controller(document).materialsController().billOfMaterialsView();
+            NSPrintInfo info = document.printInfo();
+            info.setJobDisposition(NSPrintInfo.NSPrintSaveJob);
+            NSPrintOperation empty = NSPrintOperation.printOperationWithView(materials, info), parts = NSPrintOperation.printOperationWithView(materials, info);
+            empty.runOperation();
+            Controller(document).tabView_.selectTabViewItemAtIndex(0);
+            Add(document, 2, 100, 100, 220, 170);
+            Add(document, 3, 260, 100, 330, 170);
+            Controller(document).tabView_.selectTabViewItemAtIndex(2);
+            Application.DoEvents();
+            parts.runOperation();
+            Assert.True(Changed(empty.pageImages[0], parts.pageImages[0]) > 100);
+            document.close();
+        }
+
+        /// <summary>Clicks the item of the main menu at the path of titles given.</summary>
+        private static void ClickMenu(params string[] titles) {
+            Menu menu = TestApp.mainMenu.GetMainMenu();
+            foreach (string title in titles)
+                menu = menu.MenuItems.Cast<MenuItem>().First(item => item.Text == title);
+            ((MenuItem)menu).PerformClick();
+            Application.DoEvents();
+        }
+
+        [Fact]
+        public void TheMenuJumpsToAnInspectorTabAndAPreferencesTab() {
+            NewDocument().close();
+            ClickMenu("Inspector", "Colors");
+            Assert.Equal("Colors", Inspector.inspectorTabView.selectedTabViewItem().identifier().ToString());
+            ClickMenu("Designer", "Preferences", "Templates");
+            DesignerPreferencesController preferences = DesignerPreferencesController.sharedPreferencesController();
+            Assert.Equal("Templates", preferences.preferencesTabView.selectedTabViewItem().identifier().ToString());
+            Assert.True(preferences.window().isVisible());
+            preferences.window().orderOut(null);
+        }
+
+        [Fact]
+        public void AboutCentresItsPanelOnTheFirstDesignWindow() {
+            NewDocument();
+            ClickMenu("Designer", "About Designer");
+            NSWindow about = TestApp.controller.aboutBox();
+            Assert.StartsWith("About", about.title().ToString());
+            Assert.True(about.isVisible());
+            NSRect first = ((NSWindowController)((NSDocument)TestApp.controller.documents().objectAtIndex(0)).windowControllers().objectAtIndex(0)).window().frame();
+            Assert.InRange(Methods_NS.NSMidX(about.frame()) - Methods_NS.NSMidX(first), -1, 1);
+            Assert.InRange(Methods_NS.NSMidY(about.frame()) - Methods_NS.NSMidY(first), -1, 1);
+            about.orderOut(null);
         }
 
         [Fact]
