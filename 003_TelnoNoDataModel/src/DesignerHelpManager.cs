@@ -39,8 +39,8 @@ namespace TelnoNo.DataModel
             // Page path joins the base with one slash, so "index.html" becomes
             // "<base>/index.html"; a leading slash in the path gives a double slash.
             var url = string.Format("{0}/{1}", _baseUrl, pagePath.winString);
-            // Starting a URL hands it to the system's default web browser.
-            System.Diagnostics.Process.Start(url);
+            // The workspace hands the URL to the system's default web browser.
+            NSWorkspace.sharedWorkspace().openURL(NSURL.URLWithString(url));
         }
 
         public void goToAnchorNamed(NSString anchorName) { }

@@ -7,9 +7,14 @@ namespace NextStep {
 
         public static NSWorkspace sharedWorkspace() { return _shared; }
 
+        /// <summary>
+        /// Mono's shell execute finds no program for a URL on Linux, so there xdg-open hands it to
+        /// the desktop's browser.
+        /// </summary>
         public bool openURL(NSURL url) {
             if (url == null) return false;
-            Process.Start(new ProcessStartInfo(url.absoluteString().winString) { UseShellExecute = true });
+            string address = url.absoluteString().winString;
+            Process.Start(System.Environment.OSVersion.Platform == System.PlatformID.Unix ? new ProcessStartInfo("xdg-open", address) { UseShellExecute = false } : new ProcessStartInfo(address) { UseShellExecute = true });
             return true;
         }
     }

@@ -211,6 +211,18 @@ namespace Designer.Tests {
         }
 
         [Fact]
+        public void HelpHandsItsPageToTheBrowser() {
+            TestApp.Launch();
+            string opened = Path.Combine(Path.GetTempPath(), "designer-tests-" + System.Guid.NewGuid().ToString("N")), browser = opened + ".sh";
+            File.WriteAllText(browser, "#!/bin/sh\necho \"$1\" > \"" + opened + "\"\n");
+            Process.Start("chmod", "+x " + browser).WaitForExit();
+            System.Environment.SetEnvironmentVariable("BROWSER", browser);
+            ClickMenu("Help", "Special Keys");
+            for (int i = 0; i < 100 && !File.Exists(opened); i++) System.Threading.Thread.Sleep(50);
+            Assert.Equal("http://help.vendor.example/hotkeys/index.html", File.ReadAllText(opened).Trim());
+        }
+
+        [Fact]
         public void SameDocumentOpensASecondWindowOnTheDesignAndCloseWindowClosesOnlyIt() {
             DesignerDocument document = NewDocument();
             Controller(document).sameDocument(null);
@@ -293,6 +305,8 @@ namespace Designer.Tests {
             ProcessStartInfo start = new ProcessStartInfo("xvfb-run", "-a -s \"-screen 0 1280x1024x24\" sh \"" + script + "\" \"" +
                 Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Designer.exe") + "\" \"" + arguments + "\" \"" + window + "\" \"" + keys + "\"") { UseShellExecute = false };
             start.Environment["XDG_CONFIG_HOME"] = config;
+            // Its licence requests go to a closed port on this machine, not to the run's stand-in.
+            start.Environment["DESIGNER_REGISTRATION_URL"] = "http://127.0.0.1:9/register.cgi";
             using (Process process = Process.Start(start)) {
                 Assert.True(process.WaitForExit(120000));
                 return process.ExitCode == 0;
