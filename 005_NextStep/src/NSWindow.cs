@@ -475,9 +475,11 @@ namespace NextStep {
                 uint flags = NSEvent.CurrentModifierFlags();
                 bool left = (Control.MouseButtons & MouseButtons.Left) != 0;
                 NSEventType? type = null;
-                if (!left && (mask & Constants_NS.NSLeftMouseUpMask) != 0) type = NSEventType.NSLeftMouseUp;
+                // A move and the release can arrive in one pass of events; the move is reported
+                // first, as a drag, and the release on the next call.
+                if (pos != lastPos && (mask & Constants_NS.NSLeftMouseDraggedMask) != 0 && (left || (mask & Constants_NS.NSLeftMouseUpMask) != 0)) type = NSEventType.NSLeftMouseDragged;
+                else if (!left && (mask & Constants_NS.NSLeftMouseUpMask) != 0) type = NSEventType.NSLeftMouseUp;
                 else if (flags != lastFlags && (mask & Constants_NS.NSFlagsChangedMask) != 0) type = NSEventType.NSFlagsChanged;
-                else if (left && pos != lastPos && (mask & Constants_NS.NSLeftMouseDraggedMask) != 0) type = NSEventType.NSLeftMouseDragged;
                 if (type != null) {
                     Point q = winForm.PointToClient(pos);
                     NSEvent ev = new NSEvent(type.Value, Methods_NS.NSMakePoint(q.X, winForm.ClientSize.Height - q.Y), flags, 1, (NSString)"", this);

@@ -190,10 +190,13 @@ namespace Designer.Tests {
             NewDocument().close();
             ClickMenu("Inspector", "Colors");
             Assert.Equal("Colors", Inspector.inspectorTabView.selectedTabViewItem().identifier().ToString());
-            ClickMenu("Designer", "Preferences", "Templates");
             DesignerPreferencesController preferences = DesignerPreferencesController.sharedPreferencesController();
+            NSObject shown = preferences.preferencesTabView.selectedTabViewItem().identifier();
+            ClickMenu("Designer", "Preferences", "Templates");
             Assert.Equal("Templates", preferences.preferencesTabView.selectedTabViewItem().identifier().ToString());
             Assert.True(preferences.window().isVisible());
+            // The tab shown before goes back: the registration tests read fields the shown tab refreshes.
+            preferences.preferencesTabView.selectTabViewItemAtIndex(preferences.preferencesTabView.indexOfTabViewItemWithIdentifier(shown));
             preferences.window().orderOut(null);
         }
 

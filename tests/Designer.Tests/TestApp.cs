@@ -1,14 +1,25 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using NextStep;
 using TelnoNo.DataModel;
 using Xunit;
+using Xunit.Abstractions;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("Designer.Tests.ByClassName", "Designer.Tests")]
 
 namespace Designer.Tests {
+    /// <summary>The test classes share one running program, so they run in one fixed order: by name.</summary>
+    public class ByClassName : ITestCollectionOrderer {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections) {
+            return collections.OrderBy(c => c.DisplayName, StringComparer.Ordinal);
+        }
+    }
+
     /// <summary>
     /// Starts the program once per test run as DesignerMain does, but sends the launch callbacks
     /// itself instead of running the message loop. The user defaults live in a folder of the run's
