@@ -312,6 +312,18 @@ namespace Designer.Tests {
         }
 
         [Fact]
+        public void ShowStockMaterialsOpensTheLibraryOnThePlywood() {
+            DesignerDocument document = NewDocument(0);
+            DesignerSmartObjectsManager library = Inspector.smartObjectsManager();
+            NSObject plywood = library.itemWithTitle(NSObject.ns("plywood"));
+            library.outlineView.collapseItem(plywood, false);
+            Window(document).cuttingDiagramController_.showStockMaterialsButtonAction(null);
+            Assert.Equal(Constants_DI.DesignerLibraryKey.ToString(), Inspector.inspectorTabView.selectedTabViewItem().identifier().ToString());
+            Assert.True(library.outlineView.isItemExpanded(plywood));
+            document.close();
+        }
+
+        [Fact]
         public void RenamingAPartInTheMaterialsTabRenamesTheGraphic() {
             DesignerDocument document = NewDocument(2);
             DesignerGraphic cylinder = Design(document)[3];
