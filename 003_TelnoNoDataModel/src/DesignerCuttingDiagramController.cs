@@ -98,6 +98,13 @@ namespace TelnoNo.DataModel
                         break;
                     }
                 }
+            // The button offers the way that applies: arranging the objects of the selected groups,
+            // or selecting again the groups of the selected objects.
+            if (switchGroupEditingStatesButton != null)
+            {
+                switchGroupEditingStatesButton.setEnabled(enabled);
+                switchGroupEditingStatesButton.setTitle(enabled && !canSelect ? Constants_DI.disableGroupEditing : Constants_DI.enableGroupEditing);
+            }
         }
         public void updateCuttingDiagramControls(NSNotification notification)
         {

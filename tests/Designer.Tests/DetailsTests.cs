@@ -312,6 +312,37 @@ namespace Designer.Tests {
         }
 
         [Fact]
+        public void SwitchGroupEditingArrangesTheObjectsOfAGroupAndSelectsTheGroupAgain() {
+            DesignerDocument document = NewDocument(0);
+            DesignerGraphic[] graphics = Design(document);
+            DesignerBannersController banners = DesignerBannersController.sharedBannersController();
+            DesignerCuttingDiagramController cutting = Window(document).cuttingDiagramController_;
+            NSButton button = cutting.switchGroupEditingStatesButton;
+            banners.showsCuttingDiagramCheckbox.setState(eButtonStates.NSOnState);
+            banners.showsCuttingDiagramCheckboxAction(banners.showsCuttingDiagramCheckbox);
+            try {
+                Select((DesignerGraphic)graphics[0].follower());
+                Inspector.relevantView().viewManager().selectGraphic((DesignerGraphic)graphics[1].follower());
+                TestApp.controller.groupObjectsAction(null);
+                Application.DoEvents();
+                DesignerGroup group = (DesignerGroup)((DesignerGraphic)graphics[0].follower()).parent();
+                Assert.Equal(Constants_DI.enableGroupEditing.ToString(), button.title().ToString());
+                cutting.switchGroupEditingStatesButtonAction(button);
+                Assert.False(group.isSelectable());
+
+                Select((DesignerGraphic)graphics[0].follower());
+                Assert.Equal(Constants_DI.disableGroupEditing.ToString(), button.title().ToString());
+                cutting.switchGroupEditingStatesButtonAction(button);
+                Assert.True(group.isSelectable());
+                Assert.True(Window(document).twoDCuttingDiagram.isSelected(group));
+            } finally {
+                banners.showsCuttingDiagramCheckbox.setState(eButtonStates.NSOffState);
+                banners.showsCuttingDiagramCheckboxAction(banners.showsCuttingDiagramCheckbox);
+                document.close();
+            }
+        }
+
+        [Fact]
         public void ShowStockMaterialsOpensTheLibraryOnThePlywood() {
             DesignerDocument document = NewDocument(0);
             DesignerSmartObjectsManager library = Inspector.smartObjectsManager();
