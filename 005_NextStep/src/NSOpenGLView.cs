@@ -21,6 +21,8 @@ namespace NextStep {
                 _needsDisplay = false;
             };
             control.Resize += (s, e) => update();
+            // A context is not left current on a window that is being destroyed.
+            control.HandleDestroyed += (s, e) => { if (_openGLContext != null) _openGLContext.clearDrawable(); };
         }
 
         public NSOpenGLView() : this(CreatePanel(), null) { }
