@@ -103,7 +103,7 @@ namespace TelnoNo.DataModel
             if (switchGroupEditingStatesButton != null)
             {
                 switchGroupEditingStatesButton.setEnabled(enabled);
-                switchGroupEditingStatesButton.setTitle(enabled && !canSelect ? Constants_DI.disableGroupEditing : Constants_DI.enableGroupEditing);
+                switchGroupEditingStatesButton.setTitle(enabled && !canSelect ? Constants_DI.enableGroupSelecting : Constants_DI.enableGroupEditing);
             }
         }
         public void updateCuttingDiagramControls(NSNotification notification)

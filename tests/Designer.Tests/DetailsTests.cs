@@ -331,7 +331,7 @@ namespace Designer.Tests {
                 Assert.False(group.isSelectable());
 
                 Select((DesignerGraphic)graphics[0].follower());
-                Assert.Equal(Constants_DI.disableGroupEditing.ToString(), button.title().ToString());
+                Assert.Equal(Constants_DI.enableGroupSelecting.ToString(), button.title().ToString());
                 cutting.switchGroupEditingStatesButtonAction(button);
                 Assert.True(group.isSelectable());
                 Assert.True(Window(document).twoDCuttingDiagram.isSelected(group));

@@ -369,7 +369,6 @@ namespace NextStep
 		public static NSString DesignerCuttingDiagramShouldChange = ns("Cutting Diagram Should Change");
 		public static NSString enableGroupSelecting = ns("Stop Arranging Objects in Containing Group");
 		public static NSString enableGroupEditing = ns("Arrange Objects in Group");
-		public static NSString disableGroupEditing = ns("Select Group");
 
 		/// <summary>
 		/// Single-letter keys keep stored dimension data short. The Pre13 keys are kept next to
