@@ -280,6 +280,13 @@ namespace Designer.Tests {
             Assert.Equal(new[] { "1", "3" }, Enumerable.Range(0, 2).Select(r => Cell(materials, r, 2)).OrderBy(q => q));
         }
 
+        /// <summary>Ticks or clears the Controls window's "Show cutting diagram" checkbox.</summary>
+        private static void ShowCuttingDiagram(bool on) {
+            DesignerBannersController banners = DesignerBannersController.sharedBannersController();
+            banners.showsCuttingDiagramCheckbox.setState(on ? eButtonStates.NSOnState : eButtonStates.NSOffState);
+            banners.showsCuttingDiagramCheckboxAction(banners.showsCuttingDiagramCheckbox);
+        }
+
         [Fact]
         public void TheCuttingDiagramShowsThePartsAndTheKerfSetsTheirMargin() {
             DesignerDocument document = NewDocument(0);
@@ -287,8 +294,7 @@ namespace Designer.Tests {
             DesignerBannersController banners = DesignerBannersController.sharedBannersController();
             DesignerCuttingDiagramController cutting = Window(document).cuttingDiagramController_;
             Designer2DCuttingDiagram diagram = Window(document).twoDCuttingDiagram;
-            banners.showsCuttingDiagramCheckbox.setState(eButtonStates.NSOnState);
-            banners.showsCuttingDiagramCheckboxAction(banners.showsCuttingDiagramCheckbox);
+            ShowCuttingDiagram(true);
             try {
                 Assert.Same(diagram, Window(document).relevantView());
                 Assert.True(Window(document).twoDCuttingDiagramPluginView.isDescendantOf(Window(document).twoDContainingView));
@@ -305,8 +311,7 @@ namespace Designer.Tests {
             } finally {
                 banners.sawKerfSlider.setFloatValue(18);
                 banners.sawKerfSliderAction(banners.sawKerfSlider);
-                banners.showsCuttingDiagramCheckbox.setState(eButtonStates.NSOffState);
-                banners.showsCuttingDiagramCheckboxAction(banners.showsCuttingDiagramCheckbox);
+                ShowCuttingDiagram(false);
                 document.close();
             }
         }
@@ -315,11 +320,9 @@ namespace Designer.Tests {
         public void SwitchGroupEditingArrangesTheObjectsOfAGroupAndSelectsTheGroupAgain() {
             DesignerDocument document = NewDocument(0);
             DesignerGraphic[] graphics = Design(document);
-            DesignerBannersController banners = DesignerBannersController.sharedBannersController();
             DesignerCuttingDiagramController cutting = Window(document).cuttingDiagramController_;
             NSButton button = cutting.switchGroupEditingStatesButton;
-            banners.showsCuttingDiagramCheckbox.setState(eButtonStates.NSOnState);
-            banners.showsCuttingDiagramCheckboxAction(banners.showsCuttingDiagramCheckbox);
+            ShowCuttingDiagram(true);
             try {
                 Select((DesignerGraphic)graphics[0].follower());
                 Inspector.relevantView().viewManager().selectGraphic((DesignerGraphic)graphics[1].follower());
@@ -336,8 +339,7 @@ namespace Designer.Tests {
                 Assert.True(group.isSelectable());
                 Assert.True(Window(document).twoDCuttingDiagram.isSelected(group));
             } finally {
-                banners.showsCuttingDiagramCheckbox.setState(eButtonStates.NSOffState);
-                banners.showsCuttingDiagramCheckboxAction(banners.showsCuttingDiagramCheckbox);
+                ShowCuttingDiagram(false);
                 document.close();
             }
         }

@@ -77,7 +77,7 @@ namespace Designer.Tests {
         }
 
         private static string Written(DesignerDocument document, string name) {
-            string path = Path.Combine(Path.GetTempPath(), "designer-tests-" + System.Guid.NewGuid().ToString("N") + "-" + name);
+            string path = TestApp.TempPath("-" + name);
             Assert.True(document.writeToFile(NSObject.ns(path), Constants_DI.HOFDocumentType));
             return path;
         }
@@ -216,7 +216,7 @@ namespace Designer.Tests {
         [Fact]
         public void HelpHandsItsPageToTheBrowser() {
             TestApp.Launch();
-            string opened = Path.Combine(Path.GetTempPath(), "designer-tests-" + System.Guid.NewGuid().ToString("N")), browser = opened + ".sh";
+            string opened = TestApp.TempPath(""), browser = opened + ".sh";
             File.WriteAllText(browser, "#!/bin/sh\necho \"$1\" > \"" + opened + "\"\n");
             Process.Start("chmod", "+x " + browser).WaitForExit();
             System.Environment.SetEnvironmentVariable("BROWSER", browser);
@@ -297,7 +297,7 @@ namespace Designer.Tests {
         /// matches, then presses the keys over the menu bar. True when the program then quits by itself.
         /// </summary>
         private static bool RunProgram(string arguments, string window, string keys, string preferences, out string config) {
-            config = Path.Combine(Path.GetTempPath(), "designer-tests-" + System.Guid.NewGuid().ToString("N"));
+            config = TestApp.TempPath("");
             Directory.CreateDirectory(config);
             if (preferences != null) File.WriteAllText(Path.Combine(config, "com.cyvovio.telnono.plist"), preferences);
             string script = Path.Combine(config, "run.sh");
@@ -335,7 +335,7 @@ namespace Designer.Tests {
 
         [Fact]
         public void AFileThatIsNotADesignOnTheCommandLineGetsAnAlertAndTheProgramRunsOn() {
-            string path = Path.Combine(Path.GetTempPath(), "designer-tests-" + System.Guid.NewGuid().ToString("N") + ".txt"), config;
+            string path = TestApp.TempPath(".txt"), config;
             File.WriteAllText(path, "not a design");
             Assert.True(RunProgram(path, "^OK$", "Return ctrl+q", null, out config));
         }

@@ -35,7 +35,7 @@ namespace Designer.Tests {
 
         public static DesignerApplicationController Launch() {
             if (controller != null) return controller;
-            string config = Path.Combine(Path.GetTempPath(), "designer-tests-" + Guid.NewGuid().ToString("N"));
+            string config = TempPath("");
             Directory.CreateDirectory(config);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
             Environment.SetEnvironmentVariable("DESIGNER_REGISTRATION_URL", LicenceServerStandIn.Start());
@@ -57,6 +57,11 @@ namespace Designer.Tests {
             launchedWindowController = (DesignerDocumentWindowController)((DesignerDocument)launchedDocuments.objectAtIndex(0)).windowControllers().objectAtIndex(0);
             documentWindowShownAtLaunch = launchedWindowController.window().isVisible();
             return controller;
+        }
+
+        /// <summary>A new path in the temporary folder: designer-tests-, a fresh number, then the suffix.</summary>
+        public static string TempPath(string suffix) {
+            return Path.Combine(Path.GetTempPath(), "designer-tests-" + Guid.NewGuid().ToString("N") + suffix);
         }
 
         /// <summary>Runs xdotool on the test display with the words given, pumping events until it ends.</summary>
