@@ -9,7 +9,7 @@ namespace NextStep {
     /// <summary>
     /// Undo and redo stacks of groups of recorded invocations. A group opens at the first
     /// registration (or setActionName) and closes when the application goes idle after the
-    /// current event (Application.Idle), at endUndoGrouping, or when undo()/redo() runs; so each
+    /// current event (Application.Idle), or when undo()/redo() runs; so each
     /// user action is one undo step. While undoing, registrations go to the redo stack, and while
     /// redoing to the undo stack, as in Cocoa. A group's invocations run last-registered first.
     /// </summary>
@@ -30,7 +30,6 @@ namespace NextStep {
         private readonly List<Group> redoStack = new List<Group>();
         private Group openGroup;
         private Group replayGroup;
-        private int groupingLevel;
         private bool undoing, redoing, closeOnIdle;
 
         /// <summary>
@@ -53,16 +52,6 @@ namespace NextStep {
             undoStack.Clear();
             redoStack.Clear();
             openGroup = null;
-            groupingLevel = 0;
-        }
-
-        public void beginUndoGrouping() {
-            currentGroup();
-            groupingLevel++;
-        }
-
-        public void endUndoGrouping() {
-            if (groupingLevel > 0 && --groupingLevel == 0) closeGroup();
         }
 
         public bool canUndo() { return undoGroup() != null; }
@@ -148,7 +137,7 @@ namespace NextStep {
         private void closeAtIdle(object sender, EventArgs e) {
             Application.Idle -= closeAtIdle;
             closeOnIdle = false;
-            if (groupingLevel == 0) closeGroup();
+            closeGroup();
         }
 
         /// <summary>Files the open group as an undo step and tells observers (the document counts a change).</summary>
@@ -159,7 +148,6 @@ namespace NextStep {
                 undoStack.Add(closed);
                 NSNotificationCenter.defaultCenter().postNotificationName(ns("NSUndoManagerDidCloseUndoGroupNotification"), this);
             }
-            groupingLevel = 0;
         }
 
         /// <summary>The first method on the stack outside this class: the one registering the undo.</summary>

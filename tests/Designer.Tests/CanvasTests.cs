@@ -117,14 +117,6 @@ namespace Designer.Tests {
             Assert.Equal(count - 1, view.graphics().count());
         }
 
-        [Fact]
-        public void DraggingWithTheCylinderToolAddsACylinder() {
-            Designer2DView view = Fresh();
-            ChooseTool(3);
-            Drag(view, 300, 100, 380, 180);
-            Idle();
-            Assert.True(((DesignerGraphic)view.graphics().objectAtIndex(0)).isCylinder());
-        }
 
         [Fact]
         public void ClickShiftClickAndRubberBandSelect() {

@@ -47,9 +47,8 @@ namespace Designer.Tests {
 
         /// <summary>One user action: its undo registrations close as one step, as at the idle after an event.</summary>
         private static void Step(System.Action action) {
-            Undo.beginUndoGrouping();
             action();
-            Undo.endUndoGrouping();
+            Application.RaiseIdle(System.EventArgs.Empty);
         }
 
         private static void Click(NSButton box) {

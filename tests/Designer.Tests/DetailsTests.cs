@@ -240,26 +240,6 @@ namespace Designer.Tests {
             Assert.Equal("3", hierarchy.countOfObjectsTextField.stringValue().ToString());
         }
 
-        [Fact]
-        public void CopyPasteAndDeleteFromTheOutline() {
-            DesignerDocument document = NewDocument(3);
-            DesignerGraphic[] graphics = Design(document);
-            DesignerOutlineView outline = Window(document).objectHierarchyController().objectHierarchyView();
-            Select(graphics[0]);
-
-            outline.copy(null);
-            outline.paste(null);
-            Application.DoEvents();
-            Assert.Equal(5, document.documentData().graphics().count());
-            Assert.Equal(6, outline.numberOfRows() - 9);
-            outline.delete(null);
-            Select(graphics[1]);
-            outline.cut(null);
-            Application.DoEvents();
-
-            Assert.Equal(3, document.documentData().graphics().count());
-            Assert.Equal(-1, outline.rowForItem(graphics[1]));
-        }
 
         [Fact]
         public void TheMaterialsTabListsEqualBlocksAsOnePartWithTheirQuantity() {

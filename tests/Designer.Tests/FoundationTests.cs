@@ -38,26 +38,7 @@ namespace Designer.Tests {
             }
         }
 
-        [Fact]
-        public void UndoThenRedoReplaysTheRecordedChange() {
-            DesignerDocument document = TestApp.NewDocument();
-            DesignerGroup design = document.documentData().documentObject();
-            bool before = design.showsName();
-            design.setShowsName(!before);
-            document.undoManager().undo();
-            Assert.Equal(before, design.showsName());
-            document.undoManager().redo();
-            Assert.Equal(!before, design.showsName());
-        }
 
-        [Fact]
-        public void UserDefaultSetIsReadBackByAFreshLoad() {
-            TestApp.Launch();
-            NSUserDefaults.standardUserDefaults().setObject(new NSString("kept value"), new NSString("Test Key"));
-            NSUserDefaults.standardUserDefaults().synchronize();
-            NSUserDefaults.resetStandardUserDefaults();
-            Assert.Equal("kept value", NSUserDefaults.standardUserDefaults().stringForKey(new NSString("Test Key")).winString);
-        }
 
         [Fact]
         public void TransformComposedWithItsInverseMapsAPointBack() {

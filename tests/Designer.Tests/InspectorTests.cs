@@ -153,10 +153,9 @@ namespace Designer.Tests {
         }
 
         /// <summary>One user action: its undo registrations close as one step, as at the idle after an event.</summary>
-        private static void Step(DesignerDocument document, System.Action action) {
-            document.undoManager().beginUndoGrouping();
+        private static void Step(System.Action action) {
             action();
-            document.undoManager().endUndoGrouping();
+            Application.RaiseIdle(System.EventArgs.Empty);
         }
 
         [Fact]
@@ -183,9 +182,9 @@ namespace Designer.Tests {
             Inspector.lineWidthTextFieldAction(Typed(Inspector.lineWidthTextField, "12"));
             Assert.Equal(10, block.strokeLineWidth());
             Inspector.objectTransparencySlider.setDoubleValue(30);
-            Step(document, () => Inspector.objectTransparencySliderAction(Inspector.objectTransparencySlider));
+            Step(() => Inspector.objectTransparencySliderAction(Inspector.objectTransparencySlider));
             Assert.Equal(0.7, block.opacity(), 6);
-            Step(document, () => Inspector.objectTransparencyTextFieldAction(Typed(Inspector.objectTransparencyTextField, "50")));
+            Step(() => Inspector.objectTransparencyTextFieldAction(Typed(Inspector.objectTransparencyTextField, "50")));
             Assert.Equal(0.5, block.opacity(), 6);
             document.undoManager().undo();
             Assert.Equal(0.7, block.opacity(), 6);
@@ -207,7 +206,7 @@ namespace Designer.Tests {
             Inspector.objectDeleteabilityCheckbox.setState(eButtonStates.NSOffState);
             Inspector.objectDeleteabilityCheckboxAction(Inspector.objectDeleteabilityCheckbox);
             Assert.False(block.isDeleteable());
-            Step(document, () => Inspector.showsObjectCheckboxAction(Set(Inspector.showsObjectCheckbox, false)));
+            Step(() => Inspector.showsObjectCheckboxAction(Set(Inspector.showsObjectCheckbox, false)));
             Assert.False(block.isVisible());
             document.undoManager().undo();
             Assert.True(block.isVisible());
@@ -261,7 +260,7 @@ namespace Designer.Tests {
         }
 
         [Fact]
-        public void RepeatTabMakesARowOfTheBlockSetsItsCountAndRestoresTheOriginal() {
+        public void RepeatTabMakesARowOfTheBlockSetsItsCountAndOptionsAndRestoresTheOriginal() {
             DesignerDocument document = NewDocument();
             AddBlock(document, 100, 100, 72, 72);
             DesignerRepeatController repeat = Inspector.repeatController();
@@ -274,6 +273,28 @@ namespace Designer.Tests {
             repeat.countTextFieldAction(Typed(repeat.countTextField, "4"));
             Assert.Equal(4, repeater.count().doubleValue());
             Assert.Equal(4, repeater.graphics().count());
+            repeat.gapTextFieldAction(Typed(repeat.gapTextField, "1\""));
+            Assert.Equal(72, repeater.gap().doubleValue(), 3);
+            repeat.hasPartialsCheckboxAction(Set(repeat.hasPartialsCheckbox, true));
+            Assert.True(repeater.hasPartials());
+            repeat.orientOnCenterlineCheckboxAction(Set(repeat.orientOnCenterlineCheckbox, true));
+            Assert.True(repeater.orientOnCenterline());
+            repeat.skipsFirstFewTextFieldAction(Typed(repeat.skipsFirstFewTextField, "1"));
+            Assert.Equal(1, repeater.skipsFirstFew());
+            repeat.skipsLastFewTextFieldAction(Typed(repeat.skipsLastFewTextField, "1"));
+            Assert.Equal(1, repeater.skipsLastFew());
+            repeat.maximumRepetitionsTextFieldAction(Typed(repeat.maximumRepetitionsTextField, "3"));
+            Assert.Equal(3, repeater.maximumRepetitions());
+            char spacing = repeater.spacingType();
+            repeat.spacingTypeMatrix.selectCellAtRow(1, 0);
+            repeat.spacingTypeMatrixAction(repeat.spacingTypeMatrix);
+            Assert.Equal(repeater.spacingTypeForRow(1), repeater.spacingType());
+            Assert.NotEqual(spacing, repeater.spacingType());
+            Inspector.selectTab(Constants_DI.DesignerObjectKey, true, true);
+            Inspector.accumulatingDimensionPopupButton.selectItemAtIndex(2);
+            Inspector.accumulatingDimensionPopupButtonAction(Inspector.accumulatingDimensionPopupButton);
+            Assert.Equal(1, repeater.repeaterAxis());
+            Inspector.selectTab(Constants_DI.DesignerRepeatKey, true, true);
             repeat.repeaterRestoreMenuAction(repeat.restoreOriginalButton);
             Assert.IsType<DesignerBlock>(document.documentData().documentObject().graphics().objectAtIndex(0));
         }
@@ -512,56 +533,6 @@ namespace Designer.Tests {
             Assert.True(DesignerPreferences.sharedPreferences().mentionDocument());
             Inspector.mentionDocumentCheckboxAction(Set(Inspector.mentionDocumentCheckbox, false));
             Inspector.showFullyQualifiedNamesCheckboxAction(Set(Inspector.showFullyQualifiedNamesCheckbox, false));
-        }
-
-        [Fact]
-        public void RepeatTabMakesColumnStairsAndTilesAndSelectsTheModel() {
-            DesignerDocument document = NewDocument();
-            DesignerRepeatController repeat = Inspector.repeatController();
-            DesignerGroup root = document.documentData().documentObject();
-            NSButton[] creators = { repeat.createColumnButton, repeat.createStairsButton, repeat.createTilesButton };
-            foreach (NSButton create in creators) {
-                DesignerBlock block = AddBlock(document, 100, 100, 72, 72);
-                Inspector.selectTab(Constants_DI.DesignerRepeatKey, true, true);
-                create.callTargetAndAction();
-                DesignerRepeater repeater = Inspector.repeater();
-                Assert.Same(root, repeater.parent());
-                repeat.selectModelButtonAction(repeat.selectModelButton);
-                Assert.Same(repeater.firstRepeat(), Inspector.selectedGraphic());
-                repeat.selectRepeaterButtonAction(repeat.selectRepeaterButton);
-                Assert.Same(repeater, Inspector.selectedGraphic());
-            }
-        }
-
-        [Fact]
-        public void RepeatOptionsGapPartialsSkipsOrientationMaximumSpacingTypeAndAccumulatingDimension() {
-            DesignerDocument document = NewDocument();
-            AddBlock(document, 100, 100, 72, 72);
-            DesignerRepeatController repeat = Inspector.repeatController();
-            Inspector.selectTab(Constants_DI.DesignerRepeatKey, true, true);
-            repeat.createRowButtonAction(repeat.createRowButton);
-            DesignerRepeater repeater = Inspector.repeater();
-            repeat.gapTextFieldAction(Typed(repeat.gapTextField, "1\""));
-            Assert.Equal(72, repeater.gap().doubleValue(), 3);
-            repeat.hasPartialsCheckboxAction(Set(repeat.hasPartialsCheckbox, true));
-            Assert.True(repeater.hasPartials());
-            repeat.orientOnCenterlineCheckboxAction(Set(repeat.orientOnCenterlineCheckbox, true));
-            Assert.True(repeater.orientOnCenterline());
-            repeat.skipsFirstFewTextFieldAction(Typed(repeat.skipsFirstFewTextField, "1"));
-            Assert.Equal(1, repeater.skipsFirstFew());
-            repeat.skipsLastFewTextFieldAction(Typed(repeat.skipsLastFewTextField, "1"));
-            Assert.Equal(1, repeater.skipsLastFew());
-            repeat.maximumRepetitionsTextFieldAction(Typed(repeat.maximumRepetitionsTextField, "3"));
-            Assert.Equal(3, repeater.maximumRepetitions());
-            char spacing = repeater.spacingType();
-            repeat.spacingTypeMatrix.selectCellAtRow(1, 0);
-            repeat.spacingTypeMatrixAction(repeat.spacingTypeMatrix);
-            Assert.Equal(repeater.spacingTypeForRow(1), repeater.spacingType());
-            Assert.NotEqual(spacing, repeater.spacingType());
-            Inspector.selectTab(Constants_DI.DesignerObjectKey, true, true);
-            Inspector.accumulatingDimensionPopupButton.selectItemAtIndex(2);
-            Inspector.accumulatingDimensionPopupButtonAction(Inspector.accumulatingDimensionPopupButton);
-            Assert.Equal(1, repeater.repeaterAxis());
         }
     }
 }

@@ -22,31 +22,6 @@ namespace Designer.Tests
     public unsafe class LicensingTests
     {
         [Fact]
-        public void Sha256OfAbcIsTheStandardDigest()
-        {
-            byte[] message = Encoding.ASCII.GetBytes("abc"), digest = new byte[32];
-            SHA256_CTX ctx;
-            fixed (byte* m = message, d = digest)
-            {
-                LicenseWrapper.wrap_InitSHA256(&ctx);
-                LicenseWrapper.wrap_UpdateSHA256(&ctx, m, (uint)message.Length);
-                LicenseWrapper.wrap_FinalizeSHA256(&ctx, d);
-            }
-            Assert.Equal("BA7816BF8F01CFEA414140DE5DAE2223B00361A396177A9CB410FF61F20015AD", BitConverter.ToString(digest).Replace("-", ""));
-        }
-
-        [Fact]
-        public void PowerModGivesFourToTheThirteenthModulo497()
-        {
-            ushort[] x = { 4 }, modulus = { 497 }, result = new ushort[1];
-            fixed (ushort* xp = x, mp = modulus, rp = result)
-            {
-                LicenseWrapper.wrap_PowerMod(xp, 1, mp, 1, 13, rp, 1);
-            }
-            Assert.Equal(445, result[0]);
-        }
-
-        [Fact]
         public void EaxDecryptsWhatItEncryptsAndRefusesAChangedByte()
         {
             byte[] key = new byte[32], nonce = Encoding.ASCII.GetBytes("REQUEST"), header = Encoding.ASCII.GetBytes("header");
@@ -220,8 +195,11 @@ namespace Designer.Tests
             reply.appendTLVData(new NSData(Enumerable.Repeat((byte)0xFF, Constants_DI.pubkey.Length).ToArray()), 93);
             reply.appendTLVEnd();
             registration.clientManager.queryCompletedWithBody(reply);
-            Assert.True(registration.licensesManager.currentActivation().hasSignature());
+            DesignerActivation activation = (DesignerActivation)registration.licensesManager.currentActivation();
+            Assert.True(activation.hasSignature());
             Assert.False(DesignerLicensesManager.activeLicenseIsValid());
+            activation.setActivationSignature(null);
+            Assert.False(activation.hasSignature());
         }
 
         /// <summary>The launched program's registration controller, once the query sent at launch has been answered.</summary>

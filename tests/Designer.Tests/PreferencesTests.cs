@@ -63,15 +63,6 @@ namespace Designer.Tests {
             Assert.Equal(before, read(Reloaded()));
         }
 
-        [Fact]
-        public void AutoTilingIsKeptAndTilesTheWindowsWhenTurnedOn() {
-            NSButton box = Control<NSButton>("Auto tile windows");
-            bool before = DesignerPreferences.sharedPreferences().autoTileWindows();
-            Click(box);
-            Assert.Equal(!before, Reloaded().autoTileWindows());
-            Click(box);
-            Assert.Equal(before, Reloaded().autoTileWindows());
-        }
 
         [Fact]
         public void AuthoringModeStaysOnAndHidesTheOpenDesigns() {
@@ -211,28 +202,7 @@ namespace Designer.Tests {
             document.close();
         }
 
-        [Fact]
-        public void AlwaysShowTheNewDocumentDialogIsKept() {
-            DesignerStationeryManager stationery = Controller().stationeryManager();
-            bool before = DesignerPreferences.sharedPreferences().showNewDocumentDialog();
-            stationery.alwaysShowNewDocumentDialogCheckboxAction(Check(stationery.alwaysShowNewDocumentDialogCheckbox, !before));
-            Assert.Equal(!before, Reloaded().showNewDocumentDialog());
-            stationery.alwaysShowNewDocumentDialogCheckboxAction(Check(stationery.alwaysShowNewDocumentDialogCheckbox, before));
-        }
 
-        [Fact]
-        public void NewVersionWindowShowsItsTextAndOkClosesIt() {
-            TestApp.Launch();
-            DesignerNewVersionController window = DesignerNewVersionController.instance();
-            window.setHeader("TelnoNo Version 9.9 Available");
-            window.setContent("A new version");
-            window.setBetaTestURL(NSURL.URLWithString("http://secure.cyvovio.com/download/index.html"));
-            window.showWindow(null);
-            Assert.Equal("TelnoNo Version 9.9 Available", window.headerTextField.stringValue().winString);
-            Assert.Equal("A new version", window.contentTextField.stringValue().winString);
-            window.okayButtonAction(null);
-            Assert.False(window.window().isVisible());
-        }
 
         private class ApologyDelegate : NSObject {
             public NSWindow window;

@@ -39,7 +39,6 @@ namespace Designer.Tests {
             Directory.CreateDirectory(config);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
             Environment.SetEnvironmentVariable("DESIGNER_REGISTRATION_URL", LicenceServerStandIn.Start());
-            NSUserDefaults.resetStandardUserDefaults();
             NSUserDefaults.standardUserDefaults().setBool(false, Constants_DI.ShowNewDocumentDialogKey);
             NSApplication.NSApp = new DesignerApplication();
             mainMenu = new MainMenuNib();
