@@ -23,8 +23,6 @@ public DesignerDocument userSelectedFile (NSString path)
 	NSWindow win;
 	int resultCode;
 	win = window();
-	// Reads the stationery folder again, so stationery saved since the last time is listed.
-	newDocumentManager.reloadOutlineView();
 	// Expands all items and selects the default before the modal loop starts, so a selection
 	// exists even if the user makes no choice.
 	newDocumentManager.expandAllItems();

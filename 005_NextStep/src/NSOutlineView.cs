@@ -125,7 +125,8 @@ namespace NextStep {
             if (winControl.IsHandleCreated) UpdateGrid();
         }
 
-        private void winControl_HandleCreated(object sender, System.EventArgs e) { UpdateGrid(); }
+        /// <summary>As Cocoa's, the view asks its data source for its rows when it is first shown.</summary>
+        private void winControl_HandleCreated(object sender, System.EventArgs e) { refreshRows(); }
 
         private void UpdateGrid() {
             bool evade = _evadeEvents;
