@@ -447,13 +447,20 @@ public class DesignerDocumentData : DesignerNode
 		DesignerGroup			oldCuttingList = _cuttingList;
 		DesignerGraphic		prototype = _prototypeGraphic;
 			// Read in the new stationery, which will lose the objects we
-			// were holding on to - better clean this up!
-		_document.initWithContentsOfFile(path, Constants_DI.HOFDocumentType);
+			// were holding on to - better clean this up! It is read into this data, which
+			// the document keeps, with the fresh root objects and units of a blank one.
+		DesignerDocumentData	blank = (DesignerDocumentData)new DesignerDocumentData().initWithinDocument(_document);
+		setDocumentObject(blank.documentObject());
+		setCuttingList(blank.cuttingList());
+		_unitsManager = blank.unitsManager();
+		_document.readFromFile(path, Constants_DI.HOFDocumentType);
 			// OK, we have the new stationery set up, carry over old values.
 		setDocumentObject(oldGraphic);
 		setCuttingList(oldCuttingList);
 		setPrototypeGraphic(prototype);
-			// Now things should be back to the way they were before stationery was applied
+			// Now things should be back to the way they were before stationery was applied,
+			// once they are synchronized again (the read synchronized the blank's objects)
+		synchronizeAllWith(_documentObject, _documentObject, false);
 		
 		_document.setFileName(_filename);
 			// A bit of a hack to make things be right sized.
@@ -463,6 +470,10 @@ public class DesignerDocumentData : DesignerNode
 			_currentController.initFromCachedValues();
 			_currentController.windowDidResize(null);
 		}
+			// The design and the controls are shown in the stationery's units.
+		_banners.setupUnitsManager();
+		_banners.updateAllPalettes();
+		_banners.updateForUnitsChange();
 		
 			//this is done on invalidate... this is for the other flags
 		setAllowsRedraw(true);

@@ -154,6 +154,7 @@ namespace Designer.Tests {
             NSData data = document.dataRepresentationOfType(Constants_DI.HOFDocumentType);
             File.WriteAllBytes(Path.Combine(folder, "Second.hof"), data.bytes());
             stationery.refreshButtonAction(null);
+            DesignerNewDocumentManager.sharedNewDocumentController().newDocumentManager.reloadOutlineView();
             DesignerFileWrapper second = (DesignerFileWrapper)stationery.itemWithTitle("Second");
             second.checkbox().cell().performClick(stationery.outlineView);
             Assert.Equal(Path.Combine(folder, "Second.hof"), (string)Reloaded().stationeryPath());
@@ -196,18 +197,26 @@ namespace Designer.Tests {
         }
 
         [Fact]
-        public void ApplyingAStationeryReadsItIntoTheOpenDocumentAndKeepsItsName() {
-            DesignerStationeryManager stationery = Controller().stationeryManager();
+        public void ApplyingAStationeryKeepsTheOpenDesignAndTakesTheStationerysUnits() {
             DesignerDocument document = TestApp.NewDocument();
-            DesignerInspectorController.sharedInspectorController().setDocument(document);
+            DesignerDocumentData data = document.documentData();
+            IDesignerRenderingProtocol view = ((DesignerDocumentWindowController)document.windowControllers().objectAtIndex(0)).relevantView();
+            DesignerBlock block = (DesignerBlock)NSObject.class_alloc(typeof(DesignerBlock));
+            block.initWithinDocument(document);
+            block.setParent(view.rootObject(), true);
+            block.set3DBounds(data.prototypeGraphic().bounds3D());
+            block.set2DBounds_inView(Methods_di.DPMakeRect(100, 100, 72, 36), view);
+            data.addGraphic(block, view, true);
+            string metric = TestApp.TempPath(".hof");
+            File.WriteAllText(metric, "{ DocumentVersion = \"1.5.0.0\"; UnitsManager = { AmericanTypes = NO; MetricTypes = YES; RulerMeasurementUnits = Millimeters; }; }");
             NSString name = document.fileName();
-            stationery.reloadOutlineView();
-            stationery.outlineView.selectRow(0, false);
-            stationery.enableApplierCheckboxAction(Check(stationery.enableApplierCheckbox, true));
-            Assert.True(stationery.applyToFileButton.isEnabled());
-            stationery.applyToFileButtonAction(stationery.applyToFileButton);
+            data.applyStationeryWithPath(metric);
+            File.Delete(metric);
+            Assert.Same(data, document.documentData());
+            Assert.Same(block, data.graphics().objectAtIndex(0));
+            Assert.Equal(1, data.billOfMaterials().count());
+            Assert.Equal("Millimeters", data.unitsManager().rulerMeasurementUnits().name().winString);
             Assert.Equal(name.winString, document.fileName().winString);
-            Assert.False(stationery.applyToFileButton.isEnabled());
             document.close();
         }
 
