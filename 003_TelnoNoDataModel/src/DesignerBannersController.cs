@@ -1631,10 +1631,9 @@ namespace TelnoNo.DataModel
 				{
 					calculatorLabelTextField.setStringValue(NSString.stringWithFormat("1{0} printed =",oldRuler.abbreviation()));
 					// Shows how many calculator units one printed ruler unit stands for: the zoom
-					// factor times the pixels per basis of the ruler type, divided by the display
-					// factor.
+					// factor times the size of the ruler unit, divided by the display factor.
 					if(geometry_ != null) calculatorMeasurementUnitsTextField.setDoubleValue
-						(geometry_.zoomFactor() * unitsManager().pixelsPerBasisForType(oldRuler.type())/displayFactor_);
+						(geometry_.zoomFactor() * oldRuler.doubleValue()/displayFactor_);
 				}
 				else
 				{
@@ -1824,9 +1823,10 @@ namespace TelnoNo.DataModel
 			}
 
 			NSUndoManager undoManager_ = this.undoManager();
-			// The typed value is converted to a zoom factor by the display factor divided by 72.
-			// For example, with a display factor of 72, typing 2 gives a zoom factor of 2.
-			double pixels = ((NSTextField)sender).doubleValue() * unitsManager_.displayFactor()/72;
+			// The typed value, calculator units for one printed ruler unit, is converted to a zoom
+			// factor by the display factor divided by the size of the ruler unit. For example, with
+			// inches for both, typing 2 gives a zoom factor of 2.
+			double pixels = ((NSTextField)sender).doubleValue() * unitsManager_.displayFactor()/unitsManager_.rulerMeasurementUnits().doubleValue();
 			double pastZoomFactor = geometry_.zoomFactor();
 			double pastFineZoomFactor = geometry_.fineZoomFactor();
 			uint pastMask = unitsManager_.availableUnitsMask();

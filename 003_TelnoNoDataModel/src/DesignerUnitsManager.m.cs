@@ -196,12 +196,12 @@ namespace TelnoNo.DataModel {
 			NSString ret;
 			
 			if (value >= drawn) {
-				value *= drawingResolution;
+				value *= computationCaliber;
 				scaleFactor = _scaledFormatter.scaleFactorFromValue(ref value);
 				first = _scaledFormatter.format(value, true);
 				ret = NSString.stringWithFormat("{0} = {1}{2}", first, scaleFactor, units);
 			} else {
-				value = drawingResolution / value;
+				value = computationCaliber / value;
 				scaleFactor = _unscaledFormatter.scaleFactorFromValue(ref value);
 				first = _unscaledFormatter.format(value, false, true);
 				ret = NSString.stringWithFormat("{0}{1} = {2}", scaleFactor, units, first);
