@@ -89,7 +89,7 @@ namespace NextStep{
             get { return (string)_headerCell.stringValue(); }
         }
 
-        public void setResizable(bool flag) { }
+        public void setResizable(bool flag) { _liveResizable = flag; }
 
         public void setDataCell(NSCell cell) {
             _cell = cell;

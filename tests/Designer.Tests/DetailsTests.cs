@@ -136,6 +136,24 @@ namespace Designer.Tests {
         }
 
         [Fact]
+        public void AWidthTypedIntoTheValuesColumnWhereTheUserSeesItChangesTheBlock() {
+            DesignerDocument document = NewDocument(3);
+            DesignerGraphic block = Design(document)[0];
+            NSOutlineView outline = Window(document).objectHierarchyController().objectHierarchyView();
+            outline.expandItem(block);
+            Window(document).window().winForm.Location = new System.Drawing.Point(620, 480);
+            Window(document).window().winForm.BringToFront();
+            Application.DoEvents();
+            System.Drawing.Rectangle cell = outline.winControl.GetCellBounds(AttributeRow(outline, block, "Width"), 2);
+            System.Drawing.Point a = outline.winControl.PointToScreen(new System.Drawing.Point(cell.X + 30, cell.Y + cell.Height / 2));
+
+            TestApp.Xdo("mousemove " + a.X + " " + a.Y + " click 1 sleep 0.3 click --repeat 2 --delay 80 1 sleep 0.5 mousemove " + (a.X + 10) + " " + a.Y + " click 1 sleep 0.2 key ctrl+a type 3");
+            TestApp.Xdo("key Return");
+
+            Assert.Equal(3 * 72, Value(block, "Width"), 3);
+        }
+
+        [Fact]
         public void AValueThatDoesNotParseLeavesTheBlockAsItWas() {
             DesignerDocument document = NewDocument(3);
             DesignerGraphic block = Design(document)[0];
