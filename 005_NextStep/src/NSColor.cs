@@ -84,6 +84,11 @@ namespace NextStep {
             return list == null ? null : DesignerColor.colorFromPropertyListRepresentation(list);
         }
 
+        /// <summary>Writes the colour's property list (DesignerColor's form) as the colour pasteboard type's data.</summary>
+        public void writeToPasteboard(NSPasteboard pasteboard) {
+            pasteboard.setData(DesignerColor.propertyListRepresentation(this).description().dataUsingEncoding(NSStringEncoding.NSUTF8StringEncoding), Constants_NS.NSColorPboardType);
+        }
+
         /// <summary>While set, NSColor.set() draws every colour opaque.</summary>
         public static bool ignoresAlpha() { return _ignoresAlpha; }
         public static void setIgnoresAlpha(bool flag) { _ignoresAlpha = flag; }

@@ -5,7 +5,8 @@ using NextStep.Definitions;
 namespace NextStep {
     /// <summary>
     /// A colour swatch over a button. Clicking it (or activate) makes it the active well and opens
-    /// a ColorDialog; a chosen colour is set and the action sent. Only one well is active at a time.
+    /// a ColorDialog; a chosen colour is set and the action sent. Only one well is active at a time,
+    /// and only while its dialog is open. A drag from the well drags its colour.
     /// </summary>
     public class NSColorWell : NSControl {
         private static NSColorWell _activeWell;
@@ -36,11 +37,26 @@ namespace NextStep {
             using (ColorDialog dialog = new ColorDialog()) {
                 dialog.Color = _color.winColour;
                 dialog.FullOpen = true;
-                if (dialog.ShowDialog() == DialogResult.OK) {
+                bool chosen = dialog.ShowDialog() == DialogResult.OK;
+                // The dialog is the colour panel; as in Cocoa, the well is no longer active once
+                // its panel is done, so the action below does not open it again.
+                deactivate();
+                if (chosen) {
                     setColor((NSColor)dialog.Color);
                     NSApplication.NSApp.ProcessWindowsEvent(this, new SEL("callTargetAndAction"));
                 }
             }
+        }
+
+        /// <summary>
+        /// As in Cocoa, a drag from the well drags its colour: the colour goes on the drag
+        /// pasteboard as NSColorPboardType and the drag runs until it is dropped.
+        /// </summary>
+        public override void mouseDragged(NSEvent theEvent) {
+            NSPasteboard pboard = NSPasteboard.pasteboardWithName(Constants_NS.NSDragPboard);
+            pboard.declareTypes(NSArray.arrayWithObject(Constants_NS.NSColorPboardType), this);
+            _color.writeToPasteboard(pboard);
+            _winControl.DoDragDrop(pboard.winDataObject(), DragDropEffects.Copy);
         }
 
         public void deactivate() {
