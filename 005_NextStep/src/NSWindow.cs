@@ -270,7 +270,20 @@ namespace NextStep {
 
         /// <summary>Shows the form without a modal loop.</summary>
         public void show() {
-            if (!winForm.Visible) winForm.Show();
+            if (!winForm.Visible) {
+                // X draws no colour key, so a clear window (setBackgroundColor) shows, as in Cocoa,
+                // what lies under it: the screen there when it appears, at least as large as the
+                // smallest window the window manager allows.
+                if (!winForm.TransparencyKey.IsEmpty) {
+                    Rectangle r = winForm.Bounds;
+                    Bitmap under = new Bitmap(Math.Max(r.Width, SystemInformation.MinimumWindowSize.Width), Math.Max(r.Height, SystemInformation.MinimumWindowSize.Height));
+                    using (Graphics g = Graphics.FromImage(under)) g.CopyFromScreen(r.Location, Point.Empty, under.Size);
+                    if (winForm.BackgroundImage != null) winForm.BackgroundImage.Dispose();
+                    winForm.BackgroundImage = under;
+                    winForm.BackgroundImageLayout = ImageLayout.None;
+                }
+                winForm.Show();
+            }
             if (winForm.WindowState == FormWindowState.Minimized) winForm.WindowState = FormWindowState.Normal;
         }
 
