@@ -44,7 +44,7 @@ namespace TelnoNo.DataModel
                 this.setTitle(Constants_DI.EmptyString);
                 setButtonType(NSButtonType.NSToggleButton);
                 setBezelStyle(NSBezelStyle.NSShadowlessSquareBezelStyle);
-                setImagePosition(NSCellImagePosition.NSImageOnly);
+                setImagePosition(NSCellImagePosition.NSImageOverlaps);
                 setBackgroundColor(NSColor.clearColor());
                 this.setAllowsMixedState(false);
                 // Not standalone by default; setupAsStandaloneButton switches this on afterwards.
