@@ -73,6 +73,7 @@ namespace TelnoNo.DataModel
         public NSButton			            showsPrintAreaCheckbox;
         public NSButton			            snapsToObjectsCheckbox;
         public NSButton			            showsCoarseGridCheckbox;
+        public NSButton			            showsDocumentObjectCheckbox;
         public NSButton			            fitDesignInWindowButton;
         public NSButton			            moveOriginToCenterButton;
         public NSButton			            centerDocumentObjectButton;
@@ -900,6 +901,10 @@ namespace TelnoNo.DataModel
 					Definitions.eButtonStates.NSOffState:Definitions.eButtonStates.NSOnState);
 				((NSControl)snapsToObjectsCheckbox).setEnabled(cuttingDiagramAvailable);
 				snapsToObjectsCheckbox.setState(!cuttingDiagramAvailable || !enableObjectSnap?
+					Definitions.eButtonStates.NSOffState:Definitions.eButtonStates.NSOnState);
+				// The document object's own visibility, which showsDocumentObjectCheckboxAction toggles.
+				((NSControl)showsDocumentObjectCheckbox).setEnabled(cuttingDiagramAvailable);
+				showsDocumentObjectCheckbox.setState(!cuttingDiagramAvailable || !documentData().documentObject().isVisible()?
 					Definitions.eButtonStates.NSOffState:Definitions.eButtonStates.NSOnState);
 			}
 		}

@@ -63,7 +63,7 @@ namespace TelnoNo.DataModel
             owner.showsPrintAreaCheckbox = check(row, 1, "Show print area", owner.showsPrintAreaCheckboxAction);
             row = l.place(new Panel(), null, 20);
             owner.showsOriginCheckbox = check(row, 0, "Show origin", owner.showsOriginMenuAction);
-            check(row, 1, "Show document object", owner.showsDocumentObjectCheckboxAction).setState(true);
+            owner.showsDocumentObjectCheckbox = check(row, 1, "Show document object", owner.showsDocumentObjectCheckboxAction);
             row = l.place(new Panel(), null, 20);
             owner.showsFineGridCheckbox = check(row, 0, "Show fine grid", owner.showsFineGridMenuAction);
             owner.showsCoarseGridCheckbox = check(row, 1, "Show coarse grid", owner.showsCoarseGridMenuAction);
