@@ -135,9 +135,10 @@ namespace TelnoNo.DataModel
 			
 			while (index-- > 0)
 			{
-				group = (Designer3DGraphic)graphics.objectAtIndex(index);
+				// A 2D graphic (an image) is no part: it reads as nil and is skipped.
+				group = graphics.objectAtIndex(index) as Designer3DGraphic;
 				
-				if (group.isFollower())
+				if (group != null && group.isFollower())
 					group = ((DesignerFollower)group).relevantGraphic();
 				
 				if (group != null)

@@ -103,12 +103,13 @@ namespace TelnoNo.DataModel
 		/// </summary>
 		public NSComparisonResult compare(DesignerBOMQualifier other)
 		{
-			Vector comparand = other.sorted();
+			// A graphic with no qualifier (an image) compares as nil would: every size reads 0.
+			Vector comparand = other != null ? other.sorted() : null;
 			
 			for (int index = 0; index < 3; index++)
 			{
 				double one = reducePrecision((double)_sorted.objectAtIndex(index).call("doubleValue"));
-				double another = reducePrecision((double)comparand.objectAtIndex(index).call("doubleValue"));
+				double another = reducePrecision(comparand != null ? (double)comparand.objectAtIndex(index).call("doubleValue") : 0);
 				
 				if (one < another)
 					return NSComparisonResult.OrderedAscending;
@@ -118,7 +119,7 @@ namespace TelnoNo.DataModel
 				
 				if (one == another)
 				{
-					int anotherKind = other.kind();
+					int anotherKind = other != null ? other.kind() : 0;
 					
 					if (_kind < anotherKind)
 						return NSComparisonResult.OrderedAscending;

@@ -1560,7 +1560,7 @@ public override void describeInView(IDesigner3DRenderingProtocol view, Definitio
             while (count-- > 0)
             {
                 Designer3DGraphic graphic =
-                    (Designer3DGraphic)_graphics.objectAtIndex(count);
+                    _graphics.objectAtIndex(count) as Designer3DGraphic;
 
                 if (graphic == null)
                     continue;

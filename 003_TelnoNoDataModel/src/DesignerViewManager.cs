@@ -1604,7 +1604,8 @@ namespace TelnoNo.DataModel
                 NSImage image = (NSImage)((new NSImage()).initWithPasteboard(pboard));
                 if ((image))
                 {
-                    DesignerImage graphic = (DesignerImage)((new DesignerImage()).init());
+                    DesignerImage graphic = (DesignerImage)((new DesignerImage()).initWithinDocument(this._view.document()));
+                    graphic.setObjectValue(this._view.document().documentData().nextObjectIdentifier());
                     // The image is placed at its natural pixel size, with its corner at the drop
                     // point.
                     graphic.set2DBounds_andInvalidateInView(Methods_di.DPMakeRect(point.x, point.y, image.size().width, image.size().height), this._view);
@@ -1627,7 +1628,8 @@ namespace TelnoNo.DataModel
                 NSImage image = (NSImage)((new NSImage()).initWithContentsOfFile(fileName));
                 if ((image))
                 {
-                    DesignerImage graphic = (DesignerImage)((new DesignerImage()).init());
+                    DesignerImage graphic = (DesignerImage)((new DesignerImage()).initWithinDocument(this._view.document()));
+                    graphic.setObjectValue(this._view.document().documentData().nextObjectIdentifier());
                     graphic.set2DBounds_andInvalidateInView(Methods_di.DPMakeRect(point.x, point.y, image.size().width, image.size().height), this._view);
                     graphic.setImage(image);
                     image.release();
