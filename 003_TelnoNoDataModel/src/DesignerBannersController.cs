@@ -237,7 +237,7 @@ namespace TelnoNo.DataModel
 				while(windowIndex-- > 0)
 				{
 					NSWindow childWindow = (NSWindow)windows.objectAtIndex(windowIndex);
-					if(childWindow.windowController().isKindOfClass(windowController))
+					if(childWindow.windowController() != null && childWindow.windowController().isKindOfClass(windowController))
 						removeChildWindow(childWindow);
 				}
 			}
@@ -256,7 +256,7 @@ namespace TelnoNo.DataModel
 				while(windowIndex-- > 0)
 				{
 					NSWindow childWindow = (NSWindow)windows.objectAtIndex(windowIndex);
-					if(childWindow.windowController().isKindOfClass(windowController))
+					if(childWindow.windowController() != null && childWindow.windowController().isKindOfClass(windowController))
 						addChildWindow(childWindow);
 				}
 			}
@@ -459,7 +459,7 @@ namespace TelnoNo.DataModel
 				wnd = (NSWindow)childWindows.objectAtIndex(childWindowIndex);
 				// Only child windows whose controller reports position 'B' are re-tiled.
 				if(((DesignerWindowController)wnd.windowController()).position() == 'B')
-					_applicationController.tileDocumentWindow(wnd,windowController.isEqualTo(this));
+					_applicationController.tileDocumentWindow(wnd,windowController != null && windowController.isEqualTo(this));
 			}
 		}
 
@@ -477,7 +477,7 @@ namespace TelnoNo.DataModel
 				while(windowIndex-- > 0)
 				{
 					NSWindow window = (NSWindow)windows.objectAtIndex(windowIndex);
-					if(window.isVisible() && window.windowController().isKindOfClass(windowController))
+					if(window.isVisible() && window.windowController() != null && window.windowController().isKindOfClass(windowController))
 						controlsWindow.addChildWindow(window,Definitions.NSWindowOrderingMode.NSWindowAbove);
 				}
 			}

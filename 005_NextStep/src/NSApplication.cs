@@ -37,6 +37,7 @@ namespace NextStep {
         private NSWindow _keyWindow, _mainWindow;
         private NSPanel _aboutPanel;
         private NSMenu _mainMenu;
+        internal Form menuBarForm;
         private bool _terminating;
 
         public NSApplication() {
@@ -153,6 +154,7 @@ namespace NextStep {
             if (mainForm is INibCode nib && nib.GetMainMenu() != null) {
                 _mainMenu = new NSMenu(nib.GetMainMenu());
                 mainForm.Menu = nib.GetMainMenu();
+                menuBarForm = mainForm;
             }
             mainForm.FormClosing += (s, e) => {
                 if (e.CloseReason == CloseReason.UserClosing && !_terminating) {

@@ -24,6 +24,12 @@ namespace NextStep {
         }
 
         public NSRect frame() { return toCocoa(_screen.Bounds); }
-        public NSRect visibleFrame() { return toCocoa(_screen.WorkingArea); }
+        /// <summary>As Cocoa's, the screen less the menu bar: the main menu's form takes its height off the top of the primary screen.</summary>
+        public NSRect visibleFrame() {
+            Rectangle r = _screen.WorkingArea;
+            Form bar = NSApplication.NSApp != null ? NSApplication.NSApp.menuBarForm : null;
+            if (_screen.Primary && bar != null) { r.Y += bar.Height; r.Height -= bar.Height; }
+            return toCocoa(r);
+        }
     }
 }
