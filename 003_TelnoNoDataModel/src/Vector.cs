@@ -1121,6 +1121,7 @@ namespace TelnoNo.DataModel
         public void setAutosaveName(NSString name)
         {
             _autosaveName = (string)name;
+            setWindowFrameAutosaveName(name);
         }
 
         public void setupPreviousFrame()

@@ -14,6 +14,7 @@ namespace NextStep {
         private NSDocument _document;
         private INibCodeSheet _nib;
         private bool _didLoadPending, _shouldCascadeWindows = true, _shouldCloseDocument, _shownOnce;
+        private NSString _windowFrameAutosaveName;
 
         public override NSObject initWithWindowNibName(NSString nibName) {
             return loadNib(nibName.winString);
@@ -44,6 +45,7 @@ namespace NextStep {
                     foreach (object o in nib.GetAllFreezeDriedObjects())
                         if (o is NSObject obj && !ReferenceEquals(obj, this)) obj.awakeFromNib();
                 awakeFromNib();
+                if (_windowFrameAutosaveName != null && _window.setFrameUsingName(_windowFrameAutosaveName)) _shownOnce = true;
                 windowDidLoad();
                 synchronizeWindowTitleWithDocumentName();
             }
@@ -56,6 +58,15 @@ namespace NextStep {
         }
 
         public bool isWindowLoaded() { return _window != null; }
+
+        /// <summary>
+        /// As Cocoa's: the window takes the frame saved under the name (an "NSWindow Frame name"
+        /// default), at once if it has loaded, else when it loads; a restored frame is not cascaded.
+        /// </summary>
+        public void setWindowFrameAutosaveName(NSString name) {
+            _windowFrameAutosaveName = name;
+            if (!_didLoadPending && _window != null && _window.setFrameUsingName(name)) _shownOnce = true;
+        }
 
         public virtual void windowDidLoad() { }
 
