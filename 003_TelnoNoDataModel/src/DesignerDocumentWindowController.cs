@@ -729,9 +729,10 @@ namespace TelnoNo.DataModel
             var geometry = view.geometry();
             view.setViewingData(_viewingData);
             geometry.setUnitsManager(unitsManager());
-            // With no saved entry, the geometry keeps its defaults but still gets the viewing data
-            // and the units manager.
+            // With no saved entry, the geometry keeps its default zoom, whose fine zoom factor is
+            // worked out again now that the units manager is attached.
             if (plist != null) geometry.initFromPropertyListRepresentation(plist);
+            else geometry.setZoomFactor(geometry.zoomFactor());
             view.setupFromController();
         }
 
