@@ -133,6 +133,17 @@ namespace Designer.Tests {
         }
 
         [Fact]
+        public void FirstZoomInOnANewDesignIsUndoneToOneToOne() {
+            NewDocument();
+            DesignerGeometry geometry = C.geometry();
+            Step(() => TestApp.controller.zoomInMenuAction(null));
+            Assert.InRange(geometry.zoomFactor(), 0.5, 1);
+            Undo.undo();
+            Assert.Equal(1, geometry.zoomFactor(), 6);
+            Assert.Contains("1\" = 1\" printed", C.zoomFormattedTextfield.stringValue().winString);
+        }
+
+        [Fact]
         public void ZoomSliderZoomMenuAndScaleText() {
             NewDocument();
             DesignerGeometry geometry = C.geometry();
