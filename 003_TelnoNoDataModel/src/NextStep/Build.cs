@@ -6,6 +6,6 @@ namespace NextStep
 	/// </summary>
 	public static class Build
 	{
-		public const int Version = 1;
+		public const string Version = "1";
 	}
 }
