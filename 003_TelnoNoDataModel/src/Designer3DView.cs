@@ -478,6 +478,8 @@ namespace TelnoNo.DataModel
             }
         }
 
+        public override bool acceptsFirstResponder() { return true; }
+
         public override void keyDown(NSEvent event_)
         {
             switch ((Keys)event_.keyCode())

@@ -38,7 +38,7 @@ namespace TelnoNo.DataModel
         {
             DesignerDocumentData data = DesignerInspectorController.sharedInspectorController().documentData();
             int keyCode = event_.keyCode();
-            if (data != null && keyCode == 51)
+            if (data != null && keyCode == 46)
             {
                 data.currentController().objectHierarchyController().deleteSelectedItems();
             }

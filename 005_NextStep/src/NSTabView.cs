@@ -55,12 +55,16 @@ namespace NextStep {
             NSTabViewItem item = (NSTabViewItem)_items[index];
             if (!shouldSelect(item)) return;
             tell("tabView:willSelectTabViewItem:", item);
+            // Mono's TabControl takes the keyboard focus when its tab changes, even in a window that
+            // is not key; as in Cocoa, the control that had the keys keeps them while it is shown.
+            Control focused = Form.ActiveForm?.ActiveControl;
             _selecting = true;
             try {
                 winControl.SelectedTab = item.tabPage;
             } finally {
                 _selecting = false;
             }
+            if (focused != null && focused != winControl && focused.CanFocus) focused.Focus();
             tell("tabView:didSelectTabViewItem:", item);
         }
 

@@ -116,6 +116,7 @@ namespace NextStep{
 
             text.SelectAll();
             text.BringToFront();
+            text.Focus();
         }
 
         protected override int GetMinimumHeight() {

@@ -46,6 +46,8 @@ namespace NextStep {
             control.MouseUp += new MouseEventHandler(_winControl_MouseUp);
             control.KeyDown += new KeyEventHandler(_winControl_KeyDown);
             control.KeyUp += new KeyEventHandler(_winControl_KeyUp);
+            // As in Cocoa, keys reach the keyDown: of a view that accepts first responder; the arrows and Tab move no WinForms focus.
+            control.PreviewKeyDown += (s, e) => { if (!HandlesKeyboardEvents && acceptsFirstResponder()) e.IsInputKey = true; };
             control.DragEnter += new DragEventHandler(_winControl_DragEnter);
             control.DragOver += new DragEventHandler(_winControl_DragOver);
             control.DragDrop += new DragEventHandler(_winControl_DragDrop);
@@ -407,6 +409,8 @@ namespace NextStep {
 
         #region Event processing
         private void _winControl_MouseDown(object sender, MouseEventArgs e) {
+            // As NSWindow does in Cocoa, a click makes a view that accepts first responder the first responder.
+            if (acceptsFirstResponder() && window() != null) window().makeFirstResponder(this);
             if (e.Button == MouseButtons.Right)
                 NSApplication.NSApp.ProcessWindowsEvent(this, new SEL("rightMouseDown:"), NSEvent.FromMouse(e, this, NSEventType.NSRightMouseDown));
             else if (e.Button == MouseButtons.Left)

@@ -263,9 +263,15 @@ namespace NextStep {
             if (NSApplication.NSApp != null) NSApplication.NSApp.windowActivated(this, true);
         }
 
+        /// <summary>
+        /// Raises the window without making it key. Mono's BringToFront of a form also asks the
+        /// window manager to activate it, so its plain raise (XplatUI.SetZOrder on top) is used.
+        /// </summary>
         public void orderFront(NSObject sender) {
             show();
-            winForm.BringToFront();
+            System.Reflection.MethodInfo raise = Type.GetType("System.Windows.Forms.XplatUI, System.Windows.Forms")?.GetMethod("SetZOrder", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            if (raise != null) raise.Invoke(null, new object[] { winForm.Handle, IntPtr.Zero, true, false });
+            else winForm.BringToFront();
         }
 
         /// <summary>Shows the form without a modal loop.</summary>
@@ -405,9 +411,9 @@ namespace NextStep {
 
         public NSToolbar toolbar() { return _toolbar; }
 
-        /// <summary>The responder set by makeFirstResponder, else the view of the focused control, else the window.</summary>
+        /// <summary>The responder set by makeFirstResponder while shown, else the view of the focused control, else the window.</summary>
         public NSResponder firstResponder() {
-            if (_firstResponder != null) return _firstResponder;
+            if (_firstResponder != null && !(_firstResponder is NSView view && !view.winControl.Visible)) return _firstResponder;
             Control c = winForm.ActiveControl;
             while (c is ContainerControl cc && cc.ActiveControl != null) c = cc.ActiveControl;
             for (; c != null && c != winForm; c = c.Parent) {
