@@ -162,12 +162,12 @@ namespace Designer.Tests {
         }
 
         [Fact]
-        public void TheRightArrowKeyNudgesTheSelection() {
+        public void TheRightArrowKeyNudgesTheClickedBlock() {
             Designer2DView view = Fresh();
             DesignerGraphic block = AddBlock(view, 100, 100, 160, 160);
             Idle();
             double x = block.bounds2DInView(view).origin.x;
-            view.winControl.Focus();
+            Click(view, 130, 130);
             TestApp.Xdo("key Right");
             Idle();
             Assert.True(block.bounds2DInView(view).origin.x > x);
