@@ -94,9 +94,6 @@ namespace NextStep{
             _text.Leave += new EventHandler(_text_Leave);
             _text.KeyPress += new KeyPressEventHandler(_text_KeyPress);
             
-            // While editing, focus moving to another control ends the edit; see
-            // NSApp_controlGotFocus.
-            NSApplication.NSApp.controlGotFocus += new NSApplication.ControlGotFocusEventHandler(NSApp_controlGotFocus);
             _parent._editingMode = true;
             // The editor is added to the grid's parent, not the grid, so the cell rectangle is
             // offset by the grid's Left and Top below.
@@ -117,6 +114,9 @@ namespace NextStep{
             text.SelectAll();
             text.BringToFront();
             text.Focus();
+            // While editing, focus moving to another control ends the edit; see
+            // NSApp_controlGotFocus.
+            NSApplication.NSApp.controlGotFocus += new NSApplication.ControlGotFocusEventHandler(NSApp_controlGotFocus);
         }
 
         protected override int GetMinimumHeight() {
@@ -352,7 +352,8 @@ namespace NextStep{
         /// </summary>
         private bool _alreadyInLeaveEvent = false;
         private void _text_Leave(object sender, EventArgs e) {
-            if (_alreadyInLeaveEvent)
+            // An ended editor stays a hidden child; its leaving (when the next editor takes the focus) ends nothing.
+            if (_alreadyInLeaveEvent || sender != _text)
                 return;
             
             SEL eventLeave = new SEL("FinishEditingText");
