@@ -90,9 +90,19 @@ namespace NextStep {
 
         /// <summary>
         /// Called after the view's size changed: lets the X server finish the resize before GL
-        /// draws again.
+        /// draws again. A current context is bound to another drawable and back, so GL takes up
+        /// the window's new size (Mesa reads a drawable's size again when it is bound anew).
         /// </summary>
-        public void update() { glXWaitX(); }
+        public void update() {
+            glXWaitX();
+            if (_current != this || _glxPixmap != IntPtr.Zero) return;
+            IntPtr pixmap = XCreatePixmap(_dpy, XDefaultRootWindow(_dpy), 1, 1, Marshal.ReadInt32(_visual, 2 * IntPtr.Size + 4));
+            IntPtr glxPixmap = glXCreateGLXPixmap(_dpy, _visual, pixmap);
+            glXMakeCurrent(_dpy, glxPixmap, _context);
+            glXMakeCurrent(_dpy, drawable(), _context);
+            glXDestroyGLXPixmap(_dpy, glxPixmap);
+            XFreePixmap(_dpy, pixmap);
+        }
 
         /// <summary>
         /// Draws from now on into a pixmap the size of bitmap.

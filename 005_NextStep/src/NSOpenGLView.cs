@@ -10,6 +10,7 @@ namespace NextStep {
     public class NSOpenGLView : NSView {
         private NSOpenGLPixelFormat _pixelFormat;
         private NSOpenGLContext _openGLContext;
+        private System.Drawing.Size _drawnSize;
 
         public NSOpenGLView(Control control, NSWindow parentWindow) : base(control, parentWindow) {
             implementsDrawRect = false;
@@ -17,6 +18,12 @@ namespace NextStep {
                 // A view taken out of its window (a removed tab's) is not drawn.
                 if (control.FindForm() == null) return;
                 openGLContext().makeCurrentContext();
+                // The context takes up the window's size before its first drawing and after a
+                // size change, as Cocoa's view updates its context when its surface changes.
+                if (control.Size != _drawnSize) {
+                    openGLContext().update();
+                    _drawnSize = control.Size;
+                }
                 drawRect(bounds());
                 _needsDisplay = false;
             };
