@@ -129,7 +129,7 @@ namespace TelnoNo.DataModel
 				base.mouseDown (event_);
 		}
 
-        public virtual void drawGraphic_withRenderingFlags(DesignerGraphic graphic, NextStep.Definitions.RenderingFlags renderWith)
+        public override void drawGraphic_withRenderingFlags(DesignerGraphic graphic, NextStep.Definitions.RenderingFlags renderWith)
         {
             // Follower orientation is updated immediately before drawing, so the part is drawn in
             // its current orientation.

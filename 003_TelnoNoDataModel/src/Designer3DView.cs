@@ -88,6 +88,40 @@ namespace TelnoNo.DataModel
             return _geometry.centerOfZoom();
         }
 
+        /// <summary>
+        /// The whole design, or the selected graphics, fit when they lie inside the view around
+        /// its centre of zoom.
+        /// </summary>
+        public override bool fitsObjectsAll(bool all)
+        {
+            return zoomRatioToFit(all) <= 1;
+        }
+
+        /// <summary>
+        /// Zooms about the centre of zoom so the design, or the selected graphics, take nine
+        /// tenths of the view, as the scale controls zoom (with undo).
+        /// </summary>
+        public override void fitObjectsAll(bool all)
+        {
+            double ratio = zoomRatioToFit(all);
+            if (ratio > 0)
+                DesignerBannersController.sharedBannersController().setScaleIsExact_zoomFactor(_geometry.scaleIsExact(), zoomFactor() * ratio / 0.9);
+        }
+
+        /// <summary>
+        /// By how much the zoom must grow for the bounds to reach no further from the centre of
+        /// zoom than the view's edges: above 1 when they reach past an edge.
+        /// </summary>
+        protected virtual double zoomRatioToFit(bool all)
+        {
+            DPRect fit = all ? rootObject().bounds2DInView(this) : _document.documentData().bounds2DForGraphics_inView(selectedGraphics(), this);
+            DPPoint center = _geometry.centerOfZoom();
+            NSRect bounds = this.bounds();
+            double x = Math.Max(Math.Abs(Methods_di.DPMinX(fit) - center.x), Math.Abs(Methods_di.DPMaxX(fit) - center.x));
+            double y = Math.Max(Math.Abs(Methods_di.DPMinY(fit) - center.y), Math.Abs(Methods_di.DPMaxY(fit) - center.y));
+            return Math.Max(x / (bounds.NSWidth() / 2), y / (bounds.NSHeight() / 2));
+        }
+
         public override void setFrame(NSRect rect)
         {
             base.setFrame(rect);
@@ -98,7 +132,7 @@ namespace TelnoNo.DataModel
 
         #region Describing the design
 
-        public virtual void drawGraphic_withRenderingFlags(Designer3DGraphic graphic, RenderingFlags renderWith)
+        public virtual void drawGraphic_withRenderingFlags(DesignerGraphic graphic, RenderingFlags renderWith)
         {
             graphic.describeInView(this, renderWith);
         }
@@ -132,6 +166,7 @@ namespace TelnoNo.DataModel
                 drawGrid();
             describeDesign(false, false);
             _renderer.draw();
+            drawPrintAreaInRect(bounds());
             drawCubetteAtPoint(Methods_NS.NSMakePoint(frame.NSWidth() - radius * 1.5, radius * 1.5), radius, radius * 3);
             _renderer.finish();
         }
@@ -146,11 +181,7 @@ namespace TelnoNo.DataModel
             DPPoint origin = _geometry.origin2D();
             double zoom = zoomFactor();
             DesignerUnitsManager units = _geometry.unitsManager();
-            GLMonitor.Gl.glMatrixMode(GLMonitor.GL_PROJECTION);
-            GLMonitor.Gl.glPushMatrix();
-            GLMonitor.Gl.glLoadIdentity();
-            GLMonitor.Gl.glOrtho(0, rect.NSWidth(), 0, rect.NSHeight(), -1, 1);
-            GLMonitor.Gl.glMatrixMode(GLMonitor.GL_MODELVIEW);
+            beginViewPoints(rect);
             GLMonitor.Gl.glLineWidth(1);
             if (_viewingData.showsFineGrid())
                 drawGridLines(rect, origin, units.computeZoomedFineGridSpacing(zoom, 9), _viewingData.fineGridColor());
@@ -161,9 +192,57 @@ namespace TelnoNo.DataModel
                 drawLine(_viewingData.colorForAxis(_geometry.horizontalAxisForOrientation()), 0, origin.y, rect.NSWidth(), origin.y);
                 drawLine(_viewingData.colorForAxis(_geometry.verticalAxisForOrientation()), origin.x, 0, origin.x, rect.NSHeight());
             }
+            endViewPoints();
+        }
+
+        /// <summary>
+        /// Until endViewPoints, GL takes view points (y up) and draws over what is there.
+        /// </summary>
+        protected static void beginViewPoints(NSRect rect)
+        {
+            GLMonitor.Gl.glPushAttrib(GLMonitor.GL_ENABLE_BIT);
+            GLMonitor.Gl.glDisable(GLMonitor.GL_DEPTH_TEST);
+            GLMonitor.Gl.glMatrixMode(GLMonitor.GL_PROJECTION);
+            GLMonitor.Gl.glPushMatrix();
+            GLMonitor.Gl.glLoadIdentity();
+            GLMonitor.Gl.glOrtho(0, rect.NSWidth(), 0, rect.NSHeight(), -1, 1);
+            GLMonitor.Gl.glMatrixMode(GLMonitor.GL_MODELVIEW);
+            GLMonitor.Gl.glPushMatrix();
+            GLMonitor.Gl.glLoadIdentity();
+        }
+
+        protected static void endViewPoints()
+        {
+            GLMonitor.Gl.glPopMatrix();
             GLMonitor.Gl.glMatrixMode(GLMonitor.GL_PROJECTION);
             GLMonitor.Gl.glPopMatrix();
             GLMonitor.Gl.glMatrixMode(GLMonitor.GL_MODELVIEW);
+            GLMonitor.Gl.glPopAttrib();
+        }
+
+        /// <summary>
+        /// The part of the view that a print takes, outlined as DesignerPrintableView outlines
+        /// it: the paper less its margins, centred in the rect, with the 25-point header band at
+        /// its foot. A print shows the design at the view's zoom around the same centre.
+        /// </summary>
+        public override void drawPrintAreaInRect(NSRect rect)
+        {
+            if (!_viewingData.showsPrintArea())
+                return;
+            NSPrintInfo printInfo = _document.printInfo();
+            NSSize size = printInfo.paperSize();
+            double width = size.width - printInfo.leftMargin() - printInfo.rightMargin();
+            double height = size.height - printInfo.topMargin() - printInfo.bottomMargin();
+            double x = rect.NSMinX() + (rect.NSWidth() - width) / 2, y = rect.NSMinY() + (rect.NSHeight() - height) / 2;
+            NSColor color = _viewingData.printAreaOutlineColor();
+            beginViewPoints(rect);
+            GLMonitor.Gl.glLineWidth(1);
+            drawLine(color, x, y, x + width, y);
+            drawLine(color, x + width, y, x + width, y + height);
+            drawLine(color, x + width, y + height, x, y + height);
+            drawLine(color, x, y + height, x, y);
+            drawLine(color, x, y + 25, x + width, y + 25);
+            endViewPoints();
         }
 
         protected static void drawGridLines(NSRect rect, DPPoint origin, double spacing, NSColor color)
