@@ -186,6 +186,28 @@ namespace Designer.Tests {
             Assert.Equal("Resize Object", document.undoManager().undoActionName().ToString());
         }
 
+        /// <summary>
+        /// A row widened by its right handle is drawn with its copies: a GL pick at the middle of
+        /// the last copy hits that copy and not the first.
+        /// </summary>
+        [Fact]
+        public void ARowWidenedByItsHandleDrawsItsCopies() {
+            Designer2DView view = Fresh();
+            DesignerGraphic block = AddBlock(view, 100, 100, 160, 160);
+            Idle();
+            DesignerRepeatController repeat = DesignerInspectorController.sharedInspectorController().repeatController();
+            repeat.createRowButtonAction(repeat.createRowButton);
+            DesignerRepeater repeater = (DesignerRepeater)view.graphics().objectAtIndex(0);
+            DPRect b = repeater.bounds2DInView(view);
+            Drag(view, b.origin.x + b.size.width, b.origin.y + b.size.height / 2, b.origin.x + b.size.width * 3.5, b.origin.y + b.size.height / 2);
+            Idle();
+            Assert.InRange(repeater.graphics().count(), 3, 4);
+            DesignerGraphic last = (DesignerGraphic)repeater.graphics().objectAtIndex(repeater.graphics().count() - 1);
+            DesignerHitList hits = view.objectsAtMouseLocation(Middle(last, view));
+            Assert.True(hits.containsObject(last));
+            Assert.False(hits.containsObject(block));
+        }
+
         [Fact]
         public void DraggingWithTheAltKeyClonesTheBlock() {
             Designer2DView view = Fresh();
