@@ -223,7 +223,8 @@ namespace TelnoNo.DataModel
         /// <summary>
         /// The part of the view that a print takes, outlined as DesignerPrintableView outlines
         /// it: the paper less its margins, centred in the rect, with the 25-point header band at
-        /// its foot. A print shows the design at the view's zoom around the same centre.
+        /// its foot. A print shows the design at the view's zoom around the same centre; its
+        /// off-screen view has print-factor pixels a point, so there the outline is the page's edge.
         /// </summary>
         public override void drawPrintAreaInRect(NSRect rect)
         {
@@ -231,8 +232,9 @@ namespace TelnoNo.DataModel
                 return;
             NSPrintInfo printInfo = _document.printInfo();
             NSSize size = printInfo.paperSize();
-            double width = size.width - printInfo.leftMargin() - printInfo.rightMargin();
-            double height = size.height - printInfo.topMargin() - printInfo.bottomMargin();
+            double factor = printFactor();
+            double width = (size.width - printInfo.leftMargin() - printInfo.rightMargin()) * factor;
+            double height = (size.height - printInfo.topMargin() - printInfo.bottomMargin()) * factor;
             double x = rect.NSMinX() + (rect.NSWidth() - width) / 2, y = rect.NSMinY() + (rect.NSHeight() - height) / 2;
             NSColor color = _viewingData.printAreaOutlineColor();
             beginViewPoints(rect);
@@ -241,7 +243,7 @@ namespace TelnoNo.DataModel
             drawLine(color, x + width, y, x + width, y + height);
             drawLine(color, x + width, y + height, x, y + height);
             drawLine(color, x, y + height, x, y);
-            drawLine(color, x, y + 25, x + width, y + 25);
+            drawLine(color, x, y + 25 * factor, x + width, y + 25 * factor);
             endViewPoints();
         }
 
