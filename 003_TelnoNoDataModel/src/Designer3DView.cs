@@ -228,7 +228,7 @@ namespace TelnoNo.DataModel
         /// </summary>
         public override void drawPrintAreaInRect(NSRect rect)
         {
-            if (!_viewingData.showsPrintArea())
+            if (_viewingData == null || !_viewingData.showsPrintArea())
                 return;
             NSPrintInfo printInfo = _document.printInfo();
             NSSize size = printInfo.paperSize();
