@@ -82,8 +82,13 @@ namespace TelnoNo.DataModel
         public override NSString orientationString() { return DesignerGeometry.verboseStringFromOrientation(orientation()); }
         public override void undoableUpdate() { setNeedsDisplay(true); }
 
+        /// <summary>
+        /// A view whose window has not loaded yet has no geometry; then, as a message to nil, it does nothing.
+        /// </summary>
         public override DPPoint updateFrame()
         {
+            if (_geometry == null)
+                return Constants_DI.DPZeroPoint;
             _geometry.setZoomCenterFromRect(bounds());
             return _geometry.centerOfZoom();
         }
