@@ -18,9 +18,11 @@ namespace TelnoNo.DataModel
 		public override void mouseMoved(NSEvent @event)
 		{
 			DesignerDocumentData dcdata = DesignerInspectorController.sharedInspectorController().documentData();
-			DesignerDocumentWindowController currentController = dcdata.currentController();
-			NSWindow myWindow = currentController.window();
-			NSRect rect = myWindow.frame();
+			// With no document, or none of its windows current, these are nil as in Objective-C,
+			// and the frame is empty.
+			DesignerDocumentWindowController currentController = dcdata != null ? dcdata.currentController() : null;
+			NSWindow myWindow = currentController != null ? currentController.window() : null;
+			NSRect rect = myWindow != null ? myWindow.frame() : Constants_NS.NSZeroRect;
 			NSPoint hitLocation = NSEvent.mouseLocation();
 			
 			// The mouse location and the window frame are both in screen coordinates, so they can
