@@ -185,6 +185,7 @@ namespace TelnoNo.DataModel
 		public override bool revertToSavedFromFile( NSString fileName, NSString type ) {
 			NSNotificationCenter notificationCenter = NSNotificationCenter.defaultCenter(  );
 			NSArray 			 previousWindowControllers = base.windowControllers(  );
+			DesignerDocumentWindowController currentController = _documentData.currentController(  );
 			int 				 numberOfPreviousControllers = previousWindowControllers.count(  ),
 								 numberOfNewControllers = 0,
 								 i;				
@@ -209,6 +210,8 @@ namespace TelnoNo.DataModel
 			}
 
 			bool returnValue = base.revertToSavedFromFile(fileName, type);
+			// The new document data works through the window that was current before.
+			_documentData.setCurrentController( currentController );
 			
 			makeWindowControllers(  );
 			numberOfPreviousControllers = previousWindowControllers.count(  );

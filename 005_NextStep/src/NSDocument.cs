@@ -111,10 +111,17 @@ namespace NextStep {
             return true;
         }
 
+        /// <summary>
+        /// Once the user agrees and the file is read again, the change count and the undo steps are
+        /// cleared, as in Cocoa.
+        /// </summary>
         public virtual IBAction revertDocumentToSaved(NSObject sender) {
             if (hasFile() && MessageBox.Show("Do you want to revert to the most recently saved version of the document \u201c" + displayName().winString + "\u201d?\nYour current changes will be lost.",
                     Application.ProductName, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.OK)
-                revertToSavedFromFile(_fileName, _fileType);
+                if (revertToSavedFromFile(_fileName, _fileType)) {
+                    updateChangeCount(NSDocumentChangeType.NSChangeCleared);
+                    undoManager().removeAllActions();
+                }
             return null;
         }
 
