@@ -108,10 +108,39 @@ namespace Designer.Tests {
             document.setFileName(NSObject.ns(path));
             Add(document, 3, 260, 100, 330, 170);
             Assert.NotEqual(saved, Tree(document));
-            Assert.True(document.revertToSavedFromFile(NSObject.ns(path), Constants_DI.HOFDocumentType));
+            // Revert to Saved asks first; its alert's OK button is clicked once it shows.
+            Timer answer = new Timer { Interval = 300 };
+            answer.Tick += (s, e) => {
+                answer.Stop();
+                Control ok = (Control)Application.OpenForms[Application.OpenForms.Count - 1].AcceptButton;
+                Point p = ok.PointToScreen(new Point(ok.Width / 2, ok.Height / 2));
+                TestApp.Xdo("mousemove " + p.X + " " + p.Y + " click 1");
+            };
+            answer.Start();
+            document.revertDocumentToSaved(null);
             Assert.Equal(saved, Tree(document));
             Assert.True(Controller(document).window().isVisible());
+            Assert.False(document.isDocumentEdited());
+            Assert.False(document.undoManager().canUndo());
+            Assert.Same(Controller(document), document.documentData().currentController());
             document.close();
+        }
+
+        [Fact]
+        public void ADesignSavedWithTwoWindowsOpensBothAndUnedited() {
+            DesignerDocument document = NewDocument();
+            Add(document, 2, 100, 100, 220, 170);
+            Controller(document).sameDocument(null);
+            Controller(document, 1).selectTabForMode(NSObject.ns("3D"));
+            string path = Written(document, "TwoWindows.hof");
+            document.close();
+            DesignerDocument opened = (DesignerDocument)TestApp.controller.openDocumentWithContentsOfFile(NSObject.ns(path), true);
+            Assert.NotNull(opened);
+            Assert.Equal(2, opened.windowControllers().count());
+            Assert.True(Controller(opened, 1).window().isVisible());
+            Assert.Equal('3', Controller(opened, 1).viewingData().viewType());
+            Assert.False(opened.isDocumentEdited());
+            opened.close();
         }
 
         /// <summary>The page image of printWithController's work once its licence check has passed, for the current view.</summary>
