@@ -72,7 +72,10 @@ namespace TelnoNo.DataModel
 			if(wrapper && (!wrapper.isDirectory())) {
 				bool i = this.delegate_().isMemberOfClass(typeof(DesignerStationeryManager));
 				if(event_.clickCount() > 1) {
-					((NSObject) NSApplication.NSApp).delegate_().application_openFile(NSApplication.NSApp, wrapper.path());
+					// A file that can't be opened gets the alert that the Open panel gives.
+					bool opened = false;
+					try { opened = ((NSObject) NSApplication.NSApp).delegate_().application_openFile(NSApplication.NSApp, wrapper.path()); } catch (System.Exception) { }
+					if (!opened) NSDocumentController.alertCouldNotOpen(wrapper.path().winString);
 				}
 				else {
 					if(!i) {
