@@ -117,7 +117,6 @@ namespace Designer.Tests {
             Assert.Equal(count - 1, view.graphics().count());
         }
 
-
         [Fact]
         public void ClickShiftClickAndRubberBandSelect() {
             Designer2DView view = Fresh();

@@ -258,7 +258,6 @@ namespace Designer.Tests {
             Assert.Equal("3", hierarchy.countOfObjectsTextField.stringValue().ToString());
         }
 
-
         [Fact]
         public void TheMaterialsTabListsEqualBlocksAsOnePartWithTheirQuantity() {
             DesignerDocument document = NewDocument(3);

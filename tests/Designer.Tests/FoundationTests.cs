@@ -38,8 +38,6 @@ namespace Designer.Tests {
             }
         }
 
-
-
         [Fact]
         public void TransformComposedWithItsInverseMapsAPointBack() {
             var transform = (Designer3DTransform)new Designer3DTransform().init();

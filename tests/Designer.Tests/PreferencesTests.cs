@@ -63,7 +63,6 @@ namespace Designer.Tests {
             Assert.Equal(before, read(Reloaded()));
         }
 
-
         [Fact]
         public void AuthoringModeStaysOnAndHidesTheOpenDesigns() {
             DesignerDocument document = TestApp.NewDocument();
@@ -210,8 +209,6 @@ namespace Designer.Tests {
             Assert.Equal(name.winString, document.fileName().winString);
             document.close();
         }
-
-
 
         private class ApologyDelegate : NSObject {
             public NSWindow window;
