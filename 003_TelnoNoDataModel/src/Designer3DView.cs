@@ -649,6 +649,7 @@ namespace TelnoNo.DataModel
         public virtual IBAction deselectAll(NSObject sender)
         {
             _viewManager.deselectAll();
+            setNeedsDisplay(true);
             return null;
         }
 

@@ -21,7 +21,7 @@ namespace TelnoNo.DataModel
             controller.init();
             mainMenuForm.initialize(controller);
             NSApplication.NSApp.setDelegate(controller);
-            NSApplication.NSApp.run(mainMenuForm, args.Length > 0 ? args[0] : null);
+            NSApplication.NSApp.run(mainMenuForm, args.Length > 0 ? System.IO.Path.GetFullPath(args[0]) : null);
         }
     }
 }

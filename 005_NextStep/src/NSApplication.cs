@@ -241,9 +241,13 @@ namespace NextStep {
             }
         }
 
+        /// <summary>
+        /// Raises the visible windows without activating any, as Cocoa's only orders them front: the
+        /// main window above the other design windows, the panels above it. The key window stays key.
+        /// </summary>
         public void arrangeInFront(NSObject sender) {
-            foreach (NSWindow w in NSWindow.allWindows)
-                if (w.isVisible()) w.winForm.BringToFront();
+            foreach (NSWindow w in NSWindow.allWindows.OrderBy(x => x == _mainWindow ? 1 : x.canBecomeMainWindow() ? 0 : 2).ToList())
+                if (w.isVisible()) w.orderFront(sender);
         }
 
         /// <summary>Adds or renames the window's entry in the main menu's "Window" menu.</summary>

@@ -20,6 +20,7 @@ namespace NextStep {
                 _items.Add(new NSTabViewItem(page, NSObject.ns(page.Name)));
             control.Selecting += new TabControlCancelEventHandler(winControl_Selecting);
             control.SelectedIndexChanged += new System.EventHandler(winControl_SelectedIndexChanged);
+            control.MouseDown += (s, e) => passKeysOn();
         }
 
         public new TabControl winControl { get { return (TabControl)base.winControl; } }
@@ -120,5 +121,23 @@ namespace NextStep {
         }
 
         public void HandleTabSelected() { tell("tabView:didSelectTabViewItem:", selectedTabViewItem()); }
+
+        /// <summary>
+        /// Mono's TabControl takes the keys on a click; as in Cocoa, a tab view does not keep them:
+        /// they go to the first shown view of the selected tab that accepts first responder.
+        /// </summary>
+        private void passKeysOn() {
+            NSView view = winControl.Focused && winControl.SelectedTab != null ? firstResponderIn(winControl.SelectedTab) : null;
+            if (view != null && window() != null) window().makeFirstResponder(view);
+        }
+
+        private static NSView firstResponderIn(Control control) {
+            foreach (Control child in control.Controls) {
+                NSView view = NSView.viewForControl(child);
+                if (view == null || !view.acceptsFirstResponder() || !child.CanFocus) view = firstResponderIn(child);
+                if (view != null) return view;
+            }
+            return null;
+        }
     }
 }

@@ -254,19 +254,44 @@ namespace Designer.Tests {
             Assert.Equal("http://help.vendor.example/hotkeys/index.html", File.ReadAllText(opened).Trim());
         }
 
+        /// <summary>
+        /// Clicks the design view of the window, under a window manager (openbox, started for this
+        /// test), and lets the activations that follow arrive. True when it became the main window.
+        /// </summary>
+        private static bool ClickMakesMain(DesignerDocumentWindowController controller) {
+            Point p = controller.twoDView().winControl.PointToScreen(new Point(500, controller.twoDView().winControl.Height - 40));
+            TestApp.Xdo("mousemove " + p.X + " " + p.Y + " click 1 sleep 1");
+            return NSApplication.NSApp.mainWindow() == controller.window() && DesignerBannersController.sharedBannersController().window().title().winString.Contains(controller.window().title().winString);
+        }
+
         [Fact]
-        public void SameDocumentOpensASecondWindowOnTheDesignAndCloseWindowClosesOnlyIt() {
+        public void SameDocumentOpensASecondWindowOnTheDesignAClickMakesEitherCurrentAndCloseWindowClosesOnlyIt() {
             DesignerDocument document = NewDocument();
             Controller(document).sameDocument(null);
             Application.DoEvents();
             Assert.Equal(2, document.windowControllers().count());
             Assert.Same(document, Controller(document, 1).document());
             Assert.True(Controller(document, 1).window().isVisible());
+            DesignerDocumentWindowController first = Controller(document), second = Controller(document, 1);
+            using (Process openbox = Process.Start(new ProcessStartInfo("openbox") { UseShellExecute = false })) {
+                TestApp.Xdo("sleep 1");
+                second.tabView_.selectTabViewItemAtIndex(0);
+                first.window().winForm.Location = new Point(620, 480);
+                second.window().winForm.Location = new Point(0, 480);
+                TestApp.Xdo("sleep 0.5");
+                Assert.True(ClickMakesMain(first));
+                Assert.True(ClickMakesMain(second));
+                Assert.True(ClickMakesMain(first));
+                Process.Start("kill", openbox.Id.ToString()).WaitForExit();
+                openbox.WaitForExit();
+            }
             TestApp.controller.closeWindowMenuAction(null);
             Application.DoEvents();
             Assert.Equal(1, document.windowControllers().count());
+            Assert.Same(second, Controller(document));
             Assert.True(TestApp.controller.documents().containsObject(document));
-            Controller(document).window().makeKeyAndOrderFront(null);
+            second.window().makeKeyAndOrderFront(null);
+            document.updateChangeCount(NSDocumentChangeType.NSChangeCleared);
             TestApp.controller.closeDesignMenuAction(null);
             Application.DoEvents();
             Assert.False(TestApp.controller.documents().containsObject(document));
@@ -331,7 +356,7 @@ namespace Designer.Tests {
             if (preferences != null) File.WriteAllText(Path.Combine(config, "com.cyvovio.telnono.plist"), preferences);
             string script = Path.Combine(config, "run.sh");
             File.WriteAllText(script, "exec > \"$0.log\" 2>&1; mono \"$1\" $2 & p=$!\n" +
-                "timeout 60 xdotool search --sync --onlyvisible --name \"$3\" >/dev/null || { kill $p; exit 2; }\n" +
+                "n=0; until xdotool search --onlyvisible --name \"$3\" >/dev/null 2>&1; do n=$((n+1)); [ $n -lt 300 ] || { kill $p; exit 2; }; sleep 0.2; done\n" +
                 "sleep 1; xdotool mousemove 500 10 key $4\n" +
                 "for i in $(seq 50); do kill -0 $p 2>/dev/null || exit 0; sleep 0.2; done\nkill $p; exit 3\n");
             ProcessStartInfo start = new ProcessStartInfo("xvfb-run", "-a -s \"-screen 0 1280x1024x24\" sh \"" + script + "\" \"" +

@@ -19,6 +19,7 @@ namespace TelnoNo.DataModel
         private static readonly Keys[] textKeys = { Keys.Control | Keys.Z, Keys.Control | Keys.Y, Keys.Control | Keys.X, Keys.Control | Keys.C, Keys.Control | Keys.V, Keys.Control | Keys.A };
         private readonly List<MenuItem> _shortcutItems = new List<MenuItem>();
         private DesignerApplicationController _owner;
+        private bool _keysGoBack;
 
         public override void initialize(object parentController)
         {
@@ -29,6 +30,17 @@ namespace TelnoNo.DataModel
             StartPosition = FormStartPosition.Manual;
             Location = Point.Empty;
             mainMenu = new MainMenu();
+            // Opening a menu activates this form; as the Mac's menu bar never becomes key, the key
+            // window takes the keys back once the menus are closed: after a collapse that no item's
+            // selection follows (moving to another menu collapses the last one first).
+            mainMenu.Collapse += (s, e) => {
+                _keysGoBack = true;
+                BeginInvoke(new MethodInvoker(() => {
+                    NSWindow key = NSApplication.NSApp.keyWindow();
+                    if (_keysGoBack && key != null && key.isVisible()) key.winForm.Activate();
+                    _keysGoBack = false;
+                }));
+            };
             MenuItem app = menu(mainMenu, "Designer");
             item(app, "About Designer", "orderFrontStandardAboutPanel:", _owner);
             MenuItem preferences = menu(app, "Preferences");
@@ -131,9 +143,11 @@ namespace TelnoNo.DataModel
             Application.AddMessageFilter(this);
         }
 
-        private static MenuItem menu(Menu parent, string title)
+        private MenuItem menu(Menu parent, string title)
         {
-            return parent.MenuItems.Add(title);
+            MenuItem menu = parent.MenuItems.Add(title);
+            menu.Select += (s, e) => _keysGoBack = false;
+            return menu;
         }
 
         private static void separator(MenuItem parent)
@@ -145,6 +159,7 @@ namespace TelnoNo.DataModel
         private void item(MenuItem parent, string title, string action, NSObject target, Shortcut shortcut = Shortcut.None)
         {
             NSMenuItem menuItem = new NSMenuItem(new MenuItem(title) { Shortcut = shortcut });
+            menuItem.winMenuItem.Select += (s, e) => _keysGoBack = false;
             menuItem.setAction(new SEL(action));
             menuItem.setTarget(target);
             parent.MenuItems.Add(menuItem.winMenuItem);
