@@ -411,7 +411,8 @@ namespace NextStep {
             }
         }
         public override void sizeToFit() {
-            float clientWidth = winControl.ClientRectangle.Width - 5;
+            // The client area includes the vertical scroll bar's strip, which the columns leave free.
+            float clientWidth = winControl.ClientRectangle.Width - 5 - SystemInformation.VerticalScrollBarWidth;
             float amountUsed = 0.0f;
             float totalColumnWidthsUsed = 0.0f;
             float amountToUse = 0.0f;
@@ -434,7 +435,7 @@ namespace NextStep {
             }
 
             // This is the space left for resizable columns after the fixed ones take their initial
-            // widths. The 5 is held back from the client width.
+            // widths. The 5 and the scroll bar's strip are held back from the client width.
             amountToUse = clientWidth - amountUsed;
 
             for (int i = 0; i <= _columns.Count - 1; i++) {
@@ -448,7 +449,7 @@ namespace NextStep {
                 NSTableColumn col = (NSTableColumn)(_columnsInArray.objectAtIndex(i));
                 if (col.LiveResizable) {
                     // Each resizable column gets a share proportional to its initial width. For
-                    // example, a client width of 605 gives 600; a fixed column of 100 leaves 500;
+                    // example, a client width of 605 and the strip gives 600; a fixed column of 100 leaves 500;
                     // resizable columns of 100 and 300 become 125 and 375.
                     percent = col.initialWidth / totalColumnWidthsUsed;
                     col._width = percent * amountToUse;
@@ -642,6 +643,7 @@ namespace NextStep {
             winControl.ReadOnly = true;
 
             winControl.MouseUp += new MouseEventHandler(winControl_MouseUp);
+            winControl.MouseDown += new MouseEventHandler(winControl_MouseDown);
             winControl.CurrentCellChanged += new EventHandler(winControl_CurrentCellChanged);
             winControl.Resize += new EventHandler(winControl_Resize);
             winControl.DoubleClick += new EventHandler(winControl_DoubleClick);
@@ -654,6 +656,16 @@ namespace NextStep {
             get {
                 return (DataGrid)base.winControl;
             }
+        }
+
+        /// <summary>
+        /// A click on the grid's current cell changes no cell, so the grid reports none; when the
+        /// program has selected another row (selectRow), the click selects this one, as in Cocoa.
+        /// </summary>
+        void winControl_MouseDown(object sender, MouseEventArgs e) {
+            DataGrid.HitTestInfo hit = winControl.HitTest(e.X, e.Y);
+            if (hit.Type == DataGrid.HitTestType.Cell && hit.Row == winControl.CurrentCell.RowNumber && hit.Column == winControl.CurrentCell.ColumnNumber && hit.Row != _currentlySelectedRow)
+                NSApplication.NSApp.ProcessWindowsEvent(this, new SEL("HandleCellChanged"), e);
         }
 
         void winControl_MouseUp(object sender, MouseEventArgs e) {

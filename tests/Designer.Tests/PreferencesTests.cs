@@ -154,8 +154,13 @@ namespace Designer.Tests {
             Assert.NotNull(created);
             Assert.Same(manager.itemWithTitle("Second"), manager.outlineView.itemAtRow(selected));
             Assert.Null(ChooseInDialog(manager, "cancelButtonAction"));
-            created.documentData().finishOpeningAndNeedsDisplay(true);
-            created.close();
+            // A click on the first row, Blank Design, chooses it although Second is the default.
+            DesignerDocument blank = ChooseInDialog(manager, "createButtonAction", 0);
+            Assert.Equal("Blank Design.hof", Path.GetFileName((string)blank.fileName()));
+            foreach (DesignerDocument each in new[] { created, blank }) {
+                each.documentData().finishOpeningAndNeedsDisplay(true);
+                each.close();
+            }
             document.close();
             stationery.enableFactoryResetCheckboxAction(Check(stationery.enableStationeryFactoryResetCheckbox, true));
             stationery.factoryClearButtonAction(stationery.stationeryFactoryClearButton);
@@ -170,13 +175,21 @@ namespace Designer.Tests {
 
         private static int selected;
 
-        /// <summary>Opens the New Document dialog as the menu's New does and presses one of its buttons.</summary>
-        private static DesignerDocument ChooseInDialog(DesignerNewDocumentManager manager, string button) {
+        /// <summary>
+        /// Opens the New Document dialog as the menu's New does, clicks the row given (if any) with
+        /// the X pointer and presses one of its buttons.
+        /// </summary>
+        private static DesignerDocument ChooseInDialog(DesignerNewDocumentManager manager, string button, int row = -1) {
             DesignerNewDocumentController dialog = manager.newDocumentController;
             Timer timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) => {
                 if (!dialog.window().isVisible()) return;
                 timer.Stop();
+                if (row >= 0) {
+                    System.Drawing.Rectangle cell = manager.outlineView.winControl.GetCellBounds(row, 0);
+                    System.Drawing.Point p = manager.outlineView.winControl.PointToScreen(new System.Drawing.Point(cell.X + cell.Width / 2, cell.Y + cell.Height / 2));
+                    TestApp.Xdo("mousemove " + p.X + " " + p.Y + " click 1");
+                }
                 selected = manager.outlineView.selectedRow();
                 dialog.call(new SEL(button + ":"), (NSObject)null);
             };

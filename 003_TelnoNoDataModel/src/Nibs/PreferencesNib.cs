@@ -67,8 +67,9 @@ namespace TelnoNo.DataModel
             left = column(owner.tabForStationery.tabPage, 0);
             right = column(owner.tabForStationery.tabPage, ColumnWidth);
             DesignerFileView outline = new DesignerFileView(left.place(new DataGrid(), null, PageHeight - 50), null);
-            outline.addTableColumn(new NSTableColumn("Stationery File", "Stationery File", 280));
+            // The Default column comes first: DesignerFileView ticks a row's checkbox for a click in column 0.
             outline.addTableColumn(new NSTableColumn((string)Constants_DI.DefaultColumnIdentifier, (string)Constants_DI.DefaultColumnIdentifier, 60));
+            outline.addTableColumn(new NSTableColumn("Stationery File", "Stationery File", 280));
             outline.setDataSource(stationery);
             outline.setDelegate(stationery);
             stationery.outlineView = outline;
