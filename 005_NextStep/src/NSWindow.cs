@@ -486,7 +486,11 @@ namespace NextStep {
         /// <summary>With a distant-past date it only looks once and returns null when nothing matches.</summary>
         public NSEvent nextEventMatchingMask(uint mask, NSDate expiration, NSString mode, bool dequeue) {
             bool once = expiration != null;
-            Point lastPos = Control.MousePosition;
+            // A drag is a mouse away from the last press or drag the loop was given, so moves that
+            // arrive while the view draws between two looks are not lost.
+            NSEvent last = NSApplication.NSApp != null ? NSApplication.NSApp.currentEvent() : null;
+            Point lastPos = last != null && last.window() == this && (last.type() == NSEventType.NSLeftMouseDown || last.type() == NSEventType.NSLeftMouseDragged)
+                ? winForm.PointToScreen(new Point((int)last.locationInWindow().x, winForm.ClientSize.Height - (int)last.locationInWindow().y)) : Control.MousePosition;
             uint lastFlags = NSEvent.CurrentModifierFlags();
             do {
                 Application.DoEvents();
