@@ -66,6 +66,7 @@ namespace NextStep {
                 _selecting = false;
             }
             if (focused != null && focused != winControl && focused.CanFocus) focused.Focus();
+            passKeysOn();
             tell("tabView:didSelectTabViewItem:", item);
         }
 
@@ -123,8 +124,9 @@ namespace NextStep {
         public void HandleTabSelected() { tell("tabView:didSelectTabViewItem:", selectedTabViewItem()); }
 
         /// <summary>
-        /// Mono's TabControl takes the keys on a click; as in Cocoa, a tab view does not keep them:
-        /// they go to the first shown view of the selected tab that accepts first responder.
+        /// Mono's TabControl takes the keys on a click, or when the view that had them is hidden
+        /// with its tab; as in Cocoa, a tab view does not keep them: they go to the first shown
+        /// view of the selected tab that accepts first responder.
         /// </summary>
         private void passKeysOn() {
             NSView view = winControl.Focused && winControl.SelectedTab != null ? firstResponderIn(winControl.SelectedTab) : null;
