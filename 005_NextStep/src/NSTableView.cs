@@ -355,11 +355,13 @@ namespace NextStep {
                 } catch (Exception) {
                 }
                 _dataTable.Columns.Clear();
-                winControl.TableStyles.Clear();
                 winControl.RowHeadersVisible = false;
                 winControl.AllowSorting = false;
 
-                winControl.TableStyles.Add(new DataGridTableStyle());
+                // The grid keeps painting with the table style it was first bound to (bound again, a
+                // DataGrid keeps a current style of the same mapping name), so that one style is
+                // kept and only its column styles, with the columns' present widths, are rebuilt.
+                if (winControl.TableStyles.Count == 0) winControl.TableStyles.Add(new DataGridTableStyle());
 
                 winControl.TableStyles[0].GridColumnStyles.Clear();
 

@@ -409,7 +409,9 @@ namespace NextStep {
 
         #region Event processing
         private void _winControl_MouseDown(object sender, MouseEventArgs e) {
-            // As NSWindow does in Cocoa, a click makes a view that accepts first responder the first responder.
+            // As in Cocoa, a click makes its window key (and main) before the view has the event, and
+            // makes a view that accepts first responder the first responder.
+            if (window() != null && NSApplication.NSApp.keyWindow() != window()) NSApplication.NSApp.windowActivated(window(), true);
             if (acceptsFirstResponder() && window() != null) window().makeFirstResponder(this);
             if (e.Button == MouseButtons.Right)
                 NSApplication.NSApp.ProcessWindowsEvent(this, new SEL("rightMouseDown:"), NSEvent.FromMouse(e, this, NSEventType.NSRightMouseDown));

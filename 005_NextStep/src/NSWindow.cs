@@ -307,7 +307,15 @@ namespace NextStep {
 
         internal void becomeMain() { notify("windowDidBecomeMain:", Constants_NS.NSWindowDidBecomeMainNotification); }
         internal void resignMain() { notify("windowDidResignMain:", Constants_NS.NSWindowDidResignMainNotification); }
-        internal void resignKey() { notify("windowDidResignKey:", Constants_NS.NSWindowDidResignKeyNotification); }
+        /// <summary>
+        /// Also marks the form inactive: Mono sends no deactivation to a form that a modal dialog has
+        /// disabled, nor to one whose activation another follows at once, and such a form's
+        /// Activated event stays silent at the next click on it.
+        /// </summary>
+        internal void resignKey() {
+            typeof(Form).GetProperty("IsActive", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.SetValue(winForm, false);
+            notify("windowDidResignKey:", Constants_NS.NSWindowDidResignKeyNotification);
+        }
 
         public virtual void miniaturize(NSObject sender) {
             winForm.WindowState = FormWindowState.Minimized;

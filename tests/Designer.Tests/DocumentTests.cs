@@ -297,6 +297,42 @@ namespace Designer.Tests {
             Assert.False(TestApp.controller.documents().containsObject(document));
         }
     
+        /// <summary>
+        /// File > New and Create, under openbox: the modal New Document dialog disables the older
+        /// design's window while it is current; one click on that window's title makes it current again.
+        /// </summary>
+        [Fact]
+        public void AfterFileNewOneClickOnTheOlderDesignMakesItCurrent() {
+            DesignerDocument older = NewDocument();
+            DesignerNewDocumentController dialog = DesignerNewDocumentManager.sharedNewDocumentController();
+            DesignerPreferences.sharedPreferences().setShowNewDocumentDialog(true);
+            using (Process openbox = Process.Start(new ProcessStartInfo("openbox") { UseShellExecute = false }))
+            using (Timer create = new Timer { Interval = 100 }) {
+                TestApp.Xdo("sleep 1");
+                Controller(older).window().winForm.Location = new Point(620, 480);
+                Assert.True(ClickMakesMain(Controller(older)));
+                create.Tick += (s, e) => {
+                    if (Form.ActiveForm == null || Form.ActiveForm != dialog.window().winForm) return;
+                    create.Stop();
+                    dialog.createButtonAction(null);
+                };
+                create.Start();
+                TestApp.controller.newDocumentAction(null);
+                DesignerPreferences.sharedPreferences().setShowNewDocumentDialog(false);
+                TestApp.Xdo("sleep 1");
+                DesignerDocument newer = (DesignerDocument)NSApplication.NSApp.mainWindow().windowController().document();
+                Assert.NotSame(older, newer);
+                Controller(newer).window().winForm.Location = new Point(0, 480);
+                Point title = Controller(older).window().winForm.PointToScreen(new Point(100, -10));
+                TestApp.Xdo("mousemove " + title.X + " " + title.Y + " click 1 sleep 1");
+                Assert.Same(Controller(older).window(), NSApplication.NSApp.mainWindow());
+                Process.Start("kill", openbox.Id.ToString()).WaitForExit();
+                openbox.WaitForExit();
+                newer.close();
+            }
+            older.close();
+        }
+
         [Fact]
         public void SaveStaysBehindTheLicenceCheck() {
             DesignerDocument document = NewDocument();

@@ -32,12 +32,14 @@ namespace TelnoNo.DataModel
             mainMenu = new MainMenu();
             // Opening a menu activates this form; as the Mac's menu bar never becomes key, the key
             // window takes the keys back once the menus are closed: after a collapse that no item's
-            // selection follows (moving to another menu collapses the last one first).
+            // selection follows (moving to another menu collapses the last one first). An item's
+            // selection can also come first; a key window that its action's modal dialog disabled
+            // is left alone, as activating it would raise it over the dialog.
             mainMenu.Collapse += (s, e) => {
                 _keysGoBack = true;
                 BeginInvoke(new MethodInvoker(() => {
                     NSWindow key = NSApplication.NSApp.keyWindow();
-                    if (_keysGoBack && key != null && key.isVisible()) key.winForm.Activate();
+                    if (_keysGoBack && key != null && key.isVisible() && key.winForm.Enabled) key.winForm.Activate();
                     _keysGoBack = false;
                 }));
             };
@@ -147,6 +149,9 @@ namespace TelnoNo.DataModel
         {
             MenuItem menu = parent.MenuItems.Add(title);
             menu.Select += (s, e) => _keysGoBack = false;
+            // The window manager does not activate this form at every click on a title (after an
+            // item was chosen), so an opened menu activates it; else its keys (Escape) go elsewhere.
+            menu.Popup += (s, e) => { if (ActiveForm != this) Activate(); };
             return menu;
         }
 
