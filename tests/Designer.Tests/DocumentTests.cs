@@ -264,6 +264,19 @@ namespace Designer.Tests {
             return NSApplication.NSApp.mainWindow() == controller.window() && DesignerBannersController.sharedBannersController().window().title().winString.Contains(controller.window().title().winString);
         }
 
+        /// <summary>Runs the steps under openbox, a window manager started for them and stopped after them.</summary>
+        private static void UnderOpenbox(System.Action steps) {
+            using (Process openbox = Process.Start(new ProcessStartInfo("openbox") { UseShellExecute = false })) {
+                try {
+                    TestApp.Xdo("sleep 1");
+                    steps();
+                } finally {
+                    Process.Start("kill", openbox.Id.ToString()).WaitForExit();
+                    openbox.WaitForExit();
+                }
+            }
+        }
+
         [Fact]
         public void SameDocumentOpensASecondWindowOnTheDesignAClickMakesEitherCurrentAndCloseWindowClosesOnlyIt() {
             DesignerDocument document = NewDocument();
@@ -273,8 +286,7 @@ namespace Designer.Tests {
             Assert.Same(document, Controller(document, 1).document());
             Assert.True(Controller(document, 1).window().isVisible());
             DesignerDocumentWindowController first = Controller(document), second = Controller(document, 1);
-            using (Process openbox = Process.Start(new ProcessStartInfo("openbox") { UseShellExecute = false })) {
-                TestApp.Xdo("sleep 1");
+            UnderOpenbox(() => {
                 second.tabView_.selectTabViewItemAtIndex(0);
                 first.window().winForm.Location = new Point(620, 480);
                 second.window().winForm.Location = new Point(0, 480);
@@ -282,9 +294,7 @@ namespace Designer.Tests {
                 Assert.True(ClickMakesMain(first));
                 Assert.True(ClickMakesMain(second));
                 Assert.True(ClickMakesMain(first));
-                Process.Start("kill", openbox.Id.ToString()).WaitForExit();
-                openbox.WaitForExit();
-            }
+            });
             TestApp.controller.closeWindowMenuAction(null);
             Application.DoEvents();
             Assert.Equal(1, document.windowControllers().count());
@@ -306,13 +316,11 @@ namespace Designer.Tests {
             DesignerDocument older = NewDocument();
             DesignerNewDocumentController dialog = DesignerNewDocumentManager.sharedNewDocumentController();
             DesignerPreferences.sharedPreferences().setShowNewDocumentDialog(true);
-            using (Process openbox = Process.Start(new ProcessStartInfo("openbox") { UseShellExecute = false }))
-            using (Timer create = new Timer { Interval = 100 }) {
-                TestApp.Xdo("sleep 1");
+            using (Timer create = new Timer { Interval = 100 }) UnderOpenbox(() => {
                 Controller(older).window().winForm.Location = new Point(620, 480);
                 Assert.True(ClickMakesMain(Controller(older)));
                 create.Tick += (s, e) => {
-                    if (Form.ActiveForm == null || Form.ActiveForm != dialog.window().winForm) return;
+                    if (Form.ActiveForm != dialog.window().winForm) return;
                     create.Stop();
                     dialog.createButtonAction(null);
                 };
@@ -326,10 +334,8 @@ namespace Designer.Tests {
                 Point title = Controller(older).window().winForm.PointToScreen(new Point(100, -10));
                 TestApp.Xdo("mousemove " + title.X + " " + title.Y + " click 1 sleep 1");
                 Assert.Same(Controller(older).window(), NSApplication.NSApp.mainWindow());
-                Process.Start("kill", openbox.Id.ToString()).WaitForExit();
-                openbox.WaitForExit();
                 newer.close();
-            }
+            });
             older.close();
         }
 
