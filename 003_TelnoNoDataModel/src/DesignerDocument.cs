@@ -190,10 +190,11 @@ namespace TelnoNo.DataModel
 								 numberOfNewControllers = 0,
 								 i;				
 			
-			// Number of controllers the saved file describes; stays 0 when there is no document
-			// dictionary.
-			if ( _documentData.documentDictionary(  ) != null ) numberOfNewControllers = ((NSArray)((NSDictionary)_documentData.documentDictionary(  )).objectForKey(
+			// Number of controllers the saved file describes; as in makeWindowControllers, at least
+			// one window is kept when the file has no controllers entry.
+			if ( ( _documentData.documentDictionary(  ) != null ) && ( ((NSDictionary)_documentData.documentDictionary(  )).objectForKey(DesignerControllersKey) != null ) ) numberOfNewControllers = ((NSArray)((NSDictionary)_documentData.documentDictionary(  )).objectForKey(
 				DesignerControllersKey) ).count(  );
+			numberOfNewControllers = numberOfNewControllers > 0 ? numberOfNewControllers : 1;
 				
 			init(  );
 			_documentData.selectedItems(  ).deselectAll(  );

@@ -337,9 +337,9 @@ namespace TelnoNo.DataModel
             int deepGraphics = (int)document.deepGraphicsCount();
             int graphics = (int)document.graphics().count();
 
+            valuesCell.setStringValue(showsExpressions ? "Expressions" : "Values");
             objectHierarchyView_.setNeedsDisplay(true);
 
-            valuesCell.setStringValue(showsExpressions ? "Expressions" : "Values");
             countOfObjectsTextField.setIntValue(graphics);
             countOfAllObjectsTextField.setIntValue(deepGraphics);
             showAsElementsInHierarchyCheckbox.setState(showsElements ? eButtonStates.NSOnState : eButtonStates.NSOffState);

@@ -302,6 +302,16 @@ namespace NextStep {
             setNeedsDisplay(true);
         }
 
+        /// <summary>
+        /// Mono's DataGrid raises no Paint, so drawRect never runs for a table; the grid repaints its
+        /// cells from the data source, and a header cell's new title is handed to its column style here.
+        /// </summary>
+        public override void setNeedsDisplay(bool flag) {
+            for (int i = 0; flag && winControl.TableStyles.Count > 0 && i < winControl.TableStyles[0].GridColumnStyles.Count; i++)
+                winControl.TableStyles[0].GridColumnStyles[i].HeaderText = ((NSTableColumn)_columnsInArray.objectAtIndex(i)).columnDescription;
+            base.setNeedsDisplay(flag);
+        }
+
         protected bool isOkayToRefresh { get { return true; } }
 
         public override void drawRect(NSRect rect) {

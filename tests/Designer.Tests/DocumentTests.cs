@@ -18,7 +18,11 @@ namespace Designer.Tests {
         private static DesignerInspectorController Inspector { get { return DesignerInspectorController.sharedInspectorController(); } }
 
         private static DesignerDocument NewDocument() {
-            DesignerDocument document = TestApp.NewDocument();
+            return InFront(TestApp.NewDocument());
+        }
+
+        /// <summary>The design's first window, placed on the screen, key and showing its 2D tab.</summary>
+        private static DesignerDocument InFront(DesignerDocument document) {
             DesignerDocumentWindowController controller = (DesignerDocumentWindowController)document.windowControllers().objectAtIndex(0);
             controller.window().winForm.Location = new Point(620, 480);
             controller.window().makeKeyAndOrderFront(null);
@@ -99,16 +103,8 @@ namespace Designer.Tests {
             return (DesignerDocumentWindowController)document.windowControllers().objectAtIndex(i);
         }
 
-        [Fact]
-        public void RevertRestoresTheSavedDesign() {
-            DesignerDocument document = NewDocument();
-            Add(document, 2, 100, 100, 220, 170);
-            string saved = Tree(document);
-            string path = Written(document, "Revert.hof");
-            document.setFileName(NSObject.ns(path));
-            Add(document, 3, 260, 100, 330, 170);
-            Assert.NotEqual(saved, Tree(document));
-            // Revert to Saved asks first; its alert's OK button is clicked once it shows.
+        /// <summary>Revert to Saved asks first; its alert's OK button is clicked once it shows.</summary>
+        private static void RevertAnsweringOK(DesignerDocument document) {
             Timer answer = new Timer { Interval = 300 };
             answer.Tick += (s, e) => {
                 answer.Stop();
@@ -118,11 +114,40 @@ namespace Designer.Tests {
             };
             answer.Start();
             document.revertDocumentToSaved(null);
+        }
+
+        [Fact]
+        public void RevertRestoresTheSavedDesign() {
+            DesignerDocument document = NewDocument();
+            Add(document, 2, 100, 100, 220, 170);
+            string saved = Tree(document);
+            string path = Written(document, "Revert.hof");
+            document.setFileName(NSObject.ns(path));
+            Add(document, 3, 260, 100, 330, 170);
+            Assert.NotEqual(saved, Tree(document));
+            RevertAnsweringOK(document);
             Assert.Equal(saved, Tree(document));
             Assert.True(Controller(document).window().isVisible());
             Assert.False(document.isDocumentEdited());
             Assert.False(document.undoManager().canUndo());
             Assert.Same(Controller(document), document.documentData().currentController());
+            document.close();
+        }
+
+        [Fact]
+        public void RevertOfAFileWithoutWindowEntriesKeepsItsWindow() {
+            string path = TestApp.TempPath("-Blank.hof");
+            File.Copy(Path.Combine((string)DesignerPreferencesController.sharedPreferencesController().stationeryManager().resourcePath(), "Blank Design.hof"), path, true);
+            Assert.DoesNotContain("Controllers", File.ReadAllText(path));
+            DesignerDocument document = InFront((DesignerDocument)TestApp.controller.openDocumentWithContentsOfFile(NSObject.ns(path), true));
+            string saved = Tree(document);
+            Add(document, 2, 100, 100, 220, 170);
+            Assert.NotEqual(saved, Tree(document));
+            RevertAnsweringOK(document);
+            Assert.Equal(saved, Tree(document));
+            Assert.Equal(1, document.windowControllers().count());
+            Assert.True(Controller(document).window().isVisible());
+            Assert.False(document.isDocumentEdited());
             document.close();
         }
 
