@@ -307,8 +307,9 @@ namespace NextStep {
         /// cells from the data source, and a header cell's new title is handed to its column style here.
         /// </summary>
         public override void setNeedsDisplay(bool flag) {
-            for (int i = 0; flag && winControl.TableStyles.Count > 0 && i < winControl.TableStyles[0].GridColumnStyles.Count; i++)
-                winControl.TableStyles[0].GridColumnStyles[i].HeaderText = ((NSTableColumn)_columnsInArray.objectAtIndex(i)).columnDescription;
+            if (flag && winControl.TableStyles.Count > 0)
+                for (int i = 0; i < winControl.TableStyles[0].GridColumnStyles.Count; i++)
+                    winControl.TableStyles[0].GridColumnStyles[i].HeaderText = ((NSTableColumn)_columnsInArray.objectAtIndex(i)).columnDescription;
             base.setNeedsDisplay(flag);
         }
 
