@@ -18,8 +18,10 @@ namespace TelnoNo.DataModel
             NSApplication.NSApp = new DesignerApplication();
             MainMenuNib mainMenuForm = new MainMenuNib();
             DesignerApplicationController controller = new DesignerApplicationController(mainMenuForm);
-            controller.init();
+            // The menu bar's form is built first: the inspector and the controls, which init
+            // loads, take their default places below it.
             mainMenuForm.initialize(controller);
+            controller.init();
             NSApplication.NSApp.setDelegate(controller);
             NSApplication.NSApp.run(mainMenuForm, args.Length > 0 ? System.IO.Path.GetFullPath(args[0]) : null);
         }

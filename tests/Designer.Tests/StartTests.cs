@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.Windows.Forms;
 using NextStep;
 using TelnoNo.DataModel;
@@ -15,6 +16,14 @@ namespace Designer.Tests {
             Assert.True(TestApp.documentWindowShownAtLaunch);
             Assert.Equal(4, TestApp.launchedWindowController.tabView_.numberOfTabViewItems());
             Assert.True(TestApp.inspectorShownAtLaunch);
+        }
+
+        [Fact]
+        public void AtLaunchNoShownWindowMeetsTheMenuBar() {
+            TestApp.Launch();
+            Assert.True(TestApp.windowBoundsAtLaunch.Count >= 3);
+            foreach (Rectangle bounds in TestApp.windowBoundsAtLaunch)
+                Assert.False(bounds.IntersectsWith(TestApp.mainMenu.Bounds), bounds + " meets the menu bar");
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -32,6 +33,8 @@ namespace Designer.Tests {
         public static NSArray launchedDocuments;
         public static bool inspectorShownAtLaunch, documentWindowShownAtLaunch;
         public static DesignerDocumentWindowController launchedWindowController;
+        /// <summary>The bounds of every window shown right after the launch.</summary>
+        public static List<Rectangle> windowBoundsAtLaunch = new List<Rectangle>();
 
         public static DesignerApplicationController Launch() {
             if (controller != null) return controller;
@@ -43,8 +46,8 @@ namespace Designer.Tests {
             NSApplication.NSApp = new DesignerApplication();
             mainMenu = new MainMenuNib();
             controller = new DesignerApplicationController(mainMenu);
-            controller.init();
             mainMenu.initialize(controller);
+            controller.init();
             NSApplication.NSApp.setDelegate(controller);
             mainMenu.Show();
             controller.applicationWillFinishLaunching(null);
@@ -55,6 +58,12 @@ namespace Designer.Tests {
             inspectorShownAtLaunch = DesignerInspectorController.sharedInspectorController().window().isVisible();
             launchedWindowController = (DesignerDocumentWindowController)((DesignerDocument)launchedDocuments.objectAtIndex(0)).windowControllers().objectAtIndex(0);
             documentWindowShownAtLaunch = launchedWindowController.window().isVisible();
+            foreach (NSWindow window in NSApplication.NSApp.windows())
+                if (window.isVisible()) windowBoundsAtLaunch.Add(window.winForm.Bounds);
+            // The tests click in design windows at the screen's middle and right, so the inspector
+            // and the controls then stand at its top left.
+            DesignerInspectorController.sharedInspectorController().window().winForm.Location = Point.Empty;
+            DesignerBannersController.sharedBannersController().window().winForm.Location = Point.Empty;
             return controller;
         }
 

@@ -108,6 +108,7 @@ namespace TelnoNo.DataModel
             foreach (DesignerInformationView p in _palettes)
                 p.winControl.VisibleChanged += (s, e) => relayout();
             relayout();
+            placeBelowMenuBar(Screen.PrimaryScreen.WorkingArea.Right - Width);
         }
 
         /// <summary>A palette: a titled box of rows, hidden until the controller shows it.</summary>

@@ -18,6 +18,7 @@ namespace TelnoNo.DataModel
             DesignerDocumentWindowController owner = (DesignerDocumentWindowController)parentController;
             Text = "Document";
             ClientSize = new Size(660, 530);
+            placeBelowMenuBar(Screen.PrimaryScreen.WorkingArea.Left);
             NSWindow window = new DesignerDocumentWindow(this, owner);
 
             TabControl tabs = new TabControl { Dock = DockStyle.Fill };

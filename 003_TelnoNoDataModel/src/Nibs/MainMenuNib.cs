@@ -29,6 +29,7 @@ namespace TelnoNo.DataModel
             MaximizeBox = false;
             StartPosition = FormStartPosition.Manual;
             Location = Point.Empty;
+            menuBar = this;
             mainMenu = new MainMenu();
             // Opening a menu activates this form; as the Mac's menu bar never becomes key, the key
             // window takes the keys back once the menus are closed: after a collapse that no item's

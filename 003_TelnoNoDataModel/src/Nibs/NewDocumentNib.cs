@@ -36,6 +36,7 @@ namespace TelnoNo.DataModel
             manager.createButton = layout.button("Create", owner, owner.createButtonAction);
             AcceptButton = (Button)manager.createButton.winControl;
             ClientSize = new Size(380, layout.y + NibLayout.Margin);
+            placeBelowMenuBar(Screen.PrimaryScreen.WorkingArea.Left);
         }
     }
 }

@@ -128,6 +128,7 @@ namespace TelnoNo.DataModel
             tabs.selectTabViewItemAtIndex(0);
             freezeDried.AddRange(new object[] { snap, saturation, licenses, reg, client, stationery });
             ClientSize = new Size(2 * ColumnWidth + 4 * NibLayout.Margin, layout.y + NibLayout.Margin);
+            placeBelowMenuBar(Screen.PrimaryScreen.WorkingArea.Left);
         }
 
         /// <summary>A column of a tab page, laid out on its own.</summary>
