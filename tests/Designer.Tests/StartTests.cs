@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using NextStep;
 using TelnoNo.DataModel;
@@ -16,6 +17,12 @@ namespace Designer.Tests {
             Assert.True(TestApp.documentWindowShownAtLaunch);
             Assert.Equal(4, TestApp.launchedWindowController.tabView_.numberOfTabViewItems());
             Assert.True(TestApp.inspectorShownAtLaunch);
+        }
+
+        [Fact]
+        public void ALaunchWithSavedControlsMakesOneInspector() {
+            TestApp.Launch();
+            Assert.Single(NSApplication.NSApp.windows().Cast<NSWindow>(), w => w.winForm is InspectorsNib);
         }
 
         [Fact]

@@ -43,6 +43,8 @@ namespace Designer.Tests {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
             Environment.SetEnvironmentVariable("DESIGNER_REGISTRATION_URL", LicenceServerStandIn.Start());
             NSUserDefaults.standardUserDefaults().setBool(false, Constants_DI.ShowNewDocumentDialogKey);
+            // A frame the controls were left at, below the menu bar and away from their default place.
+            NSUserDefaults.standardUserDefaults().setObject((NSString)"894 143 326 658", (NSString)"NSWindow Frame Controls");
             NSApplication.NSApp = new DesignerApplication();
             mainMenu = new MainMenuNib();
             controller = new DesignerApplicationController(mainMenu);

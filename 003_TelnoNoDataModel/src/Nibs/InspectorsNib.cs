@@ -235,7 +235,7 @@ namespace TelnoNo.DataModel
 
             freezeDried.AddRange(new NSObject[] { repeat, dimensions, library, owner.top3DAngleController, owner.bottom3DAngleController, owner.orientationDisplay, formatter });
             ClientSize = new Size(Width, layout.y + NibLayout.Margin);
-            placeBelowMenuBar(DesignerBannersController.sharedBannersController().window().winForm.Left - Size.Width);
+            placeBelowMenuBar(DesignerBannersController.sharedBannersController().controlView.window().winForm.Left - Size.Width);
         }
 
         /// <summary>A layout over a tab's page, which scrolls when its controls are taller.</summary>
