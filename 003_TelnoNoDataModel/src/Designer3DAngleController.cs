@@ -63,18 +63,18 @@ namespace TelnoNo.DataModel
 
             // The axis is the order value itself.
             _axis = axisForOrder(_order);
-            _threeDAngle = _object.threeDAngleForAxis(_axis);
+            _threeDAngle = _object != null ? _object.threeDAngleForAxis(_axis) : null;
         }
 
         public void update()
         {
             DesignerViewingData viewingData = this.inspector.viewingData();
-            // Evaluated from the selection held before updateState refreshes it below.
-            bool thereIsGraphic = _selectedGraphics.count() > 0;
             double angle;
             bool locked;
 
             this.updateState();
+            // Evaluated from the selection just refreshed by updateState.
+            bool thereIsGraphic = _selectedGraphics.count() > 0;
             this.angleBox.titleCell().call(new SEL("setTextColor:"), viewingData.enhancedColorForAxis(this._axis));
             // With nothing selected, all edit controls are disabled and their values are left as
             // they were.
