@@ -425,6 +425,10 @@ namespace TelnoNo.DataModel
         {
             Methods_NS.memcpy(center, _point, 3);
         }
+        public override void center(ref float[] center)
+        {
+            this.center(center);
+        }
         public override DesignerDescriptionType type()
         {
             return DesignerDescriptionType.DescriptionPoint;
