@@ -39,13 +39,17 @@ namespace TelnoNo.DataModel
             Methods_NS.memcpy(_vertexB, b, _vertexB.Length);
             Methods_NS.memcpy(_extension, ex, _extension.Length);
             Methods_NS.memcpy(_position, position, _position.Length);
+            if (text != null)
+                text.retain();
+            if (_text != null)
+                _text.release();
             _text = text;
             _selected = selected;
             return this;
         }
 
         /// <summary>
-        /// _text is released here but is not retained in setVertexA.
+        /// _text is released here and is retained in setVertexA.
         /// </summary>
         public override void dealloc()
         {
