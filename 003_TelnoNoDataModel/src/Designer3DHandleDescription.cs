@@ -28,7 +28,7 @@ namespace TelnoNo.DataModel
             _size = size;
             // Resets the rotation to {1,0,0,0} each time the point is set, so a moved handle loses
             // any earlier rotation until transformed again.
-            FloatMath.ofLength_setVec(3, ref _rotation, new double[4] { 1d, 0d, 0d, 0d });
+            FloatMath.ofLength_setVec(4, ref _rotation, new double[4] { 1d, 0d, 0d, 0d });
         }
 
         public virtual NSObject initWithPoint(float[] point, float size)
