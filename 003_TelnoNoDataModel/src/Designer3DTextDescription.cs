@@ -386,8 +386,11 @@ namespace TelnoNo.DataModel
         public bool     drawsAsSprite()      => !__drawTransformed;
         public DesignerGraphic graphicToRecordPositionFor() => __recordPositionFor;
         public bool onlyRecordsPositionForGraphic() => __onlyRecordPosition;
-        public void setGraphicToRecordPositionFor(DesignerGraphic graphic) =>
-            __recordPositionFor = graphic != null ? graphic : null;
+        public void setGraphicToRecordPositionFor(DesignerGraphic graphic) {
+            if (graphic != null) graphic.retain();
+            if (__recordPositionFor != null) __recordPositionFor.release();
+            __recordPositionFor = graphic;
+        }
 
         public void setOnlyRecordsPositionForGraphic(bool justRecord) => __onlyRecordPosition = justRecord;
 
@@ -466,7 +469,7 @@ namespace TelnoNo.DataModel
             NSDictionary result = null;
             // Returns null until setFontSizeInView has been called with a positive size.
             if (__fontSize > float.Epsilon)
-                if (Abs(__fontSize - __textAttribsFontSize) > float.Epsilon)
+                if (__textAttributes == null || Abs(__fontSize - __textAttribsFontSize) > float.Epsilon)
                     result = textAttributesWithFontSize(__fontSize);
                 else
                     result = __textAttributes;
