@@ -164,7 +164,7 @@ namespace TelnoNo.DataModel
 		/// Returns a bit mask of how far the window's centre moved since its previous frame.
 		/// Vertical moves above 7 set 1, a drop below -50 with under 7 of horizontal drift sets 2,
 		/// and the diagonal cases set 16, 8, 32 and 64. For a move of +60 horizontally and 0
-		/// vertically, 82, 8 and 64 are all ORed in, giving 90.
+		/// vertically, 4, 8 and 64 are all ORed in, giving 76.
 		/// </summary>
 		public int relativeMotionOf(NSWindow movingWindow)
 		{
@@ -178,10 +178,9 @@ namespace TelnoNo.DataModel
 				answer |= 1;
 			if (vMotion < -50 && Math.Abs(hMotion) < 7)
 				answer |= 2;
-			// 82 is the bit pattern 64|16|2, so a rightward move of more than 50 also sets bits 16
-			// and 2, not a single bit of its own.
+			// A rightward move of more than 50 sets bit 4, a single bit of its own.
 			if (hMotion > 50)
-				answer |= 82;
+				answer |= 4;
 			if (hMotion < -50 && vMotion > -50)
 				answer |= 16;
 			if (hMotion > 50 && vMotion > -50)
@@ -807,9 +806,8 @@ namespace TelnoNo.DataModel
 					_engagedInOpeningUntitledFile = true;
 					if (openLastSaved)
 						newDocument = (DesignerDocument) DesignerOpenFilesList.openFile(lastSavedFile);
-					// Reached with a null newDocument when openFile returns null, because the
-					// second condition dereferences it.
-					if (!openLastSaved || !newDocument.documentData().wasInitedFromFile()) {
+					// A null newDocument from openFile falls through to a new untitled document.
+					if (!openLastSaved || newDocument == null || !newDocument.documentData().wasInitedFromFile()) {
 						newDocument = DesignerNewDocumentManager.openNewFile();
 						if (newDocument != null)
 							newDocument.setFileName(DesignerOpenFilesList.untitiledFileName());
@@ -848,7 +846,7 @@ namespace TelnoNo.DataModel
 				return true;
 			DesignerDocument document = (DesignerDocument) DesignerOpenFilesList.openFile(fileName);
 			_okayToDoProximityTesting = true;
-			return (document.documentData().finishOpeningAndNeedsDisplay(false) != null);
+			return (document != null && document.documentData().finishOpeningAndNeedsDisplay(false) != null);
 		}
 		public override bool application_openFile(NSApplication application, NSString fileName)
 		{
@@ -856,7 +854,7 @@ namespace TelnoNo.DataModel
 				return false;
 			DesignerDocument document = (DesignerDocument) DesignerOpenFilesList.openFile(fileName);
 			_okayToDoProximityTesting = true;
-			return (document.documentData().finishOpeningAndNeedsDisplay(true) != null);
+			return (document != null && document.documentData().finishOpeningAndNeedsDisplay(true) != null);
 		}
 		public override NSObject openDocumentWithContentsOfFile(NSString fileName, bool flag)
 		{
