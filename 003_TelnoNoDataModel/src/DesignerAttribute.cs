@@ -135,6 +135,7 @@ namespace TelnoNo.DataModel
 			if ( init()!=null ) 
 			{
 				setKeyOnly( key );
+				setExpressionForm( expressionForm );
 				setDoubleValue( value );
 				setExpressionFromCurrentValue();
 			}
@@ -146,6 +147,7 @@ namespace TelnoNo.DataModel
 			if ( init()!=null ) 
 			{
 				setKeyOnly( key );
+				setExpressionForm( expressionForm );
 				setExpression( expression );
 			}
 			return this;
@@ -438,11 +440,7 @@ namespace TelnoNo.DataModel
 			if ( myKey!=null && myKey!=key() )
 			{
 				if ( key()!=null ) _key.setString( myKey );
-				else 
-				{
-					if ( myKey is NSMutableString ) _key = myKey.retain() as NSMutableString;
-					else _key = myKey.mutableCopy().retain() as NSMutableString;
-				}
+				else _key = myKey.mutableCopy().retain() as NSMutableString;
 			}
 		}
 		
@@ -629,11 +627,7 @@ namespace TelnoNo.DataModel
 		{
 			if ( expression!=null && (expression.winString=="FixedWidth" || expression.winString=="FixedHeight") ) System.Console.WriteLine( "" );
 			if ( _expression!=null ) _expression.release();
-			if ( expression!=null ) 
-			{
-				if ( expression is NSMutableString ) _expression = expression.retain() as NSMutableString;
-				else _expression = expression.mutableCopy();
-			}
+			if ( expression!=null ) _expression = expression.mutableCopy();
 		}
 		public void setExpressionOnlyWithForce( NSString expression )
 		{
