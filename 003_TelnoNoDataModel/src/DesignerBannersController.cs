@@ -1347,9 +1347,9 @@ namespace TelnoNo.DataModel
 
 		public void toggleShowsCuttingDiagram(NSNotification notification)
 		{
-			// When driven by the notification, the state is flipped first and the new value is
-			// then passed on, so the undo record captures the already-toggled state.
-			bool showsCuttingDiagram = viewingData().toggleShowsCuttingDiagram();
+			// When driven by the notification, the opposite of the current state is passed on,
+			// so the undo record captures the state before the change.
+			bool showsCuttingDiagram = !viewingData().showsCuttingDiagram();
 			showsCuttingDiagramStateChangedTo(showsCuttingDiagram);
         }
 
