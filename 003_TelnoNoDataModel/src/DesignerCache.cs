@@ -17,6 +17,8 @@ namespace TelnoNo.DataModel
 		{
 			base.init();
 			
+			value.retain();
+			key.retain();
 			_value = value;
 			_key = key;
 			
