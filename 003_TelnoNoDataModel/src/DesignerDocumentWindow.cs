@@ -27,10 +27,10 @@ namespace TelnoNo.DataModel
         /// </summary>
         public override void miniaturize(NSObject sender)
         {
-            var documentController = (DesignerDocumentWindowController) (object) windowController();
+            var documentController = windowController() as DesignerDocumentWindowController;
             // Only windows whose controller is a DesignerDocumentWindowController touch the
             // banners.
-            if (documentController.isKindOfClass(typeof (DesignerDocumentWindowController)))
+            if (documentController != null && documentController.isKindOfClass(typeof (DesignerDocumentWindowController)))
                 DesignerBannersController.sharedBannersController().removeChildWindow(this);
             base.miniaturize(sender);
         }
@@ -41,8 +41,8 @@ namespace TelnoNo.DataModel
         /// </summary>
         public override void deminiaturize(NSObject sender)
         {
-            var documentController = (DesignerDocumentWindowController) (object) windowController();
-            if (documentController.isKindOfClass(typeof (DesignerDocumentWindowController)))
+            var documentController = windowController() as DesignerDocumentWindowController;
+            if (documentController != null && documentController.isKindOfClass(typeof (DesignerDocumentWindowController)))
                 DesignerBannersController.sharedBannersController().addChildWindow(this);
             base.deminiaturize(sender);
         }
