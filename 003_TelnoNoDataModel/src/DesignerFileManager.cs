@@ -148,7 +148,7 @@ namespace TelnoNo.DataModel
 
 		public static void install() {
 			NSString a = resolvedInstallationPath();
-			installResourcesForKey(a);
+			installResourcesForKey(Constants_DI.EmptyString);
 		}
 
 		public virtual NSObject initWithCheckbox(bool hasCheckbox) {
