@@ -123,13 +123,14 @@ namespace TelnoNo.DataModel
             return this;
         }
         /// <summary>
-        /// Copies only what the property list holds. The units manager, print factor, center of
-        /// zoom and 2D origin keep the values from init.
+        /// Copies what the property list holds and shares the units manager. The print factor,
+        /// center of zoom and 2D origin keep the values from init.
         /// </summary>
         public NSObject copyWithZone(Type typeToCreate, NSZone zone)
         {
             DesignerGeometry newObject = (DesignerGeometry)Activator.CreateInstance(typeToCreate);
             newObject.init();
+            newObject.setUnitsManager(_unitsManager);
             newObject.initFromPropertyListRepresentation(this.propertyListRepresentation());
             return newObject;
         }
@@ -601,11 +602,11 @@ namespace TelnoNo.DataModel
             switch (_geoFlags.orientation)
             {
                 case 'T': _viewingInclination = (float)90; break;
-                case 'U': _viewingInclination = (float)-90; break;
+                case 'U': _viewingInclination = (float)270; break;
                 case 'F': _viewingDirection = (float)(0 % 360); break;
                 case 'B': _viewingDirection = (float)(180 % 360); break;
                 case 'R': _viewingDirection = (float)(90 % 360); break;
-                case 'L': _viewingDirection = (float)(-90 % 360); break;
+                case 'L': _viewingDirection = (float)((-90 + 360) % 360); break;
             }
             _geoFlags.isCanonicallyOriented = true;
         }
