@@ -97,7 +97,7 @@ namespace TelnoNo.DataModel
 			{
 				repeater = (DesignerRepeater)parent;
 			}
-			NSColor oldStrokeColor = (NSColor)(this._strokeColor.retain());
+			NSColor oldStrokeColor = this._strokeColor != null ? (NSColor)(this._strokeColor.retain()) : null;
 			bool couldSet = false;
 			if (repeater != null && repeater.okayToPropagateChange())
 			{
@@ -136,7 +136,7 @@ namespace TelnoNo.DataModel
 			{
 				repeater = (DesignerRepeater)parent;
 			}
-			NSColor oldFillColor = (NSColor)(this._fillColor.retain());
+			NSColor oldFillColor = this._fillColor != null ? (NSColor)(this._fillColor.retain()) : null;
 			bool couldSet = false;
 			if (repeater != null && repeater.okayToPropagateChange())
 			{
@@ -316,11 +316,11 @@ namespace TelnoNo.DataModel
 			graphic.setIsVisible(this.isVisible());
 			graphic.setIdentifier(this.identifier());
 			graphic.setObjectValue(this.objectValue());
-			graphic.setDrawsStroke(this.drawsStroke());
 			graphic.setStrokeColor(this.strokeColor(), false);
 			graphic.setIsSelectable(this.isSelectable());
 			graphic.setIsDeleteable(this.isDeleteable());
 			graphic.setStrokeLineWidth(this.strokeLineWidth());
+			graphic.setDrawsStroke(this.drawsStroke());
 			graphic.setContainsSmartAttributes(this.containsSmartAttributes());
 			graphic.copyAuthoredAttributes(this.authoredAttributes());
 			graphic.copyAttributesToAttributesDictionary();
