@@ -1689,6 +1689,10 @@ public override NSMutableDictionary propertyListRepresentation()
                    : NSString.ns("NO"),
                    Constants_DI.DesignerShowAsOneObjectInBOMKey);
 
+    dict.setObject(_groupFlags.propagatesFill ?
+                   NSString.ns("YES") : NSString.ns("NO"),
+                   Constants_DI.DesignerPropagatesFillKey);
+
     dict.setObject(_groupFlags.propagatesLine ?
                    NSString.ns("YES") : NSString.ns("NO"),
                    Constants_DI.DesignerPropagatesLineKey);
@@ -1768,8 +1772,8 @@ public override NSObject initFromPropertyListRepresentation(NSMutableDictionary 
         setShowsContainedNames(((NSString)object1).
                                isEqualToString("YES"));
 
-    // Propagates fill is read here but propertyListRepresentation never writes it, so after a save
-    // and load it keeps the value set in initWithinDocument.
+    // Propagates fill is read here. When the key is missing it keeps the value set in
+    // initWithinDocument.
     if ((object1 = dict.objectForKey(Constants_DI.
                                      DesignerPropagatesFillKey))
         != null)
