@@ -266,11 +266,12 @@ namespace TelnoNo.DataModel
             {
                 // Selecting a row raises selection-change callbacks; the flag stops them from
                 // rewriting the document selection.
+                bool wasOkay = _recursiveHierarchyCallsAreOkay;
                 _recursiveHierarchyCallsAreOkay = false;
                 // Passing true extends the selection, so several items can be selected one call at
                 // a time.
                 objectHierarchyView_.selectRow(row, true);
-                _recursiveHierarchyCallsAreOkay = true;
+                _recursiveHierarchyCallsAreOkay = wasOkay;
 
                 if (scrollToReveal && !objectHierarchyView_.rowIsVisible(row))
                     objectHierarchyView_.scrollRowToVisible(row);
@@ -366,7 +367,7 @@ namespace TelnoNo.DataModel
                 bool expandTo = nilNotification || !theName.isEqualToString(Constants_NS.NSOutlineViewItemDidExpandNotication);
                 bool scroll = nilNotification || theName.isEqualToString(Constants_DI.DesignerRefreshHierarchySelectionsNotification);
 
-                _recursiveHierarchyCallsAreOkay = true;
+                _recursiveHierarchyCallsAreOkay = false;
 
                 // Everything is cleared first because each later select call extends the
                 // selection.
