@@ -38,10 +38,11 @@ namespace	TelnoNo.DataModel {
 
 		public override void dealloc() {
 			// Only release the cached transformed image when it is not the original image itself.
-			if (_image != _cachedImage) 
+			if (((bool) _cachedImage) && (_image != _cachedImage)) 
 				_cachedImage.release();
 
-			_image.release();
+			if ((bool) _image)
+				_image.release();
 
 			base.dealloc();
 		}//end dealloc
@@ -119,12 +120,13 @@ namespace	TelnoNo.DataModel {
 
 				myBounds = bounds2DInView(view);
 				myImage = image();
+				if (myImage == null)
+					return _cachedImage;
 				actualSize = myImage.size();
 
 				// If the bounds already match the native size, the original is shared rather than
-				// copied. Flags are not checked here, so a flipped image at native size is drawn
-				// unflipped.
-				if (Methods_di.DPEqualSizes(myBounds.size, Methods_di.DPConvertNSToDPSize(actualSize))) {
+				// copied, unless a flip is set, in which case a transformed copy is drawn.
+				if (!flippedHorizontally() && !flippedVertically() && Methods_di.DPEqualSizes(myBounds.size, Methods_di.DPConvertNSToDPSize(actualSize))) {
 					// real simple... clearCachedImage just resets this
 					_cachedImage = _image;
 				} else if (!Methods_di.DPIsEmptyRect(myBounds)) {
