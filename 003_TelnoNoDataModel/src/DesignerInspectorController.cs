@@ -1081,7 +1081,7 @@ namespace TelnoNo.DataModel
 				attributeExpressionLockButton.setEnabled(isSingleAttribute && !isCuttingDiagram);
 				authoredAttributeWarning.setStringValue((string)warningString);
 				attributeAllowDeletionCheckbox.setState(modDeleteAttribute ? eButtonStates.NSOnState : eButtonStates.NSOffState);
-				attributeAllowDeletionCheckbox.setEnabled(isSingleAttribute && modAllowAttributePromotion);
+				attributeAllowDeletionCheckbox.setEnabled(isSingleAttribute && modAllowAttributeDeletion);
 				attributeDeleteButton.setEnabled(modDeleteAttribute && modAllowAttributeDeletion);
 				attributeAllowPromotionToGroupCheckbox.setState(modPromoteAttribute ? eButtonStates.NSOnState : eButtonStates.NSOffState);
 				attributeAllowPromotionToGroupCheckbox.setEnabled(isSingleAttribute && modAllowAttributeDeletion && !isDocumentAttribute);
@@ -2899,9 +2899,8 @@ namespace TelnoNo.DataModel
 		public virtual bool validateRepeaterMenuItem(SEL action)
 		{
 			Vector selectedGraphics = this.selectedGraphics();
-			// objectAtIndex(0) is read before the count is checked, so this relies on a non-empty
-			// selection whenever it is non-null.
-			DesignerGraphic graphic = selectedGraphics != null ? (DesignerGraphic)selectedGraphics.objectAtIndex(0) : null;
+			// objectAtIndex(0) is read only when the selection is non-null and non-empty.
+			DesignerGraphic graphic = selectedGraphics != null && selectedGraphics.count() > 0 ? (DesignerGraphic)selectedGraphics.objectAtIndex(0) : null;
 			int graphicsCount = selectedGraphics != null ? selectedGraphics.count() : 0;
 			bool graphicIsRoot = graphic != null ? ReferenceEquals(graphic, ((DesignerDocument)document()).documentData().documentObject()) : false;
 			// Repeaters can be made only from a single non-group graphic that is not the document
@@ -2935,7 +2934,7 @@ namespace TelnoNo.DataModel
 			else if ((action == new SEL("addAuthoredAttributeButtonAction:"))
 				&& !item.title().hasSuffix(Constants_DI.DesignerDocumentKey)) {
 				Vector selectedAttributes = this.selectedAttributes();
-				int attributesCount = selectedAttributes.count();
+				int attributesCount = selectedAttributes != null ? selectedAttributes.count() : 0;
 				return (graphicsCount > 0) || (attributesCount > 0);
 			}
 			return true;
