@@ -212,7 +212,7 @@ namespace TelnoNo.DataModel
             // Each link is checked, so a cell outside an inspector window leaves the cutting
             // diagram flag false.
             if ((cell != null) && (cell.controlView() != null) &&
-                (cell.controlView().window() != null) && (cell.controlView().window().windowController() != null) &&
+                (cell.controlView().window() != null) && (cell.controlView().window().windowController() is DesignerInspectorController) &&
                 ((DesignerInspectorController)cell.controlView().window().windowController()).viewingData() != null)
                 showsCuttingDiagram = ((DesignerInspectorController)cell.controlView().window().windowController()).viewingData().showsCuttingDiagram();
             // In the cutting diagram, attributes whose parentIsParent() is false ignore the click.
