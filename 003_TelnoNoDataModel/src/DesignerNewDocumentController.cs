@@ -28,6 +28,7 @@ public DesignerDocument userSelectedFile (NSString path)
 	newDocumentManager.expandAllItems();
 	newDocumentManager.selectDefault();
 	resultCode = NSApplication.NSApp.runModalForWindow (win);
+	win.orderOut (this);
 	// -1001 is the response that abortModal produces, which only the cancel button triggers.
 	if (resultCode == -1001)
 		return (DesignerDocument)null;
