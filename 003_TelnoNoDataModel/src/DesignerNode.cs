@@ -1030,7 +1030,7 @@ namespace TelnoNo.DataModel
 		public virtual void setAttributeSearchesObjectFirst(Boolean flag)
         {
 			Definitions.PropagatingFlags flags = new Definitions.PropagatingFlags(true, true, false, true);
-			this.attributesPerformSelector(new SEL("setAttributeSearchesObjectFirst"), flag, flags);
+			this.attributesPerformSelector(new SEL("setAttributeSearchesObjectFirst:"), flag, flags);
         }
 
 		/// <summary>
