@@ -79,7 +79,7 @@ public class DesignerOpenFilesList : NSObject {
         // If the direct load failed, retry relative to the default open directory; with no such
         // default the document is kept as a new untitled one.
         if(!doc.documentData().wasInitedFromFile()) {
-                NSString defaultBackupPath = NSUserDefaults.standardUserDefaults().stringForKey(@"Constants_NS.NSDefaultOpenDirectory");
+                NSString defaultBackupPath = NSUserDefaults.standardUserDefaults().stringForKey(Constants_NS.NSDefaultOpenDirectory);
                 if(defaultBackupPath == null)
                     doc.setFileName(untitiledFileName_());
                 else {

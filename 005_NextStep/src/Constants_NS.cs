@@ -31,6 +31,7 @@ namespace NextStep {
         public static NSString NSToolbarCustomizeToolbarItemIdentifier = NSObject.ns("NSToolbarCustomizeToolbarItem");
         public static NSString NSToolbarSpaceItemIdentifier = NSObject.ns("NSToolbarSpaceItem");
         public static NSString NSDefaultRunLoopMode = NSObject.ns("kCFRunLoopDefaultMode");
+        public static NSString NSDefaultOpenDirectory = NSObject.ns("NSDefaultOpenDirectory");
         public static NSRect NSZeroRect;
         public static NSPoint NSZeroPoint;
         public static NSSize NSZeroSize;
