@@ -75,7 +75,7 @@ public class DesignerOutlineView : NSOutlineView {
         // Cut, copy and delete are disabled while a diagram cut is under way, when nothing is
         // selected, or when the only selection is the root object, which must not be removed or
         // copied alone.
-        if(action == new SEL("delete") || action == new SEL("copy") || action == new SEL("cut")) {
+        if(action == new SEL("delete:") || action == new SEL("copy:") || action == new SEL("cut:")) {
             IDesignerRenderingProtocol relevantView = objectHierarchyController_.relevantView();
             if(relevantView.isCuttingDiagram())
                 return false;
