@@ -245,6 +245,7 @@ namespace TelnoNo.DataModel {
                     }
                     skipNextCharacter ();
                     skipWhitespace ();
+                    break;
                 }
                 else {
                     _attribute.setError (Constants_DI.DesignerParserUnknownCharacterError);
@@ -272,7 +273,11 @@ namespace TelnoNo.DataModel {
 		               // released.
 		               if (op == '/' && (b == null || b.isZero())) _attribute.setError(Constants_DI.DesignerParserDivisionByZeroError);
                 else {
-                    if ((a != null && !a.isMemberOfClass(number)) || (b != null && !b.isMemberOfClass(number))) return c;
+                    if ((a != null && !a.isMemberOfClass(number)) || (b != null && !b.isMemberOfClass(number))) {
+                        if (a != original.firstOperand()) original.setFirstOperand(a);
+                        if (b != original.secondOperand()) original.setSecondOperand(b);
+                        return c;
+                    }
 		                   bool showsUnits = (a != null && a.showsUnits()) || (b != null && b.showsUnits());
 		                   double result = DesignerOperator.applyOperator(op, a, b);
                     if (a != null) {
