@@ -180,7 +180,7 @@ namespace TelnoNo.DataModel
 		public bool setPointer_withColor_forKey(ref NSColor pointer, NSColor color, NSString key)
 		{
 			NSObject p = pointer;
-			bool result = !p.isEqualTo(color);
+			bool result = p ? !p.isEqualTo(color) : color != null;
 			if(result)
 			{
 				pointer = color;
@@ -195,7 +195,7 @@ namespace TelnoNo.DataModel
 		public bool setPointer_withData_forKey(ref NSData pointer, NSData data, NSString key)
 		{
 			NSObject p = pointer;
-			bool result = !p.isEqualTo(data);
+			bool result = p ? !p.isEqualTo(data) : data != null;
 			if(result)
 			{
 				pointer = data;
