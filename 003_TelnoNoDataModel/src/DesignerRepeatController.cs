@@ -730,19 +730,19 @@ namespace TelnoNo.DataModel
 
 		public virtual void updateRepeaterForMaximumRepetitions(int maximumRepetitions)
 		{
-			bool flag = false;
+			int previousMaximumRepetitions = 0;
 			DesignerRepeater repeater = this._inspector.repeater();
 			if (repeater != null)
 			{
-				// The value passed to undo is whether a maximum was set, not the maximum itself.
-				flag = repeater.maximumRepetitions() != 0;
+				// The value passed to undo is the previous maximum itself.
+				previousMaximumRepetitions = repeater.maximumRepetitions();
 				repeater.setMaximumRepetitions(maximumRepetitions);
 				repeater.updateForChanges();
 			}
 			this.updateView();
 			if (repeater == null)
 				return;
-			repeater.document().undoManager().prepareWithInvocationTarget((NSObject) this, (object) flag);
+			repeater.document().undoManager().prepareWithInvocationTarget((NSObject) this, (object) previousMaximumRepetitions);
 		}
 
 		public virtual IBAction maximumRepetitionsTextFieldAction(NSObject sender)
