@@ -1412,6 +1412,9 @@ namespace TelnoNo.DataModel
 				// setFirstRepeat recomputes in-use spacing and copies it into the minimum and
 				// maximum.
 				if((value=dict.objectForKey(Constants_DI.DesignerFirstRepeatKey))!=null) setFirstRepeat(DesignerGraphic.unflattenGraphic((NSMutableDictionary)value,document));
+				// The saved minimum and maximum are restored again over those copies.
+				if((value=dict.objectForKey(Constants_DI.DesignerMinimumKey))!=null) _minimumSpacing.initFromPropertyListRepresentation((NSDictionary)value);
+				if((value=dict.objectForKey(Constants_DI.DesignerMaximumKey))!=null) _maximumSpacing.initFromPropertyListRepresentation((NSDictionary)value);
 				if((value=dict.objectForKey(Constants_DI.DesignerOriginalGraphicKey))!=null)setFlattenedOriginalGraphic((NSMutableDictionary)value);
 				if((value=dict.objectForKey(Constants_DI.DesignerSpacingTypeKey))!=null) setAndUpdateForSpacingType(spacingTypeForString((NSString)value));
 				if((value=dict.objectForKey(Constants_DI.DesignerCountKey))!=null) {
