@@ -88,7 +88,7 @@ namespace TelnoNo.DataModel
                     setAuthor(objToString);
                 copyrightObject = dict.objectForKey(Constants_DI.DesignerCopyrightKey);
                 objToString = (NSString)copyrightObject;
-                if ((Boolean)copyrightObject && objToString.length() > _copyright.length())
+                if ((Boolean)copyrightObject && !objToString.isEqualToString(Constants_DI.EmptyString))
                     setCopyright(objToString);
 
                 if (fileName != null)
