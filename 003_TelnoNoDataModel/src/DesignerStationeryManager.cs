@@ -247,9 +247,9 @@ public class DesignerStationeryManager : DesignerFileManager
 			else
 			{
 				NSString stationeryPath = _preferences.stationeryPath();
-				// Compares against the stored preference, so this throws if no stationery path has
-				// ever been set.
-				bool isCheckedFile = stationeryPath.isEqualToString(file.path());
+				// Compares against the stored preference, so no row is checked if no stationery path
+				// has ever been set.
+				bool isCheckedFile = stationeryPath != null && stationeryPath.isEqualToString(file.path());
 				tableColumn.setDataCell(checkbox);
 				if (isCheckedFile)
 					_checkedFile = file;
@@ -354,7 +354,7 @@ public class DesignerNewDocumentManager : DesignerStationeryManager
 		{
 			NSObject item = outlineView.itemAtRow(rows);
 			DesignerFileWrapper file = fileForItem(item);
-			if (path.isEqualToString(file.path()))
+			if (path != null && path.isEqualToString(file.path()))
 			{
 				outlineView.selectRow(rows, false);
 				return;
