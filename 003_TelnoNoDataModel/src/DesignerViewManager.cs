@@ -2202,6 +2202,13 @@ namespace TelnoNo.DataModel
                 newOriginOfSelection = Methods_di.DPMakePoint(mouse2DLocation.x - mouseBasedDragOffset.x, mouse2DLocation.y - mouseBasedDragOffset.y);
                 dragOffset = Methods_di.DPMakePoint(newOriginOfSelection.x - groupMoveby.x, newOriginOfSelection.y - groupMoveby.y);
                 newOriginOfSelection = this.snapPoint(newOriginOfSelection, dragOffset, Constants_DI.DPZeroRect, 0, array_, theSnapObjectsState);
+                if ((constrainDrag))
+                {
+                    if ((constrainHorizontal))
+                        newOriginOfSelection.y = Methods_di.DPMinY(boundsOf2DSelection);
+                    else
+                        newOriginOfSelection.x = Methods_di.DPMinX(boundsOf2DSelection);
+                }
                 // Bounds manipulation starts only after the mouse has moved at least 1 unit, so a
                 // plain click neither moves anything nor registers an undo.
                 if ((!(groupMoved)))
