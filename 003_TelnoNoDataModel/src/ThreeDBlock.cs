@@ -460,7 +460,7 @@ namespace TelnoNo.DataModel
 		{
 			_origin.setParent(parent, flag);
 			_extent.setParent(parent, flag);
-			if (!parent.isFollower())
+			if (parent == null || !parent.isFollower())
 				_size.setParent(parent, flag);
 			else
 			{
