@@ -132,7 +132,8 @@ namespace TelnoNo.DataModel
             {
                 NSObject obj = objectAtIndex(count);
 
-                copy.setObject((NSObject)obj.call(new SEL("copyWithZone:"), zone), count);
+                if (obj)
+                    copy.setObject((NSObject)obj.call(new SEL("copyWithZone:"), zone), count);
             }
 
             return copy;
@@ -343,7 +344,6 @@ namespace TelnoNo.DataModel
 
         public DesignerAttribute setExpression(NSString expression, int index)
         {
-            int count = this.count();
             DesignerAttribute newAttribute = null;
 
             // int.MaxValue is the not-found index, so an unknown key or a null expression changes
@@ -352,15 +352,14 @@ namespace TelnoNo.DataModel
             {
                 NSString name = (NSString)_names.objectAtIndex(index);
 
-                // An existing slot is reparsed in place. A new attribute is created only for the
-                // next free slot (index == count), so callers must not pass an index beyond
-                // count().
-                if (index < count)
+                // An existing slot is reparsed in place. A new attribute is created for any empty
+                // slot, including one beyond count().
+                if (objectAtIndex(index))
                 {
                     newAttribute = (DesignerAttribute)objectAtIndex(index);
                     newAttribute.initFromPropertyListRepresentation(expression, name);
                 }
-                else if (count == index)
+                else
                 {
                     newAttribute = this.newAttribute();
                     newAttribute.init();
@@ -493,7 +492,8 @@ namespace TelnoNo.DataModel
             {
                 DesignerAttribute attribute = (DesignerAttribute)objectAtIndex(count);
 
-                attribute.clearExpression();
+                if (attribute)
+                    attribute.clearExpression();
             }
         }
 
