@@ -13,6 +13,7 @@ namespace NextStep{
         }
 
         public NSSlider() : base(CreateSlider(), null) {
+            winTrackBar.Scroll += new EventHandler(winTrackBar_Scroll);
         }
 
         protected static System.Windows.Forms.TrackBar CreateSlider() {
