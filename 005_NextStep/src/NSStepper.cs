@@ -30,6 +30,8 @@ namespace NextStep {
         }
 
         public NSStepper() : base(CreateStepper(), null) {
+            winControl.upClick += new UpDown.UpClickEvent(winControl_upClick);
+            winControl.downClick += new UpDown.DownClickEvent(winControl_downClick);
         }
 
         protected static UpDown CreateStepper() {
