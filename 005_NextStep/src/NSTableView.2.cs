@@ -33,11 +33,16 @@ namespace NextStep{
             if (_text == null)
                 return "";
             string text = _text.Text;
+            System.Windows.Forms.TextBox editor = _text;
             _text.Visible = false;
+            _text.Leave -= new EventHandler(_text_Leave);
+            _text.KeyPress -= new KeyPressEventHandler(_text_KeyPress);
 
             NSApplication.NSApp.controlGotFocus -= new NSApplication.ControlGotFocusEventHandler(NSApp_controlGotFocus);
             _text = null;
             _parent._editingMode = false;
+            editor.Parent.Controls.Remove(editor);
+            editor.Dispose();
             return text;
         }
 
