@@ -37,7 +37,7 @@ namespace NextStep {
         }
 
         public NSTableView()
-            : base(CreateDataGrid(), null) {
+            : this(CreateDataGrid(), null) {
         }
         public ArrayList selectedRows {
             get { return _selectedRows; }
@@ -210,7 +210,7 @@ namespace NextStep {
                             // be selected are skipped, and rows already selected are not added
                             // twice.
                             if (item == currentItem || item == lastItem)
-                                if (first) {
+                                if (first || currentItem == lastItem) {
                                     first = false;
                                     doSelect = true;
                                 } else {
