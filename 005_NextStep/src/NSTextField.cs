@@ -83,7 +83,7 @@ namespace NextStep{
 		public override int tag() {
 			int tag = 0;
 			try {
-				tag = System.Convert.ToInt32(_TextView.winControl.Tag.ToString());
+				tag = System.Convert.ToInt32(System.Convert.ToString(_TextView.winControl.Tag));
 			} catch (FormatException) { tag = 0; }
 			return tag;
 		}
@@ -103,6 +103,7 @@ namespace NextStep{
 				}
 				catch (FormatException) { value = 0; }
 			}
+			catch (OverflowException) { value = 0; }
 			return value;
 		}
         public override void setStringValue(string value)
