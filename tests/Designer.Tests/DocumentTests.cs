@@ -89,12 +89,14 @@ namespace Designer.Tests {
         [Fact]
         public void DesignWrittenByTheDocumentAndOpenedAgainGivesTheSameTree() {
             DesignerDocument document = GroupOfBlockAndCylinder();
+            ((DesignerGroup)document.documentData().documentObject().graphics().objectAtIndex(0)).setPropagatesFill(false);
             string before = Tree(document);
             Assert.StartsWith("(DesignerGroup", before);
             string path = Written(document, "RoundTrip.hof");
             DesignerDocument opened = (DesignerDocument)TestApp.controller.openDocumentWithContentsOfFile(NSObject.ns(path), true);
             Assert.NotSame(document, opened);
             Assert.Equal(before, Tree(opened));
+            Assert.False(((DesignerGroup)opened.documentData().documentObject().graphics().objectAtIndex(0)).propagatesFill());
             opened.close();
             document.close();
         }

@@ -111,6 +111,9 @@ namespace Designer.Tests {
             scratch.setExpressionOnly(NSObject.ns("3' 4 1/2\""));
             scratch.prepareToParse(DefinitionForParserScope.STRICT_PARSING);
             Assert.Equal(2916, documentObject.applyParserTo(scratch).doubleValue(), 6);
+            scratch.setExpressionOnly(NSObject.ns("(3\" + 2\") - 1\""));
+            scratch.prepareToParse(DefinitionForParserScope.STRICT_PARSING);
+            Assert.Equal(288, documentObject.applyParserTo(scratch).doubleValue(), 6);
             scratch.setExpressionOnly(NSObject.ns("Nonesuch + 1"));
             scratch.prepareToParse(DefinitionForParserScope.STRICT_PARSING);
             Assert.Null(documentObject.applyParserTo(scratch));
@@ -284,6 +287,10 @@ namespace Designer.Tests {
             repeat.skipsLastFewTextFieldAction(Typed(repeat.skipsLastFewTextField, "1"));
             Assert.Equal(1, repeater.skipsLastFew());
             repeat.maximumRepetitionsTextFieldAction(Typed(repeat.maximumRepetitionsTextField, "3"));
+            Assert.Equal(3, repeater.maximumRepetitions());
+            Application.RaiseIdle(System.EventArgs.Empty);
+            repeat.maximumRepetitionsTextFieldAction(Typed(repeat.maximumRepetitionsTextField, "5"));
+            document.undoManager().undo();
             Assert.Equal(3, repeater.maximumRepetitions());
             char spacing = repeater.spacingType();
             repeat.spacingTypeMatrix.selectCellAtRow(1, 0);
