@@ -1,5 +1,5 @@
 // Stand-in for the Tao Framework's Tao.OpenGl.Gl binding: only the members that the wrappers in
-// 004_GLExtras/src/GLMonitor/Gl.cs call, handed on to Mesa's libGL.so.1.
+// GLExtras/GLMonitor/Gl.cs call, handed on to Mesa's libGL.so.1.
 using System;
 using System.Runtime.InteropServices;
 

@@ -1,5 +1,5 @@
 // Stand-in for the Tao Framework's Tao.OpenGl.Glu binding: only the members that the wrappers in
-// 004_GLExtras/src/GLMonitor/Glu.cs call, handed on to Mesa's libGLU.so.1.
+// GLExtras/GLMonitor/Glu.cs call, handed on to Mesa's libGLU.so.1.
 using System;
 using System.Runtime.InteropServices;
 
