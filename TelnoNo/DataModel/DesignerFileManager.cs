@@ -147,7 +147,6 @@ namespace TelnoNo.DataModel
 		}
 
 		public static void install() {
-			NSString a = resolvedInstallationPath();
 			installResourcesForKey(Constants_DI.EmptyString);
 		}
 
