@@ -30,7 +30,7 @@ namespace TelnoNo.DataModel
             var documentController = windowController() as DesignerDocumentWindowController;
             // Only windows whose controller is a DesignerDocumentWindowController touch the
             // banners.
-            if (documentController != null && documentController.isKindOfClass(typeof (DesignerDocumentWindowController)))
+            if (documentController != null)
                 DesignerBannersController.sharedBannersController().removeChildWindow(this);
             base.miniaturize(sender);
         }
@@ -42,7 +42,7 @@ namespace TelnoNo.DataModel
         public override void deminiaturize(NSObject sender)
         {
             var documentController = windowController() as DesignerDocumentWindowController;
-            if (documentController != null && documentController.isKindOfClass(typeof (DesignerDocumentWindowController)))
+            if (documentController != null)
                 DesignerBannersController.sharedBannersController().addChildWindow(this);
             base.deminiaturize(sender);
         }

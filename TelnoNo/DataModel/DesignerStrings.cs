@@ -89,10 +89,9 @@ namespace TelnoNo.DataModel
 		}
 		
 		public override bool isEqual(NSObject obj) {
-			// The cast yields null for a non-identifier argument, and the type check then returns
-			// false.
+			// The cast yields null for a non-identifier argument, which then returns false.
 			StringTextureIdentifier identifier = obj as StringTextureIdentifier;
-			return ((obj != null) && obj.isKindOfClass(typeof(StringTextureIdentifier)) && _boxColor == identifier.boxColor() && _borderColor == identifier.borderColor()
+			return ((identifier != null) && _boxColor == identifier.boxColor() && _borderColor == identifier.borderColor()
 			&& _string.isEqual(identifier.string_()));
 		}
 
