@@ -11,7 +11,7 @@ namespace NextStep {
             return true;
         }
 
-        public virtual bool isPartialStringValid(NSString partialStringPtr, ref NSRange proposedSelRangePtr, NSString origString, NSRange origSelRange, NSString error) {
+        public virtual bool isPartialStringValid(ref NSString partialStringPtr, ref NSRange proposedSelRangePtr, NSString origString, NSRange origSelRange, NSString error) {
             return true;
         }
     }

@@ -64,14 +64,14 @@ public class DesignerOperator : DesignerNode {
         return applyOperator(_operator,a,b,contextualOperand);
     }
     /// <summary>
-    /// Both '+' and '-' map to '-', so inverting '-' here gives subtraction again; this differs
-    /// from invert(), which swaps '-' back to '+'.
+    /// Gives the operator that undoes this one: '+' and '-' swap, as do '*' and '/'.
     /// </summary>
     public static char inversionOperator(char operator_) {
         switch(operator_) {
         case '+':
-        case '-':
             return '-';
+        case '-':
+            return '+';
         case '*':
             return '/';
         case '/':

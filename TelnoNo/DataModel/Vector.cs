@@ -978,7 +978,7 @@ namespace TelnoNo.DataModel
             return true;
         }
 
-        public override bool isPartialStringValid(NSString partialStringPtr, ref NSRange proposedSelRangePtr, NSString origString, NSRange origSelRange, NSString error)
+        public override bool isPartialStringValid(ref NSString partialStringPtr, ref NSRange proposedSelRangePtr, NSString origString, NSRange origSelRange, NSString error)
         {
             int beginSel = origSelRange.location;
             int length = partialStringPtr.length();

@@ -127,7 +127,7 @@ namespace Designer.Tests {
         }
 
         [Fact]
-        public void AttributeValueFieldParsesUnitsAndUnknownAttributeInExpressionShowsTheError() {
+        public void AttributeValueFieldParsesUnitsSolvesTheExpressionForItAndUnknownAttributeInExpressionShowsTheError() {
             DesignerBlock block = AddBlock(NewDocument(), 100, 100, 144, 72);
             DesignerAttribute height = SelectAttribute(block, "Height");
             Inspector.attributeValueTextFieldAction(Typed(Inspector.attributeValueTextField, "3' 4 1/2\""));
@@ -136,6 +136,24 @@ namespace Designer.Tests {
             Inspector.updateAttributeTab();
             Assert.Equal(Constants_DI.DesignerParserUnknownAttributeError.ToString(), Inspector.attributeErrorTextField.stringValue().ToString());
             Assert.Equal(2916, height.doubleValue(), 3);
+            // The number before the minus is solved for: 30" wanted with Width 2" gives 32".
+            Inspector.attributeExpressionTextFieldAction(Typed(Inspector.attributeExpressionTextField, "3' - Width"));
+            Assert.Equal("3' - Width", height.expression().ToString());
+            Inspector.attributeValueTextFieldAction(Typed(Inspector.attributeValueTextField, "30\""));
+            Assert.Equal("2' 8\" - Width", height.expression().ToString());
+            Assert.Equal(2160, height.doubleValue(), 3);
+        }
+
+        [Fact]
+        public void AutoCompletionFormatterCompletesTheUnitNameTyped() {
+            DesignerAutoCompletionFormatter formatter = Inspector.autoCompletionFormatter();
+            formatter.setUnitsManager(NewDocument().documentData().unitsManager());
+            formatter.setAttribute(null);
+            NSString typed = "3 F";
+            NSRange selection = Methods_NS.NSMakeRange(3, 0);
+            Assert.False(formatter.isPartialStringValid(ref typed, ref selection, "3 ", Methods_NS.NSMakeRange(2, 0), null));
+            Assert.Equal("3 Feet", typed.ToString());
+            Assert.Equal(3, selection.length);
         }
 
         [Fact]
