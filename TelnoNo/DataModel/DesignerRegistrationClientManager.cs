@@ -339,6 +339,7 @@ namespace TelnoNo.DataModel
 				decommissionAllowed (false);
 				break;
 			case QueryState.qsActivationRequest:
+				_queryState = QueryState.qsNoQuery;
 				break;
 			case QueryState.qsDecommissionRequest:
 				decommissionCompleted (false);
@@ -354,6 +355,7 @@ namespace TelnoNo.DataModel
 		{
 			switch (_queryState) {
 			case QueryState.qsActivationRequest:
+				_queryState = QueryState.qsNoQuery;
 				break;
 			case QueryState.qsRegisterRequest:
 			case QueryState.qsNewPasswordRequest:

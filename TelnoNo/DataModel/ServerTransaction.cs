@@ -81,7 +81,7 @@ namespace TelnoNo.DataModel {
 			WebResponse hResponse = null;
 
 			// create query
-			delegateSecure = _client; // borrowed reference, no need to retain
+			delegateSecure = (SecureTransaction) _client.retain(); // released when the query ends
 
 			// write data, open and construct remote query
 			try {
@@ -249,13 +249,12 @@ namespace TelnoNo.DataModel {
                             if(nBytesRead < aWebResponse.ContentLength) {
                                 WindowsLog(ConfidentialityLevel.minimum, "Connection speed is too slow, need to read more");
                             }
-                            // Loops until Content-Length bytes have arrived; a response with no
-                            // length header reports -1, so the loop is skipped and only the first
-                            // chunk is kept.
-                            while(nBytesRead < aWebResponse.ContentLength) {
+                            // Loops until Content-Length bytes have arrived, or, for a response
+                            // with no length header (-1), until the end of the stream. Read
+                            // returns 0 at the end of the stream, which also ends a body shorter
+                            // than its Content-Length.
+                            while((nBytesRead < aWebResponse.ContentLength || aWebResponse.ContentLength < 0) && nRead > 0) {
                                 if(hReadstream.CanRead) {
-                                    // Read returns 0 at end of stream, so a body shorter than its
-                                    // Content-Length keeps this loop spinning.
                                     nRead = hReadstream.Read(ByteArray, 0, 8192);
     						        hReply.appendBytes(ByteArray, nRead);
     						        nBytesRead += nRead;
@@ -278,11 +277,11 @@ namespace TelnoNo.DataModel {
 						} else {
 							hReply.appendBytes(ByteArray, nRead);
 						}
-                        if(aWebResponse.ContentLength > 0) {
+                        if(aWebResponse.ContentLength > 0 || nRead == 0) {
                             int totalBytesExpectedToRead = (int)aWebResponse.ContentLength;
-                            // Completion needs a positive Content-Length; otherwise the reply is
-                            // finished only by a later zero-length read.
-                            if(this.hReply.length() >= totalBytesExpectedToRead) {
+                            // The reply is complete once Content-Length bytes have arrived or the
+                            // stream has ended.
+                            if(this.hReply.length() >= totalBytesExpectedToRead || nRead == 0) {
 							    stopQuery();
 							    callBackEOF();
                             }

@@ -202,6 +202,67 @@ namespace Designer.Tests
             Assert.False(activation.hasSignature());
         }
 
+        [Fact]
+        public void ARefusedActivationQueryLeavesTheNextRegistrationFreeToStart()
+        {
+            DesignerRegistrationController registration = Registration();
+            int requests = LicenceServerStandIn.Requests;
+            registration.clientManager.requestActivation();
+            PumpUntil(() => LicenceServerStandIn.Requests == requests + 1);
+            // The refusal reaches the client on the transaction's 500 ms timer.
+            for (DateTime end = DateTime.Now.AddSeconds(1.5); DateTime.Now < end; Thread.Sleep(20))
+                Application.DoEvents();
+            registration.clientManager.submitButtonAction(registration.submitButton);
+            PumpUntil(() => LicenceServerStandIn.Requests == requests + 2);
+        }
+
+        [Fact]
+        public void ServerTransactionEndsAReplyShorterThanItsLengthAndAReplyWithoutALength()
+        {
+            Assert.Equal("completed 10", Exchange("HTTP/1.0 200 OK\r\nContent-Length: 100\r\n\r\n", 10));
+            Assert.Equal("completed 20000", Exchange("HTTP/1.0 200 OK\r\n\r\n", 20000));
+            Assert.Equal("completed 20000", Exchange("HTTP/1.0 200 OK\r\nContent-Length: 20000\r\n\r\n", 20000));
+        }
+
+        /// <summary>
+        /// One query of a ServerTransaction to a server on a free loopback port that answers with
+        /// the head and that many bytes and closes; gives what the transaction told its client.
+        /// </summary>
+        private static string Exchange(string head, int bodyLength)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            Thread server = new Thread(() => {
+                using (TcpClient client = listener.AcceptTcpClient()) {
+                    NetworkStream stream = client.GetStream();
+                    byte[] buffer = new byte[4096];
+                    string request = "";
+                    while (!request.EndsWith("\r\n\r\nquery"))
+                        request += Encoding.ASCII.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length));
+                    byte[] reply = Encoding.ASCII.GetBytes(head + new string('x', bodyLength));
+                    stream.Write(reply, 0, reply.Length);
+                }
+                listener.Stop();
+            });
+            server.Start();
+            ServerTransaction transaction = (ServerTransaction)new ServerTransaction().initWithURL(NSURL.URLWithString((NSString)("http://127.0.0.1:" + port + "/register.cgi")));
+            Told told = new Told();
+            Assert.True(transaction.startQueryWithRequest(new NSData(Encoding.ASCII.GetBytes("query")), told));
+            PumpUntil(() => told.what != null);
+            return told.what;
+        }
+
+        /// <summary>A client of the transaction that keeps what it is told.</summary>
+        private class Told : SecureTransaction
+        {
+            public string what;
+
+            public override void queryCompletedWithBody(NSData body) { what = "completed " + body.length(); }
+
+            public override void queryFailedWithReason(NSString reason) { what = "failed " + reason; }
+        }
+
         /// <summary>The launched program's registration controller, once the query sent at launch has been answered.</summary>
         private static DesignerRegistrationController Registration()
         {
