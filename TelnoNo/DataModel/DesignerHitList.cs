@@ -211,11 +211,12 @@ namespace TelnoNo.DataModel {
 				int index = populateLinearList(linearList, graphic);
 				int count = linearList.count();
 
-				// Wraps to 0 after the last item. Example: index 2 with count 3 gives 0. An empty
-				// list makes the modulo divide by zero, and the not-found value int.MaxValue plus
-				// one overflows.
-				index = ((index + 1) % count);  // the next grapic is one greater than this, unless we are at the end, then it is the first one in the list
-				returnValue = (DesignerGraphic) linearList.objectAtIndex(index);
+				// Wraps to 0 after the last item. Example: index 2 with count 3 gives 0. A graphic
+				// that is not in the list has no next graphic.
+				if (index != int.MaxValue) {
+					index = ((index + 1) % count);  // the next grapic is one greater than this, unless we are at the end, then it is the first one in the list
+					returnValue = (DesignerGraphic) linearList.objectAtIndex(index);
+				}
 			}//end not a group
 
 			return returnValue;

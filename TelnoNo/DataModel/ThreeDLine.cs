@@ -56,9 +56,7 @@ namespace TelnoNo.DataModel
 		{
 			NSMutableDictionary representation = NSMutableDictionary.dictionary();
 
-			// Origin and terminus are written under the same key, so the terminus entry replaces
-			// the origin entry.
-			representation.setObject(_origin.propertyListRepresentation(), Constants_DI.Designer3DLineTerminusKey);
+			representation.setObject(_origin.propertyListRepresentation(), Constants_DI.Designer3DLineOriginKey);
 
 			representation.setObject(_terminus.propertyListRepresentation(), Constants_DI.Designer3DLineTerminusKey);
 
@@ -69,9 +67,7 @@ namespace TelnoNo.DataModel
 		{
 			base.init();
 			NSObject obj;
-			// Both points are read from the same key, so origin and terminus come from the same
-			// entry.
-			if ((obj = dict.objectForKey(Constants_DI.Designer3DLineTerminusKey)))
+			if ((obj = dict.objectForKey(Constants_DI.Designer3DLineOriginKey)))
 				setOrigin((ThreeDPoint)new ThreeDPoint().initFromPropertyListRepresentation(obj as NSMutableDictionary));
 			if ((obj = dict.objectForKey(Constants_DI.Designer3DLineTerminusKey)))
 				setTerminus((ThreeDPoint)new ThreeDPoint().initFromPropertyListRepresentation(obj as NSMutableDictionary));

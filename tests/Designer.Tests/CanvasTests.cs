@@ -197,6 +197,7 @@ namespace Designer.Tests {
             DesignerHitList hits = view.objectsAtMouseLocation(Middle(last, view));
             Assert.True(hits.containsObject(last));
             Assert.False(hits.containsObject(block));
+            Assert.Null(hits.nextGraphicAfter(block));
         }
 
         [Fact]

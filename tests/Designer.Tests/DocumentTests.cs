@@ -100,6 +100,17 @@ namespace Designer.Tests {
             opened.close();
             document.close();
         }
+
+        [Fact]
+        public void ALineWritesItsOriginAndTerminusUnderTheirOwnKeys() {
+            ThreeDPoint origin = (ThreeDPoint)new ThreeDPoint().initWithX(1, 2, 3, 0, 'c'), terminus = (ThreeDPoint)new ThreeDPoint().initWithX(4, 5, 6, 0, 'c');
+            ThreeDLine line = new ThreeDLine();
+            line.setOrigin(origin);
+            line.setTerminus(terminus);
+            NSMutableDictionary written = line.propertyListRepresentation();
+            Assert.Equal(origin.propertyListRepresentation().description().ToString(), written.objectForKey(Constants_DI.Designer3DLineOriginKey)?.description().ToString());
+            Assert.Equal(terminus.propertyListRepresentation().description().ToString(), written.objectForKey(Constants_DI.Designer3DLineTerminusKey).description().ToString());
+        }
     
         private static DesignerDocumentWindowController Controller(DesignerDocument document, int i = 0) {
             return (DesignerDocumentWindowController)document.windowControllers().objectAtIndex(i);
