@@ -215,7 +215,7 @@ namespace TelnoNo.DataModel
 
         public virtual DesignerViewingData viewingData()
         {
-            return null;
+            return _inspector.viewingData();
         }
 
         public virtual DesignerDocumentWindowController controller()

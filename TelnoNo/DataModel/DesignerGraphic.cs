@@ -36,7 +36,7 @@ namespace TelnoNo.DataModel
 		public virtual void logWithReason(NSString reason)
 		{
 			reason = NSString.stringWithFormat("{0} {1} {2}", reason, this.key(), this.name());
-			this.logWithReason((string)reason);
+			base.logWithReason(reason);
 		}
 
 		public virtual void logWithReason(NSString reason, IDesignerRenderingProtocol view)

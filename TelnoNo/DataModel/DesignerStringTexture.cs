@@ -308,11 +308,11 @@ namespace TelnoNo.DataModel
 						GLMonitor.Gl.glTexCoord2f((float) Methods_NS.NSMinX(_textureRect), (float) Methods_NS.NSMinY(_textureRect));
 						GLMonitor.Gl.glVertex2f( bounds.origin.x, bounds.origin.y);
 						GLMonitor.Gl.glTexCoord2f((float) Methods_NS.NSMaxX(_textureRect), (float) Methods_NS.NSMinY(_textureRect));
-						GLMonitor.Gl.glVertex2f( bounds.origin.x, bounds.origin.y + bounds.size.height);
+						GLMonitor.Gl.glVertex2f( bounds.origin.x + bounds.size.width, bounds.origin.y);
 						GLMonitor.Gl.glTexCoord2f((float) Methods_NS.NSMaxX(_textureRect), (float) Methods_NS.NSMaxY(_textureRect));
 						GLMonitor.Gl.glVertex2f( bounds.origin.x + bounds.size.width, bounds.origin.y + bounds.size.height);
 						GLMonitor.Gl.glTexCoord2f((float) Methods_NS.NSMinX(_textureRect), (float) Methods_NS.NSMaxY(_textureRect));
-						GLMonitor.Gl.glVertex2f( bounds.origin.x + bounds.size.width, bounds.origin.y);
+						GLMonitor.Gl.glVertex2f( bounds.origin.x, bounds.origin.y + bounds.size.height);
 					GLMonitor.Gl.glEnd();
 				GLMonitor.Gl.glPopMatrix();
 				GLMonitor.Gl.glMatrixMode(Constants_GL.GL_PROJECTION);

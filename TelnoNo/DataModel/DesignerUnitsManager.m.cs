@@ -438,7 +438,7 @@ namespace TelnoNo.DataModel {
 				_showsObscureTypes = (availableUnitsMask & 4u) != 0;
 				updateAvailableMeasurementUnits();
 				_scaledFormatter.setLargerMeasurementUnits(
-					measurementUnitsNearestTo(_scaledFormatter.rulerMeasurementUnits().doubleValue()));
+					measurementUnitsNearestTo(_scaledFormatter.rulerMeasurementUnits().doubleValue() / 72));
 			}
 			return changed;
 		}
