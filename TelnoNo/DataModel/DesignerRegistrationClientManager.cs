@@ -399,6 +399,9 @@ namespace TelnoNo.DataModel
 				respondWithReason (_noticeString ?? (licensesManager.registrant ().needsRegistration () ? Constants_DI.EnterRegistrationString : Constants_DI.YouAreRegisteredString));
 				registrationController.completedContactWithServer (true);
 				break;
+			case QueryState.qsActivationRequest:
+				_queryState = QueryState.qsNoQuery;
+				break;
 			case QueryState.qsPingRequest:
 				decommissionAllowed (true);
 				break;
